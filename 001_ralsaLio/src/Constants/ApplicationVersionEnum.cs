@@ -1,0 +1,12 @@
+namespace ralsaLio.Constants
+{
+    /// <summary>
+    /// Build channel of the application.
+    /// </summary>
+    public enum ApplicationVersionEnum
+    {
+        Dev,
+        Beta,
+        Store,
+    }
+}

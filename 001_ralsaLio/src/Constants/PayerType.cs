@@ -1,0 +1,11 @@
+namespace ralsaLio.Constants
+{
+    /// <summary>
+    /// VAT payer status.
+    /// </summary>
+    public enum PayerType
+    {
+        NotVatPayer,
+        VatPayer,
+    }
+}

@@ -1,0 +1,14 @@
+namespace ralsaLio.Constants
+{
+    /// <summary>
+    /// Reporting periods.
+    /// </summary>
+    public enum PeriodType
+    {
+        Daily,
+        Weekly,
+        Monthly,
+        Quarterly,
+        Yearly,
+    }
+}

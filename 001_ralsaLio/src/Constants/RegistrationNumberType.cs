@@ -1,0 +1,12 @@
+namespace ralsaLio.Constants
+{
+    /// <summary>
+    /// How a stock item is tracked.
+    /// </summary>
+    public enum RegistrationNumberType
+    {
+        None,
+        SerialNumber,
+        Batch,
+    }
+}

@@ -1,0 +1,12 @@
+namespace ralsaLio.Constants
+{
+    /// <summary>
+    /// Kind of synchronization.
+    /// </summary>
+    public enum SyncTypeEnum
+    {
+        MServer,
+        Package,
+        MPohoda,
+    }
+}

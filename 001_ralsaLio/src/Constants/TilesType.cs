@@ -1,0 +1,12 @@
+namespace ralsaLio.Constants
+{
+    /// <summary>
+    /// What a tile shows.
+    /// </summary>
+    public enum TilesType
+    {
+        WarehouseCategory,
+        WarehouseDivision,
+        Search
+    }
+}

@@ -1,0 +1,12 @@
+namespace ralsaLio.Controls
+{
+    /// <summary>
+    /// Value currently being entered.
+    /// </summary>
+    public enum EnteringItem
+    {
+        UnitPrice,
+        Quantity,
+        DiscountPercentage,
+    }
+}

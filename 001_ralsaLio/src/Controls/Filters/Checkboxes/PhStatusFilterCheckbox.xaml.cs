@@ -1,0 +1,17 @@
+using ralsaLio.Converters;
+using Xamarin.Forms;
+
+namespace ralsaLio.Controls.Filters.Checkboxes
+{
+    public class PhSyncStatusFilterCheckbox : FilterCheckbox
+    {
+        IValueConverter iconConverter;
+
+        /// <summary>
+        /// Created on first read, then the same converter is reused afterwards.
+        /// </summary>
+        public override IValueConverter IconConverter
+            => iconConverter ?? (iconConverter = new PhStatusIconConverter());
+
+    }
+}

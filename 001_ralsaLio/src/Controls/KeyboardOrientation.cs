@@ -1,0 +1,11 @@
+namespace ralsaLio.Controls
+{
+    /// <summary>
+    /// Keyboard layout.
+    /// </summary>
+    public enum KeyboardOrientation
+    {
+        Vertical,
+        Horizontal,
+    }
+}

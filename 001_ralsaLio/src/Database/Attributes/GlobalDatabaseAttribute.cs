@@ -1,0 +1,12 @@
+namespace ralsaLio.Database.Attributes
+{
+    /// <inheritdoc cref="DatabaseAttributeBase"/>
+    public class GlobalDatabaseAttribute : DatabaseAttributeBase
+    {
+        public GlobalDatabaseAttribute()
+            : base(typeof(IGlobalDatabase))
+        {
+
+        }
+    }
+}

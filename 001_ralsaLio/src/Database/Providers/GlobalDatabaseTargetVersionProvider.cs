@@ -1,0 +1,9 @@
+namespace ralsaLio.Database.Providers
+{
+    /// <summary>
+    /// The target version comes from the registered global database migrations.
+    /// </summary>
+    class GlobalDatabaseTargetVersionProvider : DatabaseTargetVersionProviderBase<IGlobalDatabase>
+    {
+    }
+}

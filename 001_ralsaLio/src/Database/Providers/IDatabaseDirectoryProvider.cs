@@ -1,0 +1,10 @@
+namespace ralsaLio.Database.Providers
+{
+    /// <summary>
+    /// Directory of the database files.
+    /// </summary>
+    public interface IDatabaseDirectoryProvider
+    {
+        string DatabaseDirectory { get; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace ralsaLio.Database.Providers
+{
+    /// <summary>
+    /// Extension of the database files.
+    /// </summary>
+    internal interface IDatabaseFileExtensionProvider
+    {
+        string Extension { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace ralsaLio.Effects
+{
+    public class EffectConstants
+    {
+        public const string ResolutionGroupName = "ralsaLioEffects";
+
+    }
+}

@@ -1,0 +1,8 @@
+using Prism.Events;
+
+namespace ralsaLio.Events
+{
+    public class DocumentPhSyncStatusChangedEvent : PubSubEvent
+    {
+    }
+}

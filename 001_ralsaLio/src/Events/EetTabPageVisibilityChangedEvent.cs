@@ -1,0 +1,9 @@
+using Prism.Events;
+
+namespace ralsaLio.Events
+{
+    public class EetTabPageVisibilityChangedEvent : PubSubEvent<bool>
+    {
+
+    }
+}

@@ -1,0 +1,11 @@
+using Prism.Events;
+
+namespace ralsaLio.Events
+{
+    /// <summary>
+    /// Internal, so only this assembly can publish or subscribe to it by type.
+    /// </summary>
+    internal class FocusedToSearchEntryEvent : PubSubEvent
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using ralsaLio.Models.GlobalDatabase.Tables;
+using Prism.Events;
+
+namespace ralsaLio.Events
+{
+    public class MphUserNameChangedEvent : PubSubEvent<MphUser>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using Prism.Events;
+using Velsara.Print.Models;
+
+namespace ralsaLio.Events
+{
+    public class UsbPrinterAttachedEvent : PubSubEvent<PrinterInfo>
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace ralsaLio.Exceptions
+{
+    /// <summary>
+    /// Carries no message; callers recognise the limit by the type alone.
+    /// </summary>
+    public class AgendaRecordCountLimitExceededException : Exception
+    {
+    }
+}

@@ -1,0 +1,19 @@
+using Velsara.Common.Migration;
+
+namespace ralsaLio.Migration.Migrations
+{
+    /// <summary>
+    /// Existing stock items start with a serviced quantity of 0.
+    /// </summary>
+    [DatabaseMigration(2019102400)]
+    public class AddServicedQuantityToStockItemTable : DatabaseMigrationBase
+    {
+        private const string StockItemTable = "StockItem";
+        private const string ServicedQuantityColumn = "ServicedQuantity";
+
+        public override void Up()
+        {
+            Connection.Execute("ALTER TABLE StockItem ADD COLUMN ServicedQuantity float NOT NULL DEFAULT 0;");
+        }
+    }
+}

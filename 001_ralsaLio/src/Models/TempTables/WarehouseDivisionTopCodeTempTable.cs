@@ -1,0 +1,16 @@
+using SQLite;
+
+namespace ralsaLio.Models.TempTables
+{
+    /// <summary>
+    /// Temporary list of top-level division codes in raw and normalized form.
+    /// </summary>
+    public class WarehouseDivisionTopCodeTempTable : EntityBase
+    {
+        [MaxLength(32)]
+        public string TopCode { get; set; }
+
+        [MaxLength(32)]
+        public string TopCodeNormalized { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using ralsaLio.Database;
+
+namespace ralsaLio.Providers.TypeProviders
+{
+    /// <summary>
+    /// Migrations for ICompanyDatabase; all selection rules come from the base class.
+    /// </summary>
+    public class CompanyDatabaseMigrationTypesProvider : DatabaseMigrationTypesProviderBase<ICompanyDatabase>
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using ralsaLio.Models;
+
+namespace ralsaLio.Repositories.CompanyDatabase
+{
+    /// <summary>
+    /// Uses only the base repository operations.
+    /// </summary>
+    public class TiedStockItemSellingPriceRepository : CompanyDatabaseRepositoryBase<TiedStockItemSellingPrice>
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using ralsaLio.Database.Connections;
+using ralsaLio.Models;
+
+namespace ralsaLio.Repositories.CompanyDatabase
+{
+    /// <summary>
+    /// Uses only the base repository operations.
+    /// </summary>
+    public class TiedStockItemStockRepository
+        : CompanyDatabaseRepositoryBase<TiedStockItemStock>
+    {
+    }
+}

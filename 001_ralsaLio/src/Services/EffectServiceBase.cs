@@ -1,0 +1,7 @@
+namespace ralsaLio.Services
+{
+    public abstract class EffectServiceBase : IEffectService
+    {
+        public bool IsRippleEffectSupported => false;
+    }
+}

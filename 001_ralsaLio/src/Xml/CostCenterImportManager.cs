@@ -1,0 +1,48 @@
+using System;
+using System.Xml.Linq;
+using ralsaLio.Constants.Xml;
+using ralsaLio.Models;
+using ralsaLio.Repositories;
+using ralsaLio.Resources;
+
+namespace ralsaLio.Xml
+{
+    public class CostCenterImportManager : ImportManagerBase<CostCenter>
+    {
+        protected override AgendaType AgendaType => AgendaType.CostCenter;
+        protected override XName ResponsePackSubRootElementName => CommonXmlName.LstItemCenter;
+        protected override string PhExportAgendaName => "Strediska";
+        protected override string ProgressMessage => Strings.SynchronizationOfCostCenter;
+
+        public CostCenterImportManager(CostCenterRepository costCenterRepository, SynchronizationHistoryRepository synchronizationHistoryRepository)
+            : base(costCenterRepository, synchronizationHistoryRepository)
+        {
+        }
+
+        protected override CostCenter SaveEntity(ImportEntity<CostCenter> importedEntity)
+        {
+            return Repository.InsertOrUpdate(importedEntity);
+        }
+
+        protected override void ParseEntityProperties(XElement element, ImportEntity<CostCenter> importedEntity)
+        {
+            CostCenter costCenter = importedEntity.Entity;
+
+            // A fresh local identifier is generated on every parse, so the source id, not Id, is
+            // what ties a record to its accounting-system counterpart.
+            costCenter.Id = Guid.NewGuid();
+            // The int cast throws when the id attribute is missing, while the string casts below
+            // just yield null.
+            costCenter.PhId = (int)element.Attribute("id");
+            costCenter.Code = (string)element.Attribute("code");
+            costCenter.Name = (string)element.Attribute("name");
+        }
+
+        protected override int ParsePhIdFromElement(XElement element)
+        {
+            // This must read the same attribute as ParseEntityProperties, or lookups by source id
+            // would not match saved records.
+            return (int)element.Attribute("id");
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using ralsaLio.Models.Documents.Invoices;
+using System.Xml.Linq;
+
+namespace ralsaLio.Xml.XNameProviders.Documents
+{
+    /// <summary>
+    /// Element names for issued invoices, all in the invoice namespace.
+    /// </summary>
+    public class ralsaLioIssuedInvoiceXNameProvider : IDocumentXNameProvider<IssuedInvoice, IssuedInvoiceItem>
+    {
+        /// <summary>
+        /// Each getter builds a new XName from this string; XName.Get returns the same atomised
+        /// instance for equal names, so comparisons by reference still hold.
+        /// </summary>
+        public XNamespace Namespace => "http://www.velsara.cz/schema/version_2/invoice.xsd";
+        public string NamespacePreffix => "ft";
+        public XName NsActivity => XName.Get("activity", Namespace.NamespaceName);
+        public XName NsCalculateVat => XName.Get("calculateVAT", Namespace.NamespaceName);
+        /// <summary>
+        /// The invoice kind has no own centre element here, so centre and text both resolve to the
+        /// "detail" name; code writing them may produce several "detail" elements.
+        /// </summary>
+        public XName NsCentre => NsDetail;
+        public XName NsDate => XName.Get("date", Namespace.NamespaceName);
+        public XName NsDetail => XName.Get("detail", Namespace.NamespaceName);
+        public XName NsDocument => XName.Get("issuedInvoice", Namespace.NamespaceName);
+        public XName NsDocumentResponse => XName.Get("invoiceResponse", Namespace.NamespaceName);
+        public XName NsHeader => XName.Get("invoiceHeader", Namespace.NamespaceName);
+        public XName NsHomeCurrency => XName.Get("homeCurrency", Namespace.NamespaceName);
+        /// <summary>
+        /// Internal notes share the "note" name with ordinary notes on invoices.
+        /// </summary>
+        public XName NsInternalNote => NsNote;
+        public XName NsNote => XName.Get("note", Namespace.NamespaceName);
+        public XName NsNumber => XName.Get("number", Namespace.NamespaceName);
+        public XName NsPartnerIdentity => XName.Get("partnerIdentity", Namespace.NamespaceName);
+        public XName NsPaymentType => XName.Get("paymentType", Namespace.NamespaceName);
+        public XName NsRoundingDocument => XName.Get("roundingDocument", Namespace.NamespaceName);
+        public XName NsRoundingVat => XName.Get("roundingVAT", Namespace.NamespaceName);
+        public XName NsSummary => XName.Get("summary", Namespace.NamespaceName);
+        public XName NsText => NsDetail;
+        public XName NsTypeCalculateVatInclusivePrice => XName.Get("typeCalculateVATInclusivePrice", Namespace.NamespaceName);
+        public XName NsValidate => XName.Get("validate", Namespace.NamespaceName);
+    }
+}

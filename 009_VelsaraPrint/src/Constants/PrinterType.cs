@@ -1,0 +1,10 @@
+namespace Velsara.Print.Constants
+{
+   public enum PrinterType
+   {
+      Common,
+      StarMicronics,
+      SunmiTerminal,
+      Intermec,
+   }
+}

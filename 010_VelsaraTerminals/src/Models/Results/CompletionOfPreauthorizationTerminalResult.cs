@@ -1,0 +1,9 @@
+namespace Velsara.Terminals.Models.Results
+{
+    /// <summary>
+    /// Carries only the common result fields.
+    /// </summary>
+    public class CompletionOfPreauthorizationTerminalResult : TerminalResult
+    {
+    }
+}
