@@ -34,7 +34,7 @@ namespace Velsara.Calculations
                 case AlredorApplicationLocaleEnum.Czech:
                     AlredorDependencyContainerProvider.Container.RegisterType<IAlredorVatCalculationService, CzAlredorVatCalculationService>();
                     break;
-                case AlredorApplicationLocaleEnum.Slovakia:
+                case AlredorApplicationLocaleEnum.Slovak:
                     AlredorDependencyContainerProvider.Container.RegisterType<IAlredorVatCalculationService, SkAlredorVatCalculationService>();
                     break;
                 default:

@@ -1,6 +1,5 @@
 using ralsaLio.Api.Services;
 using ralsaLio.Models;
-using ralsaLio.Services.LocalizationService;
 using ralsaLio.Utils;
 using System;
 

@@ -49,7 +49,7 @@ namespace ralsaLio.Utils
                 // These ports wait TimeoutAfterPrint after sending, so that wait is added to the
                 // timeout; otherwise a normal print would time out. Example: 5000 + 3000 gives
                 // 8000 ms.
-                if (printer.Port.In(PrinterPort.Bixolon, PrinterPort.Ble))
+                if (printer.Port.In(PrinterPort.BT, PrinterPort.BLE))
                 {
                     timeout += printer.TimeoutAfterPrint;
                 }
@@ -66,8 +66,8 @@ namespace ralsaLio.Utils
                     var printService = AlredorDependencyContainerProvider.Container.Resolve<IPrintService>();
                     // A system printer with A4 format goes through PDF; a system printer with
                     // Paragon format prints the paragon text.
-                    if (printer.Port == PrinterPort.Pdf
-                        || printer.Port == PrinterPort.System && printer.Format == PrintFormat.A4)
+                    if (printer.Port == PrinterPort.PDF
+                        || printer.Port == PrinterPort.OS && printer.Format == PrintFormat.A4)
                     {
                         await PrintPdf(printable, printer, printService);
                     }
@@ -110,7 +110,7 @@ namespace ralsaLio.Utils
             // Format is reported only for PDF previews; other ports send null.
             PrintFormat? format = null;
 
-            if (printer.Port == PrinterPort.Pdf)
+            if (printer.Port == PrinterPort.PDF)
             {
                 format = printer.Format;
             }
@@ -136,7 +136,7 @@ namespace ralsaLio.Utils
                 var printActivityType = DependencyService.Get<IApplicationService>().GetPrintActivityType();
                 printService.AndroidApiPrint(fileName, printActivityType);
             }
-            else if (printer.Port == PrinterPort.System)
+            else if (printer.Port == PrinterPort.OS)
             {
                 var fileName = await DependencyService.Get<IExportService>().SaveAsPdf(printable, true, printer);
                 await printService.SystemPdfPrint(printer.Name, fileName, AppInfo.Instance.Name);
@@ -156,22 +156,22 @@ namespace ralsaLio.Utils
 
             switch (printer.Port)
             {
-                case PrinterPort.Bixolon:
+                case PrinterPort.BT:
                     await printService.Print(printableData, printer.MacAddress, printer.TimeoutAfterPrint);
                     break;
-                case PrinterPort.Usb:
+                case PrinterPort.USB:
                     await printService.UsbPrint(printableData, printer.MacAddress);
                     break;
-                case PrinterPort.Tcp:
+                case PrinterPort.TCP:
                     await printService.TcpPrint(printableData, printer.Ip, printer.TcpPort, printer.TimeoutAfterPrint);
                     break;
-                case PrinterPort.Ble:
+                case PrinterPort.BLE:
                     await printService.BlePrint(printableData, printer.MacAddress, printer.TimeoutAfterPrint);
                     break;
-                case PrinterPort.Shared:
+                case PrinterPort.SMB:
                     await printService.SharedPrint(printableData.ToArray(), printer.SmbDomain, printer.SmbUser, printer.SmbPassword, printer.SmbServer, printer.SmbShare, AppInfo.Instance.Name);
                     break;
-                case PrinterPort.System:
+                case PrinterPort.OS:
                     // Gets the paragon again instead of using printableData, so the document is
                     // rendered twice for this port.
                     await printService.SystemParagonPrint(printable.GetParagonForParagonPrinter(printer), printer.Name, AppInfo.Instance.Name);
@@ -206,7 +206,7 @@ namespace ralsaLio.Utils
             where TDataContainer : IPrintDataContainer
         {
             var printManager = PrintHelper.GetPrintManager<TPrintManager, TDataContainer>(printer.GetPrinterSettings());
-            printManager.Init(cultureInfo);
+            printManager.Init(cultureInfo, Velsara.Common.Constants.Enums.AlredorApplicationLocaleEnum.Czech);
             return printManager.GetPrintableData(dataContainer);
         }
 

@@ -130,10 +130,10 @@ namespace ralsaLio.ViewModels {
 
         private IEnumerable<Printer> SalesReportPrinterList => PrinterList;
         /// <summary>
-        /// Only COM or LPT printers whose stored format is A4 can print the items report. If none
+        /// Only PDF or system printers whose stored format is A4 can print the items report. If none
         /// match, the printer list is hidden and printing is disabled.
         /// </summary>
-        private IEnumerable<Printer> ItemsReportPrinterList => PrinterList.Where(i => i.Port.In(PrinterPort.COM, PrinterPort.LPT) && i.Format == PrintFormat.A4);
+        private IEnumerable<Printer> ItemsReportPrinterList => PrinterList.Where(i => i.Port.In(PrinterPort.PDF, PrinterPort.OS) && i.Format == PrintFormat.A4);
         public IEnumerable<Printer> VisiblePrinterList
         {
             get {
@@ -153,10 +153,10 @@ namespace ralsaLio.ViewModels {
         public IEnumerable<ComboListItem> PrintFormats { get; set; }
 
         /// <summary>
-        /// Format choice is offered only for COM printers and never for the items report, which
+        /// Format choice is offered only for PDF printers and never for the items report, which
         /// always uses the printer's A4 setting.
         /// </summary>
-        public bool IsPrintFormatVisible => IsPrinterListVisible && SelectedPrinter.Port == PrinterPort.COM && SelectedPrintReportType != PrintReportType.ItemsReport;
+        public bool IsPrintFormatVisible => IsPrinterListVisible && SelectedPrinter.Port == PrinterPort.PDF && SelectedPrintReportType != PrintReportType.ItemsReport;
 
         private PrintFormat selectedPrintFormat;
         public PrintFormat SelectedPrintFormat {
@@ -251,10 +251,10 @@ namespace ralsaLio.ViewModels {
                 await printReportService.LoadData();
 
                 BusyMessage = Strings.PrintPreviewPreparing;
-                // COM/LPT printers set to A4 are previewed as an exported PDF rather than on the
+                // PDF or system printers set to A4 are previewed as an exported PDF rather than on the
                 // preview page. Errors are shown here and the method returns, while the outer
                 // finally still clears the busy state.
-                if (SelectedPrinter.Port.In(PrinterPort.COM, PrinterPort.LPT) && SelectedPrintFormat == PrintFormat.A4) {
+                if (SelectedPrinter.Port.In(PrinterPort.PDF, PrinterPort.OS) && SelectedPrintFormat == PrintFormat.A4) {
                     try {
                         var pdfPrinter = new PdfPrinter {Port = SelectedPrinter.Port, Format = SelectedPrintFormat};
                         await ContainerProvider.Resolve<IControlIdService>()

@@ -45,4 +45,12 @@ public static class DateTimeOffsetExtensions
 
         return dateTime;
     }
+
+    /// <summary>
+    /// Drops the part below whole seconds, so values stored with other precisions compare equal.
+    /// </summary>
+    public static DateTimeOffset TrimTicks(this DateTimeOffset dateTime)
+    {
+        return dateTime.AddTicks(-(dateTime.Ticks % TimeSpan.TicksPerSecond));
+    }
 }

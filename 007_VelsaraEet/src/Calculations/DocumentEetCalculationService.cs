@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using Velsara.Eet.Resources;
 using Velsara.Common.Util;
+using Velsara.Calculations.Constants;
 
 namespace Velsara.Eet.Calculations {
 	/// <summary>
@@ -132,13 +133,13 @@ namespace Velsara.Eet.Calculations {
 		/// Items with any other VAT rate add nothing to the per-rate totals.
 		/// </summary>
 		private void CalculateEetAmountsOfVatRateDependentEetItemType(SaleAmountsCalculationResult calculationResult, IAlredorEetDocumentItem item) {
-			if (item.AlredorVatRateType == AlredorVatRateType.BasicVatRate) {
+			if (item.AlredorVatRateType == VatRateTypeEnum.BasicVatRate) {
 				calculationResult.BasicVatRateTotalTaxBase += item.Price;
 				calculationResult.BasicVatRateTotalVat += item.Vat;
-			} else if (item.AlredorVatRateType == AlredorVatRateType.FirstReducedVatRate) {
+			} else if (item.AlredorVatRateType == VatRateTypeEnum.FirstReducedVatRate) {
 				calculationResult.FirstReducedVatRateTotalTaxBase += item.Price;
 				calculationResult.FirstReducedVatRateTotalVat += item.Vat;
-			} else if (item.AlredorVatRateType == AlredorVatRateType.SecondReducedVatRate) {
+			} else if (item.AlredorVatRateType == VatRateTypeEnum.SecondReducedVatRate) {
 				calculationResult.SecondReducedVatRateTotalTaxBase += item.Price;
 				calculationResult.SecondReducedVatRateTotalVat += item.Vat;
 			}
@@ -173,7 +174,7 @@ namespace Velsara.Eet.Calculations {
 		}
 
 		private void EnsureThatItemHasZeroVatRate(IAlredorEetDocumentItem item) {
-			if (item.AlredorVatRateType != AlredorVatRateType.ZeroVatRate) {
+			if (item.AlredorVatRateType != VatRateTypeEnum.ZeroVatRate) {
 				throw new EetCalculationException(string.Format("Item with {0} = {1:G} has to be in zero vat rate.", nameof(AlredorEetItemType), item.AlredorEetItemType));
 			}
 		}

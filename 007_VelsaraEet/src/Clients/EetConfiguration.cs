@@ -11,9 +11,9 @@ namespace Velsara.Eet.Clients {
 		public EetServiceEnvironment Environment { get; set; }
 		public string EnvironmentName { get; set; }
 
-		public EetConfiguration(string certificateAlias, EetServiceEnvironment environment) {
+		public EetConfiguration(string certificateAlias, EetServiceEnvironment eetEnvironment) {
 			CertificateAlias = certificateAlias;
-			Environment = environment;
+			Environment = eetEnvironment;
 			EnvironmentName = GetNameOfEnvironment(Environment);
 		}
 

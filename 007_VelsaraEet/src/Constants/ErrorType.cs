@@ -14,10 +14,10 @@ namespace Velsara.Eet.Constants {
 		MessageTooBig = 7, //Chyba – Na vstupu došlo k chybě zprávy.
 		TechnicalOrDataError = 8, //Technická anebo neočekávaná chyba při zpracování zprávy.
 
-		UnspecifiedError = 1000,
-		Timeout = 1001,
+		UnexpectedError = 1000,
+		EetSendingTimeout = 1001,
 		NoInternetConnection = 1002,
 		RequestXmlValidationError = 1003,
-		EetSettingsIncomplete = 1004,
+		InvalidData = 1004,
 	}
 }

@@ -1,7 +1,6 @@
 using Velsara.Common.Constants.Enums;
 using Velsara.Pdf.Constants;
 using Velsara.Pdf.Extensions;
-using Velsara.Pdf.Helpers;
 using Velsara.Pdf.Model;
 using System;
 using System.Collections.Generic;

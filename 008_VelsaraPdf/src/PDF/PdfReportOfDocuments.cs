@@ -5,7 +5,6 @@ using Velsara.Common.Constants.Enums;
 using Velsara.Common.Extensions;
 using Velsara.Pdf.Constants;
 using Velsara.Pdf.Extensions;
-using Velsara.Pdf.Localization.Helpers;
 using Velsara.Pdf.Model.ReportOfDocuments;
 using Xfinium.Pdf;
 using Xfinium.Pdf.Graphics;

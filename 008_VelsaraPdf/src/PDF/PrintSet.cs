@@ -421,14 +421,14 @@ namespace Velsara.Pdf.PDF
             {
                 StringLayout.X = PdfPage.Width * 0.28;
                 StringLayout.Width = 145;
-                address = this.BasicPdfRenderer.ShortenText(address, StringLayout.Width.Value, ArialBold, out _);
+                address = this.BasicPdfRenderer.ShortenText(address, StringLayout.Width, ArialBold, out _);
             }
 
             // The block is one line taller for Czech output.
             var lines = Language == LanguageTypeEnum.Czech ? 8 : 7; 
             StringLayout.Height = lines * ArialBold.Size;
             var builder = new StringBuilder();
-            var nazevFirmy = this.BasicPdfRenderer.ShortenText(NazevFirmy, StringLayout.Width.Value, ArialBold, out _);
+            var nazevFirmy = this.BasicPdfRenderer.ShortenText(NazevFirmy, StringLayout.Width, ArialBold, out _);
 
             if (!string.IsNullOrWhiteSpace(NazevFirmy))
                 builder.AppendLine(nazevFirmy);

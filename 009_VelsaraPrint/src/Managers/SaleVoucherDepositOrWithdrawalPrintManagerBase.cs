@@ -64,7 +64,7 @@ namespace Velsara.Print.Managers
 
             // The total is bold and split left/right across the row; the line ends with a
             // separator.
-            var totalPriceLine = this.GetLineWithLeftAndRightText(this.GetLocalizedString("TotalPriceInCzk"), this.FormatAsNumber(document.TotalPrice), isFreespaceResultAsNegative: true);
+            var totalPriceLine = this.GetLineWithLeftAndRightText(this.GetLocalizedString("TotalPriceInCzk"), this.FormatAsNumber(document.TotalPrice), showRightText: true);
 
             retVal.AddRange(Printer.BoldOn);
             retVal.AddRange(totalPriceLine.GetData());

@@ -70,16 +70,16 @@ namespace Velsara.Print.Managers
             var returnedAmount = CalculateReturnedAmount(printableSaleVoucher, totalReceivedAmount);
 
             // Celkem přijato, vráceno
-            retVal.AddRange(this.GetLineWithLeftAndRightText(titleReceivedAmount, this.FormatAsNumber(totalReceivedAmount), isFreespaceResultAsNegative: true).GetData());
+            retVal.AddRange(this.GetLineWithLeftAndRightText(titleReceivedAmount, this.FormatAsNumber(totalReceivedAmount), showRightText: true).GetData());
             retVal.AddRange(Printer.LineFeed);
 
-            retVal.AddRange(this.GetLineWithLeftAndRightText(titleReturnedAmount, this.FormatAsNumber(returnedAmount), isFreespaceResultAsNegative: true).GetData());
+            retVal.AddRange(this.GetLineWithLeftAndRightText(titleReturnedAmount, this.FormatAsNumber(returnedAmount), showRightText: true).GetData());
             retVal.AddRange(Printer.LineFeed);
 
             retVal.AddRange(this.PrintLineAndLineFeed());
 
             // Platební způsob
-            retVal.AddRange(this.GetLineWithLeftAndRightText(this.GetLocalizedString("PaymentTitle"), this.GetLocalizedString("AcceptedAmountInCzk"), isFreespaceResultAsNegative: true).GetData());
+            retVal.AddRange(this.GetLineWithLeftAndRightText(this.GetLocalizedString("PaymentTitle"), this.GetLocalizedString("AcceptedAmountInCzk"), showRightText: true).GetData());
             retVal.AddRange(Printer.LineFeed);
 
             foreach (var paymentAndValue in printableSaleVoucher.PaymentTypePrintInfos)
@@ -87,7 +87,7 @@ namespace Velsara.Print.Managers
                 var paymentTypeName = this.GetPaymentMethodName(paymentAndValue);
                 var formattedReceivedAmount = this.FormatAsNumber(paymentAndValue.ReceivedAmountInHomeCurrency);
 
-                retVal.AddRange(this.GetLineWithLeftAndRightText(paymentTypeName, formattedReceivedAmount, isFreespaceResultAsNegative: true).GetData());
+                retVal.AddRange(this.GetLineWithLeftAndRightText(paymentTypeName, formattedReceivedAmount, showRightText: true).GetData());
                 retVal.AddRange(Printer.LineFeed);
             }
 

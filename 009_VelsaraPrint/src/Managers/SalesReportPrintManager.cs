@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Velsara.Common.Constants.Tables;
 using Velsara.Common.Extensions;
 using Velsara.Common.Models;
 

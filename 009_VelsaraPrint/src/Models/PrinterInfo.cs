@@ -49,7 +49,7 @@ namespace Velsara.Print.Models
         /// <param name="modelName">Printer model name</param>
         /// <param name="usbSerialNumber">USB serial number</param>
         /// <param name="tcpPortNumber">TCP port number</param>
-        public PrinterInfo(string printerName, string macAddress, PrinterType printerType, PrinterPort printerPort, string modelName, string usbSerialNumber, int tcpPortNumber)
+        public PrinterInfo(string printerName, string macAddress, PrinterType printerType, PrinterPort printerPort, string modelName = "", string usbSerialNumber = "", int tcpPortNumber = 0)
         {
             PrinterType = printerType;
             PrinterName = printerName;

@@ -4,6 +4,7 @@ using Velsara.Common.Util;
 using Velsara.Print.Resources;
 using System;
 using System.Collections.Generic;
+using System.Text;
 
 namespace Velsara.Print.Printers
 {
@@ -45,6 +46,14 @@ namespace Velsara.Print.Printers
         /// so only ClearInternalItemString starts a new item.
         /// </summary>
         private string itemRowInternal = string.Empty;
+
+        /// <summary>
+        /// Text is encoded in code page 852, which .NET has only through the code pages provider.
+        /// </summary>
+        static BasePrinter()
+        {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        }
 
         public BasePrinter(Models.PrinterSettings printerSettings)
         {

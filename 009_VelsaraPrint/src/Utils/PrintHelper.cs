@@ -54,7 +54,7 @@ namespace Velsara.Print.Utils
         /// </summary>
         public static void InitializePrintManager<TDataContainer>(IPrintManager<TDataContainer> printManager, PrinterSettings printerSettings) where TDataContainer : Common.Interfaces.IPrintDataContainer
         {
-            switch (printerSettings.SelectedPrinterType)
+            switch ((PrinterType)printerSettings.SelectedPrinterType)
             {
                 case PrinterType.StarMicronics:
                     printManager.Printer = new StarMicronicsPrinter(printerSettings);

@@ -25,8 +25,9 @@ namespace Velsara.Terminals.Utils
                 }
             }
 
-            // Uppercase hex without zero padding, so 0x0ABC becomes "ABC", not "0ABC".
-            return crc.ToString("X");
+            // Uppercase hex padded to the four characters of the header's CRC field, so 0x0ABC
+            // becomes "0ABC".
+            return crc.ToString("X4");
         }
     }
 }

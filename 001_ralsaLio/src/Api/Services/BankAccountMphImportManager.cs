@@ -7,7 +7,6 @@ using ralsaLio.Models;
 using ralsaLio.Providers;
 using ralsaLio.Repositories.CompanyDatabase;
 using ralsaLio.Resources;
-using ralsaLio.Services.GetUpdatesService;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -8,7 +8,6 @@ using ralsaLio.Repositories.CompanyDatabase;
 using ralsaLio.Resources;
 using ralsaLio.Services;
 using ralsaLio.Utils;
-using ralsaLio.ViewModels.Pages.Settings.CompanySettings;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
 using ralsaLio.Models;
 using ralsaLio.Utils.Attributes;
-using ApiConstants = ralsaLio.Api.Constants;
+using ApiConstants = ralsaLio.Api.ApiConstants;
 using ApplicationProperty = ralsaLio.AppProperties.ApplicationProperty;
 using ApplicationVersionConstants = ralsaLio.Constants.ApplicationVersion;
 

@@ -9,7 +9,6 @@ using ralsaLio.Api.Models.Documents.SaleVoucher;
 using ralsaLio.Api.Services;
 using ralsaLio.Constants;
 using ralsaLio.Models;
-using ralsaLio.Models.ProperyModel;
 using ralsaLio.Providers;
 using ralsaLio.Utils;
 using ralsaLio.Utils.Attributes;

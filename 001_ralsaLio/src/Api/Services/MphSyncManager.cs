@@ -185,8 +185,7 @@ namespace ralsaLio.Api.Services
 			{
 				var importManager = new TImportManager();
 				importManager.Initialize(SynchronizationInfo);
-				var syncResult = await importManager.ProcessImportAsync(ProgressMessage);
-				SynchronizationResult.Items.Add(syncResult);
+				await importManager.ProcessImportAsync(ProgressMessage);
 			}, synchronizationExceptionType);
 		}
 

@@ -2,7 +2,6 @@ using ralsaLio.Api.Models;
 using ralsaLio.Api.Services.ApiServices.Interfaces;
 using ralsaLio.AppProperties;
 using ralsaLio.Constants;
-using ralsaLio.Constants.StartupSynchronizationStates;
 using ralsaLio.Constants.Xml;
 using ralsaLio.Models;
 using ralsaLio.Models.Extensions;

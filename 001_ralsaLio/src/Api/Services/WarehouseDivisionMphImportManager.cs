@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using ralsaLio.Api.Models;
 using ralsaLio.Api.Services.ApiServices.Interfaces;
-using ralsaLio.Constants.StartupSynchronizationStates;
 using ralsaLio.Constants.Xml;
 using ralsaLio.Models;
 using ralsaLio.Providers;
@@ -48,7 +47,7 @@ namespace ralsaLio.Api.Services
 
         protected override async Task<IEnumerable<WarehouseDivisionDto>> GetEntitiesFromMph(DateTimeOffset? date, int take, int skip)
         {
-            IEnumerable<WarehouseDivisionDto> warehouseDivisions = await ApiService.GetWarehouseDivisions(take: take, skip: skip);
+            IEnumerable<WarehouseDivisionDto> warehouseDivisions = await ApiService.GetWarehouseDivisions(null, take: take, skip: skip);
             SynchronizationTime = ContainerProvider.Resolve<IMphHttpClientProvider>().LastResponseServerTime;
 
             return warehouseDivisions;

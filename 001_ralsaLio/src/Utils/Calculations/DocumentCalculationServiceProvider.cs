@@ -40,15 +40,16 @@ namespace ralsaLio.Utils.Calculations
         }
 
         /// <summary>
-        /// The method is always ByDocument. The object comes from the container, so with singleton
-        /// registration this re-initializes the shared instance for every holder. See
+        /// The method is always Unknown, so the date decides it. The object comes from the
+        /// container, so with singleton registration this re-initializes the shared instance for
+        /// every holder. See
         /// InitializeVatCalculationMethodDeterminingInfo for when the new date takes effect.
         /// </summary>
         public DocumentCalculationService CreateDocumentCalculationService(DateTime documentVatDate)
         {
             var distributiveOperations = CreateDocumentCalculationService();
 
-            var vatCalculationMethod = VatCalculationMethodEnum.ByDocument;
+            var vatCalculationMethod = VatCalculationMethodEnum.Unknown;
 
             distributiveOperations.InitializeVatCalculationMethodDeterminingInfo(
                 VatCalculationMethodDeterminingInfo.Create(vatCalculationMethod, documentVatDate));

@@ -285,7 +285,7 @@ namespace ralsaLio.ViewModels.CashBoxPayment {
 
         public IEnumerable<ComboListItem> PrintFormats => printFormats ?? (printFormats = Lists.PrintFormats());
 
-        public bool IsPrintFormatVisible => PrinterList.Any() && IsAutomaticPrintAllowed && SelectedPrinter.Port == PrinterPort.eKasaPortable;
+        public bool IsPrintFormatVisible => PrinterList.Any() && IsAutomaticPrintAllowed && SelectedPrinter.Port == PrinterPort.PDF;
 
         public PrintFormat SelectedPrintFormat {
             get {
@@ -582,9 +582,9 @@ namespace ralsaLio.ViewModels.CashBoxPayment {
         private async void ExecuteDocumentPrintPreview() {
             var printable = GetPrintable();
 
-            // A4 on portable or Bluetooth printers is previewed as an exported PDF. Every other
+            // A4 on PDF or system printers is previewed as an exported PDF. Every other
             // combination uses the receipt preview page.
-            if (SelectedPrinter.Port.In(PrinterPort.eKasaPortable, PrinterPort.BluetoothPrinter) && SelectedPrintFormat == PrintFormat.A4) {
+            if (SelectedPrinter.Port.In(PrinterPort.PDF, PrinterPort.OS) && SelectedPrintFormat == PrintFormat.A4) {
                 try {
                     var pdfPrinter = new PdfPrinter {
                         Port = SelectedPrinter.Port,

@@ -343,7 +343,7 @@ namespace ralsaLio.ViewModels.CashBoxPaymentPageViewModels
 
 		public IEnumerable<ComboListItem> PrintFormats => printFormats ?? (printFormats = Utils.Lists.PrintFormats());
 
-		public bool IsPrintFormatVisible => PrinterList.Any() && IsAutomaticPrintAllowed && SelectedPrinter.Port == PrinterPort.Ethernet;
+		public bool IsPrintFormatVisible => PrinterList.Any() && IsAutomaticPrintAllowed && SelectedPrinter.Port == PrinterPort.PDF;
 
 		public PrintFormat SelectedPrintFormat
 		{
@@ -616,9 +616,9 @@ namespace ralsaLio.ViewModels.CashBoxPaymentPageViewModels
 		{
 			IPrintable printable = GetPrintable();
 
-			// A4 on network printers is previewed as a PDF export; every other combination is
+			// A4 on PDF or system printers is previewed as a PDF export; every other combination is
 			// shown as receipt text on the preview page.
-			if (SelectedPrinter.Port.In(PrinterPort.Ethernet, PrinterPort.IpPrinting) && SelectedPrintFormat == PrintFormat.A4)
+			if (SelectedPrinter.Port.In(PrinterPort.PDF, PrinterPort.OS) && SelectedPrintFormat == PrintFormat.A4)
 			{
 				try
 				{

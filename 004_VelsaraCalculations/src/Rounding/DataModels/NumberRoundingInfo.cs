@@ -4,7 +4,7 @@ namespace Velsara.Calculations.Rounding.DataModels
 {
     /// <summary>
     /// The precision is the step to round to, such as 0.01 or 0.5. It must be nonzero unless the
-    /// method is NoRounding.
+    /// method is None.
     /// </summary>
     public class NumberRoundingInfo
     {

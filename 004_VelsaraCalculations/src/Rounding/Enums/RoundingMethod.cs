@@ -1,7 +1,7 @@
 namespace Velsara.Calculations.Rounding.Enums
 {
     /// <summary>
-    /// Up and Down are taken by magnitude, so for negative numbers they mean away from zero and
+    /// Ceiling and Floor are taken by magnitude, so for negative numbers they mean away from zero and
     /// toward zero.
     /// </summary>
     public enum RoundingMethod
@@ -9,21 +9,21 @@ namespace Velsara.Calculations.Rounding.Enums
         /// <summary>
         /// Mathematical rounding
         /// </summary>
-        Mathematical = 0,
+        Regular = 0,
 
         /// <summary>
         /// Up rounding
         /// </summary>
-        Up = 1,
+        Ceiling = 1,
 
         /// <summary>
         /// Down rounding
         /// </summary>
-        Down = 2,
+        Floor = 2,
 
         /// <summary>
         /// No rounding
         /// </summary>
-        NoRounding = 3
+        None = 3
     }
 }

@@ -6,7 +6,7 @@ namespace Velsara.Calculations.Rounding.Services
 {
     /// <summary>
     /// Rounds to a multiple of the precision. For example, precision 0.5 turns 2.3 into 2.5 with
-    /// Mathematical rounding.
+    /// Regular rounding.
     /// </summary>
     public class NumberRoundingService
     {
@@ -20,14 +20,14 @@ namespace Velsara.Calculations.Rounding.Services
             var roundingPrecision = roundingInfo.RoundingPrecision;
 
             // A zero precision would cause a division by zero, so it is allowed only with
-            // NoRounding.
-            if (roundingMethod != RoundingMethod.NoRounding && roundingPrecision == decimal.Zero)
+            // None.
+            if (roundingMethod != RoundingMethod.None && roundingPrecision == decimal.Zero)
             {
                 throw new ArgumentException($"Invalid rounding precision: '{roundingPrecision}'");
             }
 
-            // Flipping the sign keeps the quotient positive. As a result Up moves away from zero
-            // and Down moves toward it. For example, -2.35 at 0.1 gives Up -2.4 and Down -2.3.
+            // Flipping the sign keeps the quotient positive. As a result Ceiling moves away from
+            // zero and Floor moves toward it. For example, -2.35 at 0.1 gives Ceiling -2.4 and Floor -2.3.
             if (number < decimal.Zero)
             {
                 // If the number is negative, values of precision have to be negative too
@@ -36,14 +36,14 @@ namespace Velsara.Calculations.Rounding.Services
 
             switch (roundingMethod)
             {
-                case RoundingMethod.Mathematical:
+                case RoundingMethod.Regular:
                     // Midpoints go away from zero. For example, 2.25 at 0.1 becomes 2.3.
                     return Math.Round(number / roundingPrecision, MidpointRounding.AwayFromZero) * roundingPrecision;
-                case RoundingMethod.Up:
+                case RoundingMethod.Ceiling:
                     return Math.Ceiling(number / roundingPrecision) * roundingPrecision;
-                case RoundingMethod.Down:
+                case RoundingMethod.Floor:
                     return Math.Floor(number / roundingPrecision) * roundingPrecision;
-                case RoundingMethod.NoRounding:
+                case RoundingMethod.None:
                     return number;
                 default:
                     throw new ArgumentException($"Unknown rounding method: '{roundingMethod}'.");

@@ -51,7 +51,7 @@ namespace Velsara.Pdf.Components.CustomerAndSupplier
             PdfImage image;
 
             // The result is ignored; image is only read when Logo is not null.
-            this.BasicPdfRenderer.TryGetImage(this.DataModel.SupplierModel.Logo, out image);
+            BasicPdfRenderer.TryGetImage(this.DataModel.SupplierModel.Logo, out image);
             var startYpoint = absouletPointY;
 
             // title

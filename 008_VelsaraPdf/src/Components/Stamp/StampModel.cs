@@ -1,4 +1,4 @@
-using Velsara.Pdf.Model;
+using Velsara.Common.Types.Sized;
 namespace Velsara.Pdf.Components.Stamp
 {
     /// <summary>

@@ -35,7 +35,7 @@ namespace Velsara.Terminals.Models.Requests
         {
             var result = new List<byte>()
             {
-                TransactionConstants.STX
+                TerminalConstants.MessageBegin
             };
 
             var data = GetData();
@@ -46,7 +46,7 @@ namespace Velsara.Terminals.Models.Requests
 
             result.AddRange(Header.ToAsciiBytes());
             result.AddRange(data);
-            result.Add(TransactionConstants.ETX);
+            result.Add(TerminalConstants.MessageEnd);
 
             return result.ToArray();
         }

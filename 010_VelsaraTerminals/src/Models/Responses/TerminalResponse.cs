@@ -47,8 +47,8 @@ namespace Velsara.Terminals.Models.Responses
         internal TerminalResponse(byte[] responseBuffer)
         {
             if (responseBuffer.Length == 0 ||
-                responseBuffer[0] != TransactionConstants.STX ||
-                responseBuffer.Last() != TransactionConstants.ETX)
+                responseBuffer[0] != TerminalConstants.MessageBegin ||
+                responseBuffer.Last() != TerminalConstants.MessageEnd)
             {
                 throw new TerminalException("Invalid response content!");
             }

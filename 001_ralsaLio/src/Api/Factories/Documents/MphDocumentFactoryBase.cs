@@ -276,7 +276,7 @@ namespace ralsaLio.Api.Factories.Documents
                 typeof(IAlredorEetDocument).FullName + "." + nameof(IAlredorEetDocument.Items),
                 nameof(DocumentBase<TDocumentItem>.ServerModifiedDate),
                 nameof(DocumentBase<TDocumentItem>.PhSyncStatus),
-                nameof(DocumentBase<TDocumentItem>.RecalculateAfterPaymentTypeChange),
+                "RecalculateAfterPaymentTypeChange",
             };
         }
 

@@ -3,7 +3,6 @@ using ralsaLio.Api.Models;
 using ralsaLio.Api.Models.Requests.Account;
 using ralsaLio.Api.Services.ApiServices.Interfaces;
 using ralsaLio.AppProperties;
-using ralsaLio.Databases;
 using ralsaLio.Models;
 using ralsaLio.Providers;
 using ralsaLio.Resources;

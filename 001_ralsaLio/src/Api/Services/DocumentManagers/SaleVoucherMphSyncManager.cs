@@ -2,7 +2,6 @@ using ralsaLio.Api.Models.Documents.SaleVoucher;
 using ralsaLio.Api.Services.ApiServices.Interfaces;
 using ralsaLio.Constants.Xml;
 using ralsaLio.Eet;
-using ralsaLio.Extensions;
 using ralsaLio.Models.Documents.SaleVoucher;
 using ralsaLio.Providers;
 using ralsaLio.Resources;

@@ -4,7 +4,7 @@ using ralsaLio.Api.Models.Requests.GetDeletedEntities;
 using ralsaLio.Api.Models.Requests.GetEntities;
 using ralsaLio.Api.Models.Requests.GetEntity;
 using ralsaLio.Api.Models.Requests.PutEntity;
-using ralsaLio.Api.Models.Requests.Response;
+using ralsaLio.Api.Models.Documents;
 
 namespace ralsaLio.Api.Services.RequestFactories
 {

@@ -164,9 +164,9 @@ namespace ralsaLio.Services.DocumentAction.Print
 
         private async Task DocumentPrintPreview(TPrintReportConfiguration printReportConfiguration, TDocument document)
         {
-            // With a PDF temp-dir port and receipt (Paragon) format, the preview is a PDF in the
+            // With a PDF port and receipt (Paragon) format, the preview is a PDF in the
             // temp directory. Otherwise the receipt text is shown on the print preview page.
-            if (Printer.Port.In(PrinterPort.PdfTempDirPreview, PrinterPort.PdfTempDirShare)
+            if (Printer.Port == PrinterPort.PDF
                 && Printer.Format == PrintFormat.Paragon)
             {
                 await ExportToPdf(document, true, printReportConfiguration);
@@ -193,8 +193,8 @@ namespace ralsaLio.Services.DocumentAction.Print
         {
             var (printContainer, format) = BeforePdfPrint(document, printReportConfiguration);
 
-            // With the share-to-temp port, receipt format is replaced by A4 for the PDF.
-            if (Printer.Port == PrinterPort.PdfTempDirShare && Printer.Format == PrintFormat.Paragon)
+            // With a PDF port, receipt format is replaced by A4 for the PDF.
+            if (Printer.Port == PrinterPort.PDF && Printer.Format == PrintFormat.Paragon)
             {
                 format = PrintFormat.A4;
             }

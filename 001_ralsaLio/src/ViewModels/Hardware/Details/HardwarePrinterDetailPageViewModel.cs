@@ -272,7 +272,7 @@ namespace ralsaLio.ViewModels.Hardware.Details
                 Printer.Port = selectedPrinter.PrinterPort;
             }
 
-            if (Printer.Port.NotIn(PrinterPort.Pdf, PrinterPort.PdfDialog))
+            if (Printer.Port.NotIn(PrinterPort.PDF, PrinterPort.OS))
             {
                 Printer.Format = PrintFormat.Paragon;
             }

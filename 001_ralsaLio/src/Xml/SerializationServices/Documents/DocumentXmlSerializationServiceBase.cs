@@ -283,16 +283,16 @@ namespace ralsaLio.Xml.SerializationServices.Documents
         {
             string vatCalculationMethod;
 
-            // Default writes no element, Original and New map to their text values, and any other
-            // value throws.
+            // Unknown writes no element, RoundedCoefficient and ExactCoefficient map to their text
+            // values, and any other value throws.
             switch (document.VatCalculationMethod)
             {
-                case VatCalculationMethodEnum.Default:
+                case VatCalculationMethodEnum.Unknown:
                     return null;
-                case VatCalculationMethodEnum.Original:
+                case VatCalculationMethodEnum.RoundedCoefficient:
                     vatCalculationMethod = "VATOriginalMethod";
                     break;
-                case VatCalculationMethodEnum.New:
+                case VatCalculationMethodEnum.ExactCoefficient:
                     vatCalculationMethod = "VATNewMethod";
                     break;
                 default:

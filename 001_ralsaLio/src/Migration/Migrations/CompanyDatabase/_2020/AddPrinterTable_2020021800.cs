@@ -96,9 +96,9 @@ namespace ralsaLio.Migration.Migrations.CompanyDatabase._2020
                 // Alias is overwritten with Name for every printer, including the two built-in
                 // ones.
                 printer.Alias = printer.Name;
-                // Only network printers keep the format read from Settings; all others are set to
+                // Only PDF printers keep the format read from Settings; all others are set to
                 // Paragon.
-                if (printer.Port != PrinterPort.Network)
+                if (printer.Port != PrinterPort.PDF)
                 {
                     printer.Format = PrintFormat.Paragon;
                 }

@@ -1,0 +1,4 @@
+namespace Velsara.Common.Migration
+{
+    public delegate void MigrationBeganHandler(object sender, MigrationBeganEventArgs eventArgs);
+}

@@ -1,0 +1,4 @@
+namespace Velsara.Common.Migration
+{
+    public delegate void MigrationProgressChangedHandler(object sender, MigrationProgressChangedEventArgs eventArgs);
+}

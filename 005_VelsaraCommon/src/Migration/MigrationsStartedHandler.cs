@@ -1,0 +1,4 @@
+namespace Velsara.Common.Migration
+{
+    public delegate void MigrationsStartedHandler(object sender, MigrationsStartedEventArgs eventArgs);
+}

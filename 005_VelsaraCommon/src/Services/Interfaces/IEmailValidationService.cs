@@ -1,0 +1,7 @@
+namespace Velsara.Common.Services.Interfaces
+{
+    public interface IEmailValidationService
+    {
+        bool IsValidEmail(string email);
+    }
+}

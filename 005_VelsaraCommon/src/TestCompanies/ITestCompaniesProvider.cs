@@ -1,0 +1,7 @@
+namespace Velsara.Common.TestCompanies
+{
+    public interface ITestCompaniesProvider
+    {
+        bool IsTestCompany(ICompanyIdentity testCompany);
+    }
+}

@@ -1,0 +1,9 @@
+namespace Velsara.Print.Models.Interfaces
+{
+   /// <summary>
+   /// Documents printed as a bill of delivery.
+   /// </summary>
+   public interface IPrintableDocumentBillOfDelivery
+   {
+   }
+}
