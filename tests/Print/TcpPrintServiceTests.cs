@@ -17,7 +17,7 @@ namespace ralsaLio.Tests.Print
         [Fact]
         public async Task TestPageSentByTcpPrintArrivesAtThePrinter()
         {
-            AlredorPrintDroidInitialization.RegisterTypesToDependencyInjectionContainer();
+            AlredorPrintDroidInitialization.RegisterTypesToDependencyInjectionContainer(Path.GetTempPath(), null, null);
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             var port = ((IPEndPoint)listener.LocalEndpoint).Port;

@@ -10,17 +10,13 @@ using Xamarin.Forms;
 using ralsaLio.Utils;
 using ralsaLio.Constants;
 using System.Linq;
-using Velsara.Pdf.PDF.Itens.Daw;
 using Velsara.Pdf.PDF;
 using Velsara.Pdf.Constants;
 using Velsara.Pdf.Model;
-using Velsara.Pdf.PDF.Itens;
 using Xamarin.Essentials;
 using ralsaLio.Utils.Translation;
 using ralsaLio.Models.Calculations;
-using Velsara.Pdf.PDF.Constants;
 using ralsaLio.Models.Extensions.CalculationData;
-using Velsara.Pdf.PDF.Itens.Effective;
 
 namespace ralsaLio.Export
 {
@@ -96,13 +92,13 @@ namespace ralsaLio.Export
         {
             return new IssueSlipPdfItemTable(
                 relativePositionY: relativePositionY, 
-                topLevel: this,
-                document: Document,
+                document: this,
+                doc: Document,
                 offset: offset,
-                first: firstTable,
-                vatItems: VatRateItems,
+                firstTable: firstTable,
+                vatRateItems: VatRateItems,
                 isNonVatPayer: IsNonVatPayer,
-                culture: Language);
+                language: Language);
         }
 
         /// <summary>

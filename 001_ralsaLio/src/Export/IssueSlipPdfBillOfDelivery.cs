@@ -6,6 +6,7 @@ using ralsaLio.Models.Documents.IssueSlip;
 using ralsaLio.Utils;
 using ralsaLio.Utils.Calculations;
 using Velsara.Common.Constants.Enums;
+using Velsara.Common.Types.Sized;
 using Velsara.Pdf.Constants;
 using Velsara.Pdf.Model;
 using Velsara.Pdf.PDF;
@@ -301,7 +302,7 @@ namespace ralsaLio.Export
 
 		/// <inheritdoc cref="PdfInvoice.DocumentTypeParsed" />
 		public override DocumentTypeEnum DocumentTypeParsed =>
-			_issueSlip.DocumentType;
+			DocumentTypeEnum.IssueSlip;
 
 		/// <inheritdoc cref="PdfBillOfDelivery.InvoiceText" />
 		protected override string InvoiceText => _issueSlip.Text ?? string.Empty;

@@ -105,7 +105,7 @@ namespace ralsaLio.Export
         {
             if (IsIEetDocument)
             {
-                return Document.EetStatus;
+                return (DocumentEetStatusEnum)Document.EetStatus;
             }
 
             throw new NotSupportedException();
@@ -210,7 +210,7 @@ namespace ralsaLio.Export
         {
             if (IsIEetDocument)
             {
-                return Document.EetStatus;
+                return (DocumentEetStatusEnum)Document.EetStatus;
             }
 
             throw new NotSupportedException();

@@ -141,6 +141,7 @@ namespace Host.Platform
             this.Attach();
             Stopwatch total = Stopwatch.StartNew();
             Stopwatch sinceWork = Stopwatch.StartNew();
+            this.Run(this.AfterBatch);
             while (total.Elapsed < max)
             {
                 bool ran = false;

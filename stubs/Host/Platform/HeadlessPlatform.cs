@@ -1,0 +1,145 @@
+// Stands in for what Xamarin.Forms' Forms.Init and the Android platform set up on the phone:
+// Device.PlatformServices, Device.Info, the idiom, the system resources, the properties store, the
+// dialog popups and the page lifecycle (appearing and disappearing as pages come on and off screen).
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace Host.Platform
+{
+    public static class HeadlessPlatform
+    {
+        private static List<Page> appearedPages = new List<Page>();
+
+        public static MainLoop Loop { get; private set; }
+
+        public static HeadlessPlatformServices Services { get; private set; }
+
+        public static DialogHost Dialogs { get; private set; }
+
+        public static string DataDir { get; private set; }
+
+        /// <summary>
+        /// Short messages for the user (the phone's snackbars and toasts); the screen shows each once.
+        /// </summary>
+        public static ConcurrentQueue<string> Notifications { get; } = new ConcurrentQueue<string>();
+
+        /// <summary>
+        /// Sets up the platform over the data folder (created if missing) and makes the calling thread
+        /// the main thread. Called again (by the next test), it starts over with a new loop, no open
+        /// dialogs and no current application.
+        /// </summary>
+        public static void Init(string dataDir)
+        {
+            DataDir = Path.GetFullPath(dataDir);
+            Directory.CreateDirectory(DataDir);
+
+            Loop = new MainLoop();
+            Loop.Attach();
+            Loop.AfterBatch = SyncPageLifecycle;
+
+            Services = new HeadlessPlatformServices(Loop, DataDir);
+            Services.Notified += Notify;
+            Device.PlatformServices = Services;
+            Device.Info = new HeadlessDeviceInfo();
+            Device.SetIdiom(TargetIdiom.Phone);
+            Device.SetFlags(new[] { "UseLegacyRenderers" });
+
+            DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
+            DependencyService.RegisterSingleton<IDeserializer>(new PropertiesDeserializer(Path.Combine(DataDir, ".isolated-storage")));
+
+            if (Dialogs == null)
+            {
+                Dialogs = new DialogHost();
+            }
+
+            Dialogs.Clear();
+            while (Notifications.TryDequeue(out _))
+            {
+            }
+
+            appearedPages = new List<Page>();
+            Application.Current = null;
+        }
+
+        public static void Notify(string text)
+        {
+            Notifications.Enqueue(text);
+        }
+
+        /// <summary>
+        /// The pages on screen, from the root (the top modal page, or the main page) down to the
+        /// page the user sees; a flyout page's menu counts when <paramref name="withClosedFlyout"/>
+        /// or while it is open.
+        /// </summary>
+        public static List<Page> VisiblePages(bool withClosedFlyout)
+        {
+            List<Page> pages = new List<Page>();
+            Page root = Application.Current?.MainPage;
+            if (root == null)
+            {
+                return pages;
+            }
+
+            Page modal = root.Navigation.ModalStack.LastOrDefault();
+            AddChain(modal ?? root, pages, withClosedFlyout);
+            return pages;
+        }
+
+        private static void AddChain(Page page, List<Page> pages, bool withClosedFlyout)
+        {
+            while (page != null)
+            {
+                pages.Add(page);
+                // MasterDetailPage is a FlyoutPage too.
+                if (page is FlyoutPage flyoutPage)
+                {
+                    if (flyoutPage.Flyout != null && (withClosedFlyout || flyoutPage.IsPresented))
+                    {
+                        pages.Add(flyoutPage.Flyout);
+                    }
+
+                    page = flyoutPage.Detail;
+                }
+                else if (page is IPageContainer<Page> container)
+                {
+                    page = container.CurrentPage;
+                }
+                else
+                {
+                    page = null;
+                }
+            }
+        }
+
+        /// <summary>
+        /// What the page renderers do as pages come on and off screen: a page on screen is platform
+        /// enabled (its alerts go out from then on); pages that left get SendDisappearing (deepest
+        /// first), pages that came get SendAppearing.
+        /// </summary>
+        private static void SyncPageLifecycle()
+        {
+            List<Page> now = VisiblePages(true);
+            foreach (Page page in now)
+            {
+                page.IsPlatformEnabled = true;
+            }
+
+            List<Page> before = appearedPages;
+            appearedPages = now;
+            foreach (Page page in Enumerable.Reverse(before).Where(p => !now.Contains(p)))
+            {
+                page.SendDisappearing();
+            }
+
+            foreach (Page page in now.Where(p => !before.Contains(p)))
+            {
+                page.SendAppearing();
+            }
+        }
+    }
+}

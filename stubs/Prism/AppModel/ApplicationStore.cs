@@ -1,0 +1,7 @@
+// Stand-in for Prism.Forms' ApplicationStore (see IApplicationStore).
+namespace Prism.AppModel
+{
+    public class ApplicationStore : IApplicationStore
+    {
+    }
+}

@@ -1,0 +1,17 @@
+// Stand-in for Xamarin.Auth's Account: a user name with string properties.
+using System.Collections.Generic;
+
+namespace Xamarin.Auth
+{
+    public class Account
+    {
+        public string Username { get; }
+
+        public Dictionary<string, string> Properties { get; } = new Dictionary<string, string>();
+
+        public Account(string username)
+        {
+            Username = username;
+        }
+    }
+}
