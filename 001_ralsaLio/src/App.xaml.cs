@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using ralsaLio.Api.Services;
 using ralsaLio.AppCenter;
-using ralsaLio.Config;
 using ralsaLio.Events;
 using ralsaLio.Navigation;
 using ralsaLio.Providers;
@@ -23,9 +22,7 @@ using System.Threading.Tasks;
 using Prism.AppModel;
 using ralsaLio.Resources;
 using Velsara;
-using Velsara.Eet.Gateways;
 using Velsara.Print.Models;
-using Velsara.Print.Models.Messages;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

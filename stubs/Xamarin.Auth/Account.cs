@@ -5,9 +5,13 @@ namespace Xamarin.Auth
 {
     public class Account
     {
-        public string Username { get; }
+        public string Username { get; set; }
 
         public Dictionary<string, string> Properties { get; } = new Dictionary<string, string>();
+
+        public Account()
+        {
+        }
 
         public Account(string username)
         {

@@ -5,7 +5,7 @@ namespace ralsaLio.Constants
     /// </summary>
     public enum PayerType
     {
-        NotVatPayer,
+        NonVatPayer,
         VatPayer,
     }
 }

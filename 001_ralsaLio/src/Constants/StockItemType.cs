@@ -1,7 +1,8 @@
 namespace ralsaLio.Constants
 {
     /// <summary>
-    /// Numbering starts at 1, so Product is 5.
+    /// Numbering starts at 1, so Product is 5. The kinds after Suite are not held by imported
+    /// stock items.
     /// </summary>
     public enum StockItemType
     {
@@ -11,5 +12,14 @@ namespace ralsaLio.Constants
         Complet,
         Product,
         Suite,
+        CompletElement,
+        CompletWithChildQuantity,
+        SystemService,
+        ProductHistory,
+        PriceLevel,
+        EventProduct,
+        CustomTileItem,
+        WarehouseCategory,
+        SpecialCategory,
     }
 }

@@ -64,7 +64,7 @@ namespace ralsaLio.Controls
             : base()
         {
             unfocusedAction = OnUnfocused;
-            Unfocused += WeakRefEventAggregator.AddHandler(this, unfocusedAction);
+            Unfocused += WeakRefEventAggregator.AddHandler<EventHandler<FocusEventArgs>>(this, unfocusedAction);
         }
 
         void OnUnfocused(object sender, FocusEventArgs e)

@@ -80,8 +80,8 @@ namespace ralsaLio.Controls
             EnableNegativeNumbers = true;
             EnableDecimalNumbers = true;
 
-            Unfocused += WeakRefEventAggregator.AddHandler(this, unfocusedAction);
-            TextChanged += WeakRefEventAggregator.AddHandler(this, textChangedAction);
+            Unfocused += WeakRefEventAggregator.AddHandler<EventHandler<FocusEventArgs>>(this, unfocusedAction);
+            TextChanged += WeakRefEventAggregator.AddHandler<EventHandler<TextChangedEventArgs>>(this, textChangedAction);
         }
 
         void OnUnfocused(object sender, FocusEventArgs e)

@@ -4,9 +4,7 @@ using ralsaLio.Utils;
 using ralsaLio.Utils.Attributes;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ralsaLio.Utils.Commands;
 using ZXing;
-using Velsara.Eet.Models.Entities;
 
 namespace ralsaLio.Controls
 {

@@ -1,5 +1,4 @@
 using ralsaLio.Constants;
-using ralsaLio.Extensions;
 using Prism.Commands;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

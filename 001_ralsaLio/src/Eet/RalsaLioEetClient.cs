@@ -8,38 +8,23 @@ namespace ralsaLio.Eet
     using System.Threading.Tasks;
     using ralsaLio.Constants;
     using ralsaLio.Controls;
-    using ralsaLio.EventHandlers;
-    using ralsaLio.Interfaces.Print;
-    using ralsaLio.Managers;
     using ralsaLio.Models;
     using ralsaLio.Models.Documents.SaleVoucher;
-    using ralsaLio.Models.EetServer;
     using ralsaLio.Models.Extensions;
-    using ralsaLio.Models.Factories;
     using ralsaLio.Models.Helpers;
-    using ralsaLio.Pages.MainPage;
     using ralsaLio.Providers;
     using ralsaLio.Resources;
     using ralsaLio.Services;
-    using ralsaLio.Services.Terminal;
     using ralsaLio.Utils;
     using ralsaLio.ViewModels;
     using Prism.Navigation;
-    using Velsara.Calculations.Calculations;
-    using Velsara.Common.Enums;
     using Velsara.Common.Exceptions;
     using Velsara.Common.Extensions;
-    using Velsara.Common.Logging;
     using Velsara.Common.Util;
     using Velsara.Eet.Calculations;
-    using Velsara.Eet.ComparerProviders;
     using Velsara.Eet.Constants;
     using Velsara.Eet.Exceptions;
-    using Velsara.Eet.FrkObjects;
-    using Velsara.Eet.FrkObjects.OnlineFrkService;
     using Velsara.Eet.Models;
-    using Velsara.Eet.Utils;
-    using Velsara.Print.Forms.Utils;
     using Xamarin.Forms;
     using EetException = Velsara.Eet.Exceptions.EetException;
 
@@ -86,7 +71,7 @@ namespace ralsaLio.Eet
             => GetEetConfiguration(Company, Settings);
 
         /// <summary>
-        /// Alfa and Beta builds, and any company flagged as a test company by either the provider
+        /// Dev and Beta builds, and any company flagged as a test company by either the provider
         /// or its own flag, use the production test environment; only the remaining cases register
         /// with production.
         /// </summary>
@@ -95,11 +80,11 @@ namespace ralsaLio.Eet
             var version = ApplicationVersion.GetVersion();
 
             var eetEnvironment =
-                version == ApplicationVersionEnum.Alfa ||
+                version == ApplicationVersionEnum.Dev ||
                 version == ApplicationVersionEnum.Beta ||
                 AlredorDependencyContainerProvider.Container.Resolve<Velsara.Common.TestCompanies.ITestCompaniesProvider>().IsTestCompany(company) ||
                 company.IsTestCompany
-                    ? Velsara.Eet.Constants.EetServiceEnvironment.ProductionTest
+                    ? Velsara.Eet.Constants.EetServiceEnvironment.Playground
                     : Velsara.Eet.Constants.EetServiceEnvironment.Production;
 
             // A null settings object yields a null certificate alias rather than an exception

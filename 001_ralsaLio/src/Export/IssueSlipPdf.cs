@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using ralsaLio.Resources;
-using ralsaLio.Models.Databinding;
 using ralsaLio.Models.Documents.IssueSlip;
 using ralsaLio.Models.Extensions;
-using ralsaLio.Models.Interfaces.Document;
 using ralsaLio.Services;
 using Xamarin.Forms;
 using ralsaLio.Utils;
@@ -14,9 +12,6 @@ using Velsara.Pdf.PDF;
 using Velsara.Pdf.Constants;
 using Velsara.Pdf.Model;
 using Xamarin.Essentials;
-using ralsaLio.Utils.Translation;
-using ralsaLio.Models.Calculations;
-using ralsaLio.Models.Extensions.CalculationData;
 
 namespace ralsaLio.Export
 {
@@ -106,7 +101,7 @@ namespace ralsaLio.Export
         /// </summary>
         protected override DocumentEetStatusEnum GetDocumentEetStatus()
         {
-            return DocumentEetStatusEnum.NoEet;
+            return DocumentEetStatusEnum.DoNotSend;
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using ralsaLio.Utils.Attributes;
 using ralsaLio.Utils;
+using ralsaLio.License.Services;
 
 namespace ralsaLio.License
 {

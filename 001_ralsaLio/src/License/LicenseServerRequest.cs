@@ -11,15 +11,15 @@ namespace ralsaLio.License
 		{
 			get
 			{
-				// The server address depends on the build flavour; Beta and Release share one
+				// The server address depends on the build flavour; Beta and Store share one
 				// endpoint.
 				switch (ApplicationVersion.GetVersion())
 				{
-					case ApplicationVersionEnum.Premium:
+					case ApplicationVersionEnum.Dev:
 						return "https://premium.licence-server.example:8080/activation/licenceinfo.ashx";
 
 					case ApplicationVersionEnum.Beta:
-					case ApplicationVersionEnum.Release:
+					case ApplicationVersionEnum.Store:
 						return "https://activation.licence-server.example/licenceinfo.ashx";
 
 					default:

@@ -111,7 +111,7 @@ namespace ralsaLio.Models
                 // Bit n-1 of the flags stands for month n, for example March checks 1 << 2, which
                 // is 4. The result depends on the device clock at the moment of reading.
                 VatPayerMonths checkMonth = (VatPayerMonths)(1 << (DateTime.Now.Month - 1));
-                return (VatPayerMonths & checkMonth) == checkMonth ? PayerType.VatPayer : PayerType.NotVatPayer;
+                return (VatPayerMonths & checkMonth) == checkMonth ? PayerType.VatPayer : PayerType.NonVatPayer;
             }
         }
             

@@ -245,7 +245,7 @@ namespace ralsaLio.Models
                         // A parent that is not among the copied items would leave a dangling link,
                         // so the item becomes standalone.
                         item.ParentItemId = null;
-                        item.RelationType = ItemRelationType.None;
+                        item.RelationType = (int)DocumentItemRelationType.NoRelation;
                     }
                 }
             }

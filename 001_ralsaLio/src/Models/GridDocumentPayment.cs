@@ -71,12 +71,12 @@ namespace ralsaLio.Models
         /// </summary>
         public bool IsDecimalAcceptedAmountEnabled => PaymentType != PaymentType.ticket;
         public bool IsPaymentBlockedByTerminal => PaymentTerminalStatus.In(
-            PaymentTerminalStatusEnum.IN_PROGRESS,
-            PaymentTerminalStatusEnum.COMPLETED);
+            PaymentTerminalStatusEnum.InProgress,
+            PaymentTerminalStatusEnum.Success);
 
         public bool IsManualPaymentTerminalFinishEnabled => PaymentTerminalStatus.In(
-            PaymentTerminalStatusEnum.ERROR,
-            PaymentTerminalStatusEnum.CANCEL_ERROR);
+            PaymentTerminalStatusEnum.Waiting,
+            PaymentTerminalStatusEnum.Waiting);
 
         public bool IsManualPaymentTerminalFinishActive
         {
@@ -121,7 +121,7 @@ namespace ralsaLio.Models
         public string SequenceId { get; set; }
         public string PreauthorizationCode { get; set; }
 
-        public bool IsPaymentReversible => PaymentTerminalStatus == PaymentTerminalStatusEnum.COMPLETED;
+        public bool IsPaymentReversible => PaymentTerminalStatus == PaymentTerminalStatusEnum.Success;
 
         public static GridDocumentPayment GetNewGridDocumentPayment(IDocumentWithMultiplePayments document,
             List<PaymentMethod> paymentMethods)
@@ -195,7 +195,7 @@ namespace ralsaLio.Models
             if (propertyName == nameof(PaymentMethodId))
             {
                 // Falls back to the ordered sale-voucher methods when no list was given.
-                PaymentMethods ??= ContainerProvider.Resolve<PaymentMethodService>().GetOrderedForSaleVoucher()
+                PaymentMethods ??= ContainerProvider.Resolve<PaymentMethodService>().GetOrderedForSaleVoucher(true)
                     .ToList();
                 var paymentMethod = PaymentMethods.FirstOrDefaultByPaymentIdentifier(this);
 

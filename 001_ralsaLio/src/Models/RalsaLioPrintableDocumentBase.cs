@@ -106,7 +106,7 @@ namespace ralsaLio.Models
                 printableDocumentItemCollection.Add(new PrintableDocumentItem
                 {
                     Id = item.Id,
-                    ParentItemId = item.RelationType.In(ItemRelationType.StorageItem, ItemRelationType.StockItem)
+                    ParentItemId = item.RelationType.In((int)DocumentItemRelationType.SuiteRelation, (int)DocumentItemRelationType.CompletRelation)
                         ? item.ParentItemId
                         : null,
                     Code = item.Code,
@@ -119,8 +119,8 @@ namespace ralsaLio.Models
                     Vat = item.Vat,
                     DiscountPercentage = item.DiscountPercentage,
                     UnitOfMeasurement = item.UnitOfMeasurement,
-                    IsCompletOrSuite = item.ItemTemplateType.In(ItemType.Complet, ItemType.Suite),
-                    IsCompletOrSuiteItem = item.RelationType.In(ItemRelationType.StorageItem, ItemRelationType.StockItem),
+                    IsCompletOrSuite = item.ItemTemplateType.In((int)StockItemType.Complet, (int)StockItemType.Suite),
+                    IsCompletOrSuiteItem = item.RelationType.In((int)DocumentItemRelationType.SuiteRelation, (int)DocumentItemRelationType.CompletRelation),
                     ShowPriceAndVat = true,
                     ShowItem = false,
                     IsVatIncluded = item.IsVatIncluded

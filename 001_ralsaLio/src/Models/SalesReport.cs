@@ -106,6 +106,15 @@ namespace ralsaLio.Models
             PartialReports = salesByPaymentMethodsPartialReports.OrderBy(i => i.StartOfPartialPeriod).ToList();
         }
 
+        /// <summary>
+        /// The total of one partial period carries the period in brackets, e.g. "Celková tržba
+        /// (den)".
+        /// </summary>
+        private string GetPartialPeriodSumName()
+        {
+            return $"{Velsara.Print.Resources.Strings.TotalSale} ({ReportTypeName})";
+        }
+
         private void SetWholePeriodReport(List<SalesByPaymentMethodsPartialReport> partialReports)
         {
             // When one partial report already covers the whole period, no whole-period report is

@@ -157,7 +157,7 @@ namespace ralsaLio.Models
             get
             {
                 // Text items carry no stock, so no quantity is shown for them.
-                if (Type == (int)ItemType.TextItem)
+                if (Type == (int)Constants.StockItemType.Text)
                 {
                     return string.Empty;
                 }

@@ -138,8 +138,8 @@ namespace ralsaLio.Models
         {
             get
             {
-                var type = (StockItemTypeEnum)Type;
-                return type.NotIn(StockItemTypeEnum.CustomTileItem, StockItemTypeEnum.WarehouseCategory, StockItemTypeEnum.SpecialCategory);
+                var type = (StockItemType)Type;
+                return type.NotIn(StockItemType.CustomTileItem, StockItemType.WarehouseCategory, StockItemType.SpecialCategory);
             }
         }
 

@@ -140,9 +140,9 @@ namespace ralsaLio.Models
         {
             get
             {
-                var itemType = (Constants.StockItemTypeEnum)Type;
+                var itemType = (Constants.StockItemType)Type;
                 // Services have no stock, so no quantity is shown for them.
-                if (itemType == Constants.StockItemTypeEnum.Service)
+                if (itemType == Constants.StockItemType.Service)
                     return string.Empty;
 
                 return $"{AvailableQuantity.ToCzString(4, 2)} {UnitOfMeasurement}";

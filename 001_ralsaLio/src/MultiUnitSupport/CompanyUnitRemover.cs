@@ -10,8 +10,6 @@ using ralsaLio.Providers;
 using ralsaLio.Resources;
 using ralsaLio.SecureStorage;
 using ralsaLio.Services;
-using ralsaLio.Services.CompanyUnitServices;
-using ralsaLio.Services.MphServices.Account.Authentication;
 using ralsaLio.Utils.Attributes;
 using System;
 using System.Threading.Tasks;

@@ -4,7 +4,6 @@ using ralsaLio.Database.Providers.ConnectionProviders;
 using ralsaLio.Events;
 using ralsaLio.Models.GlobalDatabase.Tables;
 using ralsaLio.Providers;
-using ralsaLio.Updates.Google;
 using ralsaLio.Utils.Attributes;
 using System.Threading.Tasks;
 using ralsaLio.Database;

@@ -4,7 +4,6 @@ using ralsaLio.Constants;
 using ralsaLio.Constants.Xml;
 using ralsaLio.Database.Providers;
 using ralsaLio.Database.Providers.ConnectionProviders;
-using ralsaLio.IocRegistration.Scopes;
 using ralsaLio.Models.GlobalDatabase.Tables;
 using ralsaLio.MultiUnitSupport.Results;
 using ralsaLio.Providers;

@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using ralsaLio.IocRegistration.Scopes;
 using ralsaLio.Models.GlobalDatabase.Tables;
 using ralsaLio.MultiUnitSupport.Duplication;
 using ralsaLio.MultiUnitSupport.Results;

@@ -1,6 +1,5 @@
 using ralsaLio.Constants;
 using ralsaLio.Database.Providers;
-using ralsaLio.IocRegistration.Scopes;
 using ralsaLio.Utils.Attributes;
 
 namespace ralsaLio.MultiUnitSupport

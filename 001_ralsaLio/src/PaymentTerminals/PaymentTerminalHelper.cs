@@ -3,7 +3,6 @@ using ralsaLio.Models;
 using ralsaLio.Models.Helpers;
 using ralsaLio.Repositories.CompanyDatabase;
 using Velsara.Terminals.Enums;
-using Velsara.Terminals.Models.Configuration;
 using Velsara.Terminals.Models.Log;
 using Velsara.Terminals.Models.Results;
 using System;
@@ -47,14 +46,14 @@ namespace ralsaLio.PaymentTerminals
         }
 
         /// <summary>
-        /// Returns NotUsed with null accounting unless all of these hold: the terminal is enabled,
+        /// Returns DoNotSend with null accounting unless all of these hold: the terminal is enabled,
         /// a method was found, the payment is by credit card, an accounting matches the company
         /// centre and terminal type, and the amount is positive.
         /// </summary>
         private static (PaymentTerminalStatusEnum Status, PaymentMethodAccountingHelper PaymentMethodAccounting)
             GetPaymentTerminalStatusAndAccounting(GridDocumentPayment payment, PaymentMethod paymentMethod, Settings settings, Company company)
         {
-            PaymentTerminalStatusEnum paymentTerminalStatus = PaymentTerminalStatusEnum.NotUsed;
+            PaymentTerminalStatusEnum paymentTerminalStatus = PaymentTerminalStatusEnum.DoNotSend;
             PaymentMethodAccountingHelper paymentMethodAccounting = null;
 
             if (settings.IsTerminalUsed && paymentMethod != null && payment.PaymentType == PaymentType.creditCard)
@@ -63,13 +62,13 @@ namespace ralsaLio.PaymentTerminals
                     .PaymentMethodAccountings
                     .FirstOrDefault(i => i.GetIsAssociatedWithTerminal(company.Centre, settings.PaymentTerminalType));
 
-                // A zero or negative amount leaves the status NotUsed, even though the matching
+                // A zero or negative amount leaves the status DoNotSend, even though the matching
                 // accounting is still returned.
                 if (paymentMethodAccounting != null && payment.AcceptedAmountInCzk > 0)
                 {
                     // A payment already finished manually must not be sent to the terminal again,
-                    // so it is marked ManualyFinished instead of NotProcessed.
-                    paymentTerminalStatus = payment.IsManualPaymentTerminalFinishActive ? PaymentTerminalStatusEnum.ManualyFinished : PaymentTerminalStatusEnum.NotProcessed;
+                    // so it is marked SuccessByUser instead of Waiting.
+                    paymentTerminalStatus = payment.IsManualPaymentTerminalFinishActive ? PaymentTerminalStatusEnum.SuccessByUser : PaymentTerminalStatusEnum.Waiting;
                 }
             }
 
@@ -78,7 +77,7 @@ namespace ralsaLio.PaymentTerminals
 
 
         /// <summary>
-        /// Returns CanceledTerminalPayment at once, with no dialog, when confirmation is switched
+        /// Returns InProgress at once, with no dialog, when confirmation is switched
         /// off.
         /// </summary>
         public static async Task<PaymentTerminalStatusEnum> ConfirmPaymentTerminalRequest(
@@ -86,7 +85,7 @@ namespace ralsaLio.PaymentTerminals
         {
             if (!terminalPaymentConfirmation)
             {
-                return PaymentTerminalStatusEnum.CanceledTerminalPayment;
+                return PaymentTerminalStatusEnum.InProgress;
             }
 
             IDialogService dialogService = DependencyService.Get<IDialogService>();
@@ -95,7 +94,7 @@ namespace ralsaLio.PaymentTerminals
             string message = string.Format(Strings.PaymentWillBeSentToTerminal, payment.AcceptedAmountInCzk);
             bool confirmTerminalPayment = await dialogService.ShowDialogAsync(Strings.Notification, message, Strings.Yes, Strings.No);
 
-            return confirmTerminalPayment ? PaymentTerminalStatusEnum.CanceledTerminalPayment : PaymentTerminalStatusEnum.NotProcessed;
+            return confirmTerminalPayment ? PaymentTerminalStatusEnum.InProgress : PaymentTerminalStatusEnum.Waiting;
         }
 
 
@@ -117,8 +116,8 @@ namespace ralsaLio.PaymentTerminals
                 // A non-empty preauthorization code means only a preauthorization was made, and it
                 // still needs a completion step.
                 payment.PaymentTerminalStatus = string.IsNullOrEmpty(terminalResult.PreauthorizationCode)
-                    ? PaymentTerminalStatusEnum.RequestExecuted
-                    : PaymentTerminalStatusEnum.PreauthorizationExecuted;
+                    ? PaymentTerminalStatusEnum.Success
+                    : PaymentTerminalStatusEnum.PreAuthorized;
 
                 // Bank account ids are set only when an accounting is known. Otherwise the
                 // previous value is left in place.
@@ -131,7 +130,7 @@ namespace ralsaLio.PaymentTerminals
         }
 
         /// <summary>
-        /// A reversal returns the payment to NotProcessed and clears every terminal-derived field,
+        /// A reversal returns the payment to Waiting and clears every terminal-derived field,
         /// so it can be sent again.
         /// </summary>
         public static void ResolveSuccessfulReversal(
@@ -139,7 +138,7 @@ namespace ralsaLio.PaymentTerminals
         {
             if (payment != null)
             {
-                payment.PaymentTerminalStatus = PaymentTerminalStatusEnum.NotProcessed;
+                payment.PaymentTerminalStatus = PaymentTerminalStatusEnum.Waiting;
                 payment.VariableSymbol = null;
                 payment.ApprovalCode = null;
                 payment.PrimaryAccountNumber = null;
@@ -158,7 +157,7 @@ namespace ralsaLio.PaymentTerminals
         {
             if (payment != null)
             {
-                payment.PaymentTerminalStatus = PaymentTerminalStatusEnum.RequestExecuted;
+                payment.PaymentTerminalStatus = PaymentTerminalStatusEnum.Success;
             }
         }
 
@@ -170,7 +169,7 @@ namespace ralsaLio.PaymentTerminals
         {
             if (payment != null)
             {
-                payment.PaymentTerminalStatus = PaymentTerminalStatusEnum.NotProcessed;
+                payment.PaymentTerminalStatus = PaymentTerminalStatusEnum.Waiting;
             }
         }
     }

@@ -1,4 +1,3 @@
-using ralsaLio.Providers.Interfaces;
 using ralsaLio.Utils.Attributes;
 
 namespace ralsaLio.Providers

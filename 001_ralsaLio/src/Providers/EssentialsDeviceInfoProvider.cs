@@ -1,4 +1,3 @@
-using ralsaLio.Providers.Interfaces;
 using Xamarin.Essentials;
 
 namespace ralsaLio.Providers

@@ -15,14 +15,14 @@ namespace ralsaLio.ServiceBox
             {
                 var version = ApplicationVersion.GetVersion();
 
-                // The address depends on the build: the demo Android build uses the test server,
-                // Android and iOS share production, and any other value throws.
+                // The address depends on the build: the Dev build uses the test server, Beta and
+                // Store share production, and any other value throws.
                 switch (version)
                 {
-                    case ApplicationVersionEnum.DemoAndroid:
+                    case ApplicationVersionEnum.Dev:
                         return "http://test.servicebox.example:8089/zc/ServiceBoxWebService.asmx?Alredor-Server-Name=SiteTestRedirect";
-                    case ApplicationVersionEnum.Android:
-                    case ApplicationVersionEnum.iOS:
+                    case ApplicationVersionEnum.Beta:
+                    case ApplicationVersionEnum.Store:
                         return "https://www.servicebox.example/zc/ServiceBoxWebService.asmx";
                     default:
                         throw new ApplicationVersionEnumValueNotImplementedException();

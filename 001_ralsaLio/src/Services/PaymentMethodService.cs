@@ -6,7 +6,6 @@ using ralsaLio.Models.Helpers;
 using ralsaLio.Models.Interfaces;
 using ralsaLio.Providers;
 using ralsaLio.Repositories.CompanyDatabase;
-using ralsaLio.Services.Interfaces;
 using ralsaLio.Utils;
 using Velsara.Common.Extensions;
 using System;

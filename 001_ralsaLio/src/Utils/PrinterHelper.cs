@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ralsaLio.Models;
 using Velsara.Print.Models;
-using Velsara.Print.Models.Enums;
 using Velsara.Print.Extensions;
 using Velsara.Print.Interfaces;
 using Velsara.Print.Printers;
@@ -89,11 +88,11 @@ namespace ralsaLio.Utils
             });
         }
         
-        internal static PdfPrinter GetPdfPrinter()
+        internal static Velsara.Print.Printers.PdfPrinter GetPdfPrinter()
         {
             // PDF output copies only the row width.
             Printer printer = CompanyCacheProvider.Printer;
-            return new PdfPrinter(new PrinterSettings
+            return new Velsara.Print.Printers.PdfPrinter(new PrinterSettings
             {
                 NumberOfCharsPrintedOnRow = printer.NumberOfCharsPrintedOnRow
             });

@@ -19,7 +19,6 @@ using Velsara.Common.Util;
 using Velsara.Print.Constants;
 using Velsara.Print.Interfaces;
 using Velsara.Print.Managers;
-using Velsara.Print.Managers.Settings;
 using Velsara.Print.Utils;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -12,7 +12,6 @@ using ralsaLio.Models;
 using ralsaLio.AppCenter;
 using ralsaLio.Api;
 using ralsaLio.Api.Models;
-using ralsaLio.Models.Filters;
 using ralsaLio.Repositories.CompanyDatabase;
 using Xamarin.Forms;
 using ralsaLio.Navigation;

@@ -1,23 +1,18 @@
 using AutoMapper;
 using ralsaLio.AppProperties;
 using ralsaLio.Constants;
-using ralsaLio.Contracts;
 using ralsaLio.Eet;
 using ralsaLio.Events;
 using ralsaLio.License;
 using ralsaLio.License.Extensions;
-using ralsaLio.Mapper;
 using ralsaLio.Models;
-using ralsaLio.Models.AppProperties;
 using ralsaLio.Models.Documents.Extensions;
 using ralsaLio.Models.Documents.SaleVoucher;
 using ralsaLio.Navigation;
 using ralsaLio.Providers;
 using ralsaLio.Resources;
 using ralsaLio.Services;
-using ralsaLio.Services.AppProperties;
 using ralsaLio.Services.Documents;
-using ralsaLio.Services.Sync.MPohoda;
 using ralsaLio.Utils;
 using ralsaLio.ViewModels.BaseViewModels;
 using ralsaLio.ViewModels.Interfaces;
@@ -188,7 +183,7 @@ namespace ralsaLio.ViewModels
             if (state == DocumentEetStatusEnum.Waiting)
             {
                 Document.EetStatus = Document.EetStatus == DocumentEetStatusEnum.Waiting
-                    ? DocumentEetStatusEnum.NoEet : DocumentEetStatusEnum.Waiting;
+                    ? DocumentEetStatusEnum.DoNotSend : DocumentEetStatusEnum.Waiting;
             }
         }
 

@@ -1,16 +1,13 @@
 using System;
-using ralsaLio.Enums;
 using ralsaLio.Events.WeakEvents;
 using ralsaLio.Models;
 using ralsaLio.Models.Documents;
-using ralsaLio.Models.Enums;
 using ralsaLio.Models.Helpers;
 using ralsaLio.Navigation;
 using ralsaLio.Providers;
 using ralsaLio.Repositories.CompanyDatabase;
 using ralsaLio.Resources;
 using ralsaLio.Services;
-using ralsaLio.SharedPlatform;
 using ralsaLio.Utils;
 using ralsaLio.ViewModels.Interfaces;
 using Prism.AppModel;

@@ -1,16 +1,12 @@
 using ralsaLio.Api.Services;
 using ralsaLio.Controls;
-using ralsaLio.Extensions;
-using ralsaLio.Extensions.Factories;
 using ralsaLio.License.Extensions;
 using ralsaLio.Models;
-using ralsaLio.Models.GridRowData;
 using ralsaLio.Models.GridRowGroups;
 using ralsaLio.Models.QueryParams;
 using ralsaLio.Navigation;
 using ralsaLio.Providers;
 using ralsaLio.Repositories.CompanyDatabase;
-using ralsaLio.Repositories.CompanyDatabase.DataProxies;
 using ralsaLio.Resources;
 using ralsaLio.Services;
 using ralsaLio.Services.Documents;

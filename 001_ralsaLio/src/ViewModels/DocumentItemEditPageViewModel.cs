@@ -74,7 +74,7 @@ namespace ralsaLio.ViewModels
 				documentItem = value;
 				// Subscribed through a weak reference so the item does not keep this view model
 				// alive after the page closes.
-				documentItem.PropertyChanged += Events.WeakEvents.WeakRefEventAggregator.AddHandler( DocumentItem, documentItemPropertyChangedAction );
+				documentItem.PropertyChanged += Events.WeakEvents.WeakRefEventAggregator.AddHandler<System.ComponentModel.PropertyChangedEventHandler>( DocumentItem, documentItemPropertyChangedAction );
 				// The EET item type forces a zero VAT rate; the real rate is kept so it can return
 				// once the item type stops forcing zero.
 				if( DocumentItem.IsZeroVatRateSetByEetItemType )
@@ -487,7 +487,7 @@ namespace ralsaLio.ViewModels
 			settingsPropertyChangedAction = OnSettingsPropertyChanged;
 			NavigationService             = navigationService;
 			Settings                      = CompanyCacheProvider.Settings;
-			Settings.PropertyChanged      +=  Events.WeakEvents.WeakRefEventAggregator.AddHandler( Settings, settingsPropertyChangedAction );
+			Settings.PropertyChanged      +=  Events.WeakEvents.WeakRefEventAggregator.AddHandler<System.ComponentModel.PropertyChangedEventHandler>( Settings, settingsPropertyChangedAction );
 			VatRatesList                  = Lists.VatRates();
 			// A blank item is set first so bindings that read DocumentItem work before navigation
 			// brings the real one.

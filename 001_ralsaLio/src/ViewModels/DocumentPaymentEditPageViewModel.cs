@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using ralsaLio.Extensions;
 using ralsaLio.Navigation;
 using ralsaLio.Resources;
 using ralsaLio.Services;

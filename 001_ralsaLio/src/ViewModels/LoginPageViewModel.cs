@@ -19,7 +19,6 @@ using ralsaLio.ViewModels.Interfaces;
 using ralsaLio.Xml;
 using Prism.Commands;
 using Prism.Navigation;
-using Velsara.Eet.Data.Information;
 
 namespace ralsaLio.ViewModels
 {

@@ -1,4 +1,3 @@
-using ralsaLio.Extensions;
 using ralsaLio.ViewModels.Interfaces;
 using Prism.Mvvm;
 using Prism.Navigation;

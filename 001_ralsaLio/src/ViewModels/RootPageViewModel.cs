@@ -16,7 +16,6 @@ namespace ralsaLio.ViewModels
     using ralsaLio.Models.GlobalDatabase.Tables;
     using ralsaLio.Models.GridRowGroups.CompanyUnit;
     using ralsaLio.MultiUnitSupport;
-    using ralsaLio.MultiUnitSupport.CacheProviders;
     using ralsaLio.MultiUnitSupport.Results;
     using ralsaLio.Navigation;
     using ralsaLio.Providers;

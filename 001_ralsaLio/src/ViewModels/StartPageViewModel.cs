@@ -8,7 +8,6 @@ using ralsaLio.Services.OpenAgendaService;
 using ralsaLio.Providers;
 using ralsaLio.Database.Services;
 using ralsaLio.Database;
-using ralsaLio.Database.Results;
 using ralsaLio.Models.GlobalDatabase.Tables;
 using Xamarin.Forms;
 using ralsaLio.Services;

@@ -2,6 +2,8 @@ using ralsaLio.Models;
 using ralsaLio.Models.GridRowGroups;
 using ralsaLio.Models.QueryParams;
 using ralsaLio.Repositories;
+using ralsaLio.Repositories.CompanyDatabase;
+using ralsaLio.Resources;
 using ralsaLio.Services;
 using ralsaLio.ViewModels.BaseViewModels;
 using Prism.Commands;
@@ -41,6 +43,10 @@ namespace ralsaLio.ViewModels
         #endregion
 
         #region Properties
+
+        public override string NoRecordsText => Strings.NoAvailableStockItems;
+
+        public override bool IsGrouped => true;
 
         SellingPriceRepository SellingPriceRepository => sellingPriceRepository
             ?? (sellingPriceRepository = Providers.ContainerProvider.Resolve<SellingPriceRepository>());
@@ -103,13 +109,13 @@ namespace ralsaLio.ViewModels
 
         /// <summary>
         /// Items with an empty or whitespace normalized name fall into a group keyed by the empty
-        /// string, which sorts first under the current culture.
+        /// string.
         /// </summary>
-        protected override IEnumerable<StockItemGridRowGroup> GroupItems(IEnumerable<StockItemSimple> newItems)
-            => newItems
-            .GroupBy(x => x.NameNormalized.IsNullOrWhiteSpace() ? string.Empty : x.NameNormalized.Substring(0, 1).ToLower())
-            .OrderBy(i => i.Key, StringComparer.CurrentCulture)
-            .Select(g => new StockItemGridRowGroup(g.Key, SortItems(g)));
+        protected override string GetGroupTitle(StockItemSimple entity)
+            => entity.NameNormalized.IsNullOrWhiteSpace() ? string.Empty : entity.NameNormalized.Substring(0, 1).ToLower();
+
+        protected override StockItemGridRowGroup GetGroupedCollection(IGrouping<string, StockItemSimple> grouping)
+            => new StockItemGridRowGroup(grouping.Key, grouping);
 
         /// <summary>
         /// Ordering is case-insensitive within a group, while group keys are compared

@@ -1,6 +1,5 @@
 using ralsaLio.Constants.Xml;
 using ralsaLio.Events;
-using ralsaLio.Language.LanguageManagement;
 using ralsaLio.Models.DocumentFilters;
 using ralsaLio.Navigation;
 using ralsaLio.Providers;

@@ -16,6 +16,9 @@ namespace ralsaLio.Views
         /// </summary>
         private const int GridRowCount = 22;
 
+        private ExtendedEditor CompanyEditor;
+        private ExtendedEditor CityEditor;
+
         /// <summary>
         /// The two editors are created before the name scope so they can be registered under the
         /// field names. The StyleId is set only when it is still empty.

@@ -50,8 +50,8 @@ namespace ralsaLio.Views
             InitializeComponent();
             // Both properties bind to view-model properties of the same name, so their change
             // handlers run whenever validation or deletability changes.
-            SetBinding(BusinessPartnerInvalidValueProperty, nameof(BusinessPartnerInvalidValue), BindingMode.OneWay);
-            SetBinding(IsBusinessPartnerDeletableProperty, nameof(IsBusinessPartnerDeletable), BindingMode.OneWay);
+            this.SetBinding(BusinessPartnerInvalidValueProperty, nameof(BusinessPartnerInvalidValue), BindingMode.OneWay);
+            this.SetBinding(IsBusinessPartnerDeletableProperty, nameof(IsBusinessPartnerDeletable), BindingMode.OneWay);
         }
 
         private static void OnBusinessPartnerInvalidValuePropertyChanged(BindableObject bindable, object oldvalue, object newvalue)

@@ -8,8 +8,6 @@ using ralsaLio.Utils.Attributes;
 
 namespace ralsaLio.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [IocRegisterNavigation]
     public partial class CashBoxPage : ContentPage, IClearInstance
     {
         /// <summary>

@@ -83,7 +83,7 @@ namespace ralsaLio.Views
                     // The orientation is recomputed here and in PageHeight because either side can
                     // change alone. Until both values are set, the comparison uses the other
                     // side's old value.
-                    KeyboardOrientation = pageWidth > PageHeight ? KeyboardOrientation.Landscape : KeyboardOrientation.Portrait;
+                    KeyboardOrientation = pageWidth > PageHeight ? KeyboardOrientation.Horizontal : KeyboardOrientation.Vertical;
                     SetButtonsAtDocumentItems();
                 }
             }
@@ -100,7 +100,7 @@ namespace ralsaLio.Views
 
                     IsPageHigher = pageHeight > HeightBreakpoint;
 
-                    KeyboardOrientation = PageWidth > pageHeight ? KeyboardOrientation.Landscape : KeyboardOrientation.Portrait;
+                    KeyboardOrientation = PageWidth > pageHeight ? KeyboardOrientation.Horizontal : KeyboardOrientation.Vertical;
                 }
             }
         }
@@ -148,7 +148,7 @@ namespace ralsaLio.Views
 
             // Only top-level items are highlighted. Child items are scrolled to but never selected
             // here.
-            if (item.ParentItemId.IsNullOrEmpty())
+            if ((item.ParentItemId ?? System.Guid.Empty).IsEmpty())
             {
                 SetItemTemporarilySelected(item);
             }

@@ -10,7 +10,6 @@ using ralsaLio.ViewModels;
 
 namespace ralsaLio.Views
 {
-    [IocRegisterNavigation]
     public partial class DocumentItemEditPage : ContentPage, IClearInstance
     {
         private ExtendedEntry TextEntry;
@@ -19,10 +18,6 @@ namespace ralsaLio.Views
         private NumericExtendedEntry UnitPriceEntry;
         private NumericExtendedEntry DiscountPercentageEntry;
 
-        public DocumentItemEditPage()
-        {
-            InitializeComponent();
-        }
         DocumentItemEditPageViewModel viewModel;
         protected override void OnAppearing()
         {

@@ -9,7 +9,6 @@ using Prism.Mvvm;
 using ralsaLio.Models;
 using ralsaLio.Resources;
 using ralsaLio.ViewModels;
-using ralsaLio.Helpers;
 using ralsaLio.Services;
 using ralsaLio.Constants;
 using ralsaLio.Utils.Attributes;

@@ -1,4 +1,3 @@
-using ralsaLio.Messages;
 using ralsaLio.Resources;
 using ralsaLio.ViewModels;
 using Prism.Navigation;

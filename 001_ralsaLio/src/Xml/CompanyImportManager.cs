@@ -7,7 +7,6 @@ using System.Xml.Linq;
 using ralsaLio.Constants;
 using ralsaLio.Constants.Xml;
 using ralsaLio.Events;
-using ralsaLio.Interfaces.Repositories.CompanyDatabase;
 using ralsaLio.Models;
 using ralsaLio.Models.Helpers;
 using ralsaLio.MultiUnitSupport;

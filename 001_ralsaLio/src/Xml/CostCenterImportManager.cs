@@ -1,8 +1,9 @@
 using System;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using ralsaLio.Constants.Xml;
 using ralsaLio.Models;
-using ralsaLio.Repositories;
+using ralsaLio.Repositories.CompanyDatabase;
 using ralsaLio.Resources;
 
 namespace ralsaLio.Xml
@@ -12,16 +13,17 @@ namespace ralsaLio.Xml
         protected override AgendaType AgendaType => AgendaType.CostCenter;
         protected override XName ResponsePackSubRootElementName => CommonXmlName.LstItemCenter;
         protected override string PhExportAgendaName => "Strediska";
+        protected override bool IsPagedXml => false;
         protected override string ProgressMessage => Strings.SynchronizationOfCostCenter;
 
         public CostCenterImportManager(CostCenterRepository costCenterRepository, SynchronizationHistoryRepository synchronizationHistoryRepository)
-            : base(costCenterRepository, synchronizationHistoryRepository)
+            : base(costCenterRepository)
         {
         }
 
-        protected override CostCenter SaveEntity(ImportEntity<CostCenter> importedEntity)
+        protected override Task<CostCenter> SaveEntity(ImportEntity<CostCenter> importedEntity)
         {
-            return Repository.InsertOrUpdate(importedEntity);
+            return Task.FromResult(Repository.InsertOrUpdate(importedEntity));
         }
 
         protected override void ParseEntityProperties(XElement element, ImportEntity<CostCenter> importedEntity)

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Xml.Linq;
 using System.Threading.Tasks;
 using ralsaLio.Constants.Xml;
-using ralsaLio.Html.Services;
 using ralsaLio.Models;
 using ralsaLio.Providers;
 using System;

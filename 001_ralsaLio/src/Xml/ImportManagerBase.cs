@@ -1,5 +1,3 @@
-using ralsaLio.Helpers;
-using ralsaLio.Helpers.ExtensionMethods;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using ralsaLio.Database;
-using ralsaLio.Helpers;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

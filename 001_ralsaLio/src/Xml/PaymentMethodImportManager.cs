@@ -7,7 +7,6 @@ using ralsaLio.Repositories.CompanyDatabase;
 using ralsaLio.Resources;
 using ralsaLio.Utils;
 using System.Xml.Linq;
-using ralsaLio.Features.DataSynchronization.SynchronizationManager.StageInfo;
 using ralsaLio.Models;
 using ralsaLio.Models.Helpers;
 using ralsaLio.Constants.Xml;

@@ -11,5 +11,6 @@ namespace Velsara.Terminals.Enums
         InProgress,
         SuccessByUser,
         PreAuthorized,
+        CardNotUsed,
     }
 }

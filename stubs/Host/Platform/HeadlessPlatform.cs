@@ -37,6 +37,9 @@ namespace Host.Platform
         {
             DataDir = Path.GetFullPath(dataDir);
             Directory.CreateDirectory(DataDir);
+            // The app's private storage on the phone: what is kept under the local application data
+            // folder (account store, logs) lands in the data folder.
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataDir);
 
             Loop = new MainLoop();
             Loop.Attach();

@@ -18,6 +18,12 @@ namespace Host
         public Dictionary<Type, Action<View>> EffectTaps { get; } = new Dictionary<Type, Action<View>>();
 
         /// <summary>
+        /// A head's own two-state views (drawn by its renderers), by type, with the bool property a
+        /// tap flips.
+        /// </summary>
+        public Dictionary<Type, BindableProperty> Toggles { get; } = new Dictionary<Type, BindableProperty>();
+
+        /// <summary>
         /// What the phone's back button does when no dialog is open; by default the platform's
         /// (close the menu, else the page handles it, else the app closes). A head replaces it with
         /// its activity's.
@@ -59,7 +65,7 @@ namespace Host
 
         public List<ScreenItem> Read()
         {
-            return new ScreenReader(this.EffectTaps).Read();
+            return new ScreenReader(this.EffectTaps, this.Toggles).Read();
         }
 
         /// <summary>

@@ -30,15 +30,17 @@ namespace Host
         private static readonly ConditionalWeakTable<ItemsView, RowViewCache> RowViews = new ConditionalWeakTable<ItemsView, RowViewCache>();
 
         private readonly Dictionary<Type, Action<View>> effectTaps;
+        private readonly Dictionary<Type, BindableProperty> toggles;
         private readonly List<ScreenItem> items = new List<ScreenItem>();
         private int entryCount;
         private int switchCount;
         private int pickableCount;
         private string lastText;
 
-        public ScreenReader(Dictionary<Type, Action<View>> effectTaps)
+        public ScreenReader(Dictionary<Type, Action<View>> effectTaps, Dictionary<Type, BindableProperty> toggles)
         {
             this.effectTaps = effectTaps;
+            this.toggles = toggles;
         }
 
         /// <summary>
@@ -176,6 +178,13 @@ namespace Host
             if (view != null && this.IsTappable(view) && !(view is Button || view is ImageButton || view is InputView || view is Picker))
             {
                 this.ReadTappable(view, indent);
+                return;
+            }
+
+            KeyValuePair<Type, BindableProperty> toggle = this.toggles.FirstOrDefault(t => t.Key.IsInstanceOfType(element));
+            if (toggle.Key != null)
+            {
+                this.ReadToggle(view, "checkbox", () => (bool)view.GetValue(toggle.Value), toggle.Value, indent);
                 return;
             }
 

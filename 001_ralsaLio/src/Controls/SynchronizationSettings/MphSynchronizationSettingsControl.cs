@@ -1,5 +1,4 @@
 using ralsaLio.Constants;
-using ralsaLio.Interfaces;
 using ralsaLio.Resources;
 using ralsaLio.Controls;
 using ralsaLio.ViewModels.BaseViewModels;

@@ -1,7 +1,6 @@
 namespace ralsaLio.Eet.Extensions
 {
     using Velsara.Common.Extensions;
-    using Velsara.Eet.Extensions;
 
     /// <summary>
     /// Converts enum EetItemType to its valid value.

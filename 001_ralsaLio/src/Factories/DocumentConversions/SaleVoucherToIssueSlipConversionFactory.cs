@@ -1,6 +1,5 @@
 using ralsaLio.Models.Documents.IssueSlip;
 using ralsaLio.Models.Documents.SaleVoucher;
-using ralsaLio.Models.Documents.SalesOrder;
 using ralsaLio.Models.Enumerations;
 using ralsaLio.Utils.Attributes;
 

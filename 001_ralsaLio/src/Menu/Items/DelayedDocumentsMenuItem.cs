@@ -4,7 +4,6 @@ using ralsaLio.Providers;
 using Prism.Events;
 using Prism.Mvvm;
 using System;
-using Velsara.Common.Domain;
 using ralsaLio.Views;
 
 namespace ralsaLio.Menu.Items

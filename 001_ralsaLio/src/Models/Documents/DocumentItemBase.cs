@@ -9,7 +9,7 @@ namespace ralsaLio.Models.Documents
     /// notifications, while the others are stored without notifying. Members marked [Ignore] are
     /// derived values or UI state and are not written to the database.
     /// </summary>
-    public abstract class DocumentItemBase : EntityBase, ICalculableItem
+    public abstract class DocumentItemBase : EntityBase, ICalculableItem, IDocumentItem
     {
         #region Implementation of IDocumentItem
 
@@ -91,7 +91,7 @@ namespace ralsaLio.Models.Documents
         private int vatRate;
 
         /// <summary>
-        /// VatRate is stored as an int and cast directly to AlredorVatRateType. Stored values must
+        /// VatRate is stored as an int and cast directly to VatRateTypeEnum. Stored values must
         /// therefore follow that enum's numbering.
         /// </summary>
         public int VatRate
@@ -104,7 +104,7 @@ namespace ralsaLio.Models.Documents
         /// Document item vat rate type in eet format
         /// </summary>
         [Ignore]
-        public Velsara.Eet.Constants.AlredorVatRateType AlredorVatRateType => (Velsara.Eet.Constants.AlredorVatRateType)VatRate;
+        public Velsara.Calculations.Constants.VatRateTypeEnum AlredorVatRateType => (Velsara.Calculations.Constants.VatRateTypeEnum)VatRate;
 
         /// <summary>
         /// Document item vat is included

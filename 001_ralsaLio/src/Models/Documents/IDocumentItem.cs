@@ -1,4 +1,4 @@
-using Velsara.Eet.Constants;
+using Velsara.Calculations.Constants;
 using System;
 
 namespace ralsaLio.Models.Documents
@@ -49,7 +49,7 @@ namespace ralsaLio.Models.Documents
 
         bool ReverseCharge { get; }
 
-        AlredorVatRateType AlredorVatRateType { get; }
+        VatRateTypeEnum AlredorVatRateType { get; }
 
         string Text { get; set; }
 

@@ -1,5 +1,4 @@
 using ralsaLio.Models.Documents.SaleVoucher;
-using Velsara.Calculations.VatCalculation.Interfaces;
 
 namespace ralsaLio.Models.Extensions
 {

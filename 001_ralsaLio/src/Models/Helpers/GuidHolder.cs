@@ -7,6 +7,11 @@ namespace ralsaLio.Models.Helpers
     /// </summary>
     public class GuidHolder
     {
+        /// <summary>
+        /// Column alias under which a query returns the Guid.
+        /// </summary>
+        public const string GuidAlias = nameof(Guid);
+
         public Guid Guid { get; set; }
     }
 }

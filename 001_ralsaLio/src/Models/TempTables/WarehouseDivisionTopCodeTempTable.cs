@@ -7,6 +7,11 @@ namespace ralsaLio.Models.TempTables
     /// </summary>
     public class WarehouseDivisionTopCodeTempTable : EntityBase
     {
+        /// <summary>
+        /// The temp table is named after the class.
+        /// </summary>
+        public const string TableName = nameof(WarehouseDivisionTopCodeTempTable);
+
         [MaxLength(32)]
         public string TopCode { get; set; }
 

@@ -1,5 +1,4 @@
 using System;
-using ralsaLio.IocRegistration.Scopes;
 using ralsaLio.Models.GlobalDatabase.Tables;
 using ralsaLio.Utils.Attributes;
 

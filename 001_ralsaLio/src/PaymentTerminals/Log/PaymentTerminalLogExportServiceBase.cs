@@ -1,4 +1,3 @@
-using ralsaLio.PaymentTerminals.Log.Temporary;
 using ralsaLio.Providers;
 using ralsaLio.Resources;
 using ralsaLio.Services;

@@ -118,15 +118,15 @@ namespace ralsaLio.Repositories.CompanyDatabase
 
             // The document type's class name is used as the table name. The type must therefore
             // have a table of that name with a BusinessPartnerId column.
-            return $"SELECT bp.* FROM {nameof(BusinessPartner)} AS bp INNER JOIN {tableName} AS d ON bp.{nameof(BusinessPartner.Id)} = d.{nameof(IDocumentBase.BusinessPartnerId)} " +
-                   $"WHERE bp.{nameof(BusinessPartner.MphSyncStatus)} = {(int)MphSyncStatus.ToBeExported}";
+            return $"SELECT bp.* FROM {nameof(BusinessPartner)} AS bp INNER JOIN {tableName} AS d ON bp.{nameof(BusinessPartner.Id)} = d.{nameof(IDocument.BusinessPartnerId)} " +
+                   $"WHERE bp.{nameof(BusinessPartner.MphSyncStatus)} = {(int)Api.MphSyncStatus.NewAndDeleted}";
         }
 
         public bool ExistsNonDeletedBusinessPartnerWithUndefinedMphSyncStatus()
         {
             // EXISTS yields 1 or 0, so the comparison turns it into a bool.
             return Connection.ExecuteScalar<int>($"SELECT EXISTS(SELECT 1 FROM {nameof(BusinessPartner)} " +
-                                                            $"WHERE {nameof(BusinessPartner.IsDeleted)} = 0 AND {nameof(BusinessPartner.MphSyncStatus)} = {(int)MphSyncStatus.Undefined} " +
+                                                            $"WHERE {nameof(BusinessPartner.IsDeleted)} = 0 AND {nameof(BusinessPartner.MphSyncStatus)} = {(int)Api.MphSyncStatus.Undefined} " +
                                                             $"LIMIT 1);") == 1;
         }
 
@@ -179,7 +179,7 @@ namespace ralsaLio.Repositories.CompanyDatabase
             // used as given, so it should already be normalized to match the normalized columns.
             var searchedKeyword = '%' + queryParamsBase.SearchedKeyword + '%';
             var whereExpression = GetBasicWhereExpression() +
-                                  $" AND ({nameof(BusinessPartnerSimple.CompanyNameOrNameNormalized)} LIKE {whereParameter} OR {nameof(BusinessPartnerSimple.CityNormalized)} LIKE {whereParameter} OR {nameof(BusinessPartnerSimple.IdentificationNumber)} LIKE {whereParameter})";
+                                  $" AND ({nameof(BusinessPartnerSimple.CompanyNameOrNameNormalized)} LIKE {whereParameter} OR {nameof(BusinessPartner.CityNormalized)} LIKE {whereParameter} OR {nameof(BusinessPartner.IdentificationNumber)} LIKE {whereParameter})";
             var orderByExpression = GetOrderByExpression();
             var query = selectExpression + fromExpression + whereExpression + orderByExpression + queryParamsBase.TakeSkipToSqlite();
 

@@ -174,7 +174,7 @@ namespace ralsaLio.Repositories.CompanyDatabase
             token.ThrowIfCancellationRequested();
 
             return Connection.Table<DelayedDocumentItem>()
-                .Where(i => i.ItemTemplateId == stockItemGuid && i.ItemTemplateType != ItemTemplateType.LocalTextItem)
+                .Where(i => i.ItemTemplateId == stockItemGuid && i.ItemTemplateType != (int)StockItemType.Text)
                 .Sum(s => s.Quantity);
         }
 
@@ -186,7 +186,7 @@ namespace ralsaLio.Repositories.CompanyDatabase
             token.ThrowIfCancellationRequested();
 
             return Connection.Table<DelayedDocumentItem>()
-                .Where(i => i.ItemTemplateId != null && i.ItemTemplateType != ItemTemplateType.LocalTextItem)
+                .Where(i => i.ItemTemplateId != null && i.ItemTemplateType != (int)StockItemType.Text)
                 .GroupBy(i => i.ItemTemplateId)
                 .ToDictionary(i => i.Key.Value, i => i.Sum(j => j.Quantity));
         }
@@ -200,7 +200,7 @@ namespace ralsaLio.Repositories.CompanyDatabase
         {
             return Connection.Table<DelayedDocumentItem>()
                 .Where(i => i.ItemTemplateId != null 
-                            && i.ItemTemplateType != ItemTemplateType.LocalTextItem 
+                            && i.ItemTemplateType != (int)StockItemType.Text 
                             && deletedStockItemsGuids.Contains(i.ItemTemplateId.Value));
         }
 

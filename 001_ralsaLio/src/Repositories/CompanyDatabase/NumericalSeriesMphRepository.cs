@@ -5,7 +5,6 @@ using System.Linq.Expressions;
 using ralsaLio.Constants;
 using ralsaLio.Database.Connections;
 using ralsaLio.Models;
-using ralsaLio.Models.Enums;
 using ralsaLio.Models.Extensions;
 using Velsara.Common.Extensions;
 using Unity;

@@ -4,7 +4,6 @@ using System.Linq.Expressions;
 using ralsaLio.Constants;
 using ralsaLio.Database.Connections;
 using ralsaLio.Models;
-using ralsaLio.Models.Enums;
 using ralsaLio.Models.Extensions;
 using ralsaLio.Utils.Attributes;
 using Velsara.Common.Extensions;
@@ -35,8 +34,8 @@ namespace ralsaLio.Repositories.CompanyDatabase
             return GetQuery(DeletedRecord.Without)
                 .ToList()
                 .Where(i =>
-                    (i.Period == Period.ForeverValid
-                     || (i.Period == Period.ValidinSpecifiedPeriod
+                    (i.Period == (int)NumericalSeriesPeriod.Permament
+                     || (i.Period == (int)NumericalSeriesPeriod.Yearly
                          && i.DateFrom <= date && date <= i.DateTo.GetLastTimeOfDay()))
                     )
                 .ToList();

@@ -80,9 +80,9 @@ namespace ralsaLio.Repositories.CompanyDatabase
         {
             var docsRelations = new List<(string DocumentType, string OperationColumn)>
             {
-                (nameof(Document), nameof(IDocument.Operation)),
+                (nameof(Models.Documents.SaleVoucher.Document), nameof(IDocument.Operation)),
                 (nameof(DelayedDocument), nameof(IDocument.Operation)),
-                (nameof(IssueSlip), nameof(IDocument.Operation))
+                (nameof(Models.Documents.IssueSlip.IssueSlip), nameof(IDocument.Operation))
             };
 
             var deletedOperationsIds = GetQuery(DeletedRecord.Only).ToList().Select(i => i.PhId).ToArray();

@@ -57,8 +57,8 @@ namespace ralsaLio.Repositories.CompanyDatabase
             // By PhId, LIMIT 1 with FirstOrDefault tolerates duplicate PhIds. By Id,
             // SingleOrDefault relies on Id being unique.
             TEntity result = isIdInsteadPhIdUsed ?
-                Connection.Query<TEntity>($"SELECT {nameof(Entity.Id)} FROM {typeof(TEntity).Name} WHERE {nameof(Entity.Id)} = '{entity.Id}';").SingleOrDefault() :
-                Connection.Query<TEntity>($"SELECT {nameof(Entity.Id)} FROM {typeof(TEntity).Name} WHERE {nameof(IPhSync.PhId)} = {entity.PhId} LIMIT 1;").FirstOrDefault();
+                Connection.Query<TEntity>($"SELECT {nameof(EntityBase.Id)} FROM {typeof(TEntity).Name} WHERE {nameof(EntityBase.Id)} = '{entity.Id}';").SingleOrDefault() :
+                Connection.Query<TEntity>($"SELECT {nameof(EntityBase.Id)} FROM {typeof(TEntity).Name} WHERE {nameof(IPhSync.PhId)} = {entity.PhId} LIMIT 1;").FirstOrDefault();
             if (result == null)
                 return Insert(entity);
             else
@@ -134,10 +134,10 @@ namespace ralsaLio.Repositories.CompanyDatabase
         /// </summary>
         /// <returns></returns>
         public List<IdPhIdHolder> GetIdPhIdHoldersOfAllEntities()
-            => Connection.Query<IdPhIdHolder>($"SELECT {nameof(Entity.Id)}, {nameof(IPhSync.PhId)} FROM {typeof(TEntity).Name};");
+            => Connection.Query<IdPhIdHolder>($"SELECT {nameof(EntityBase.Id)}, {nameof(IPhSync.PhId)} FROM {typeof(TEntity).Name};");
 
         /// <inheritdoc cref="IPhSyncRepository{TEntity}.SetAsDeleted" />
         public virtual void SetAsDeleted(Guid id)
-            => Connection.Execute($"UPDATE {typeof(TEntity).Name} SET {nameof(Entity.IsDeleted)} = 1 WHERE {nameof(Entity.Id)} = '{id}';");
+            => Connection.Execute($"UPDATE {typeof(TEntity).Name} SET {nameof(IPhSync.IsDeleted)} = 1 WHERE {nameof(EntityBase.Id)} = '{id}';");
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ralsaLio.Database;
 using ralsaLio.Database.Connections;
-using ralsaLio.Interfaces.Services;
 using ralsaLio.Models;
 using ralsaLio.Models.Extensions;
 using ralsaLio.Models.Helpers;

@@ -5,7 +5,6 @@ using System.Linq.Expressions;
 using System.Threading;
 using ralsaLio.Constants;
 using ralsaLio.Database.Connections;
-using ralsaLio.Extensions;
 using ralsaLio.Models;
 using ralsaLio.Models.Helpers;
 using ralsaLio.Models.QueryParams;
@@ -409,7 +408,7 @@ namespace ralsaLio.Repositories.CompanyDatabase
             // GetChildStockItemsWithSellingPrice.
             string whereExpression = $"WHERE {stockItemToChildTableName}.{nameof(StockItemToStockItemChild.StockItemId)}='{parentStockItemId}' " +
                                                    $"AND {stockItemTableName}.IsDeleted=0 " +
-                                                   $"AND {stockItemTableName}.{nameof(StockItem.Type)}!={(int) StockItemTypeEnum.EventProduct}";
+                                                   $"AND {stockItemTableName}.{nameof(StockItem.Type)}!={(int) StockItemType.EventProduct}";
 
             return Connection.Query<StockItem>(selectExpression + fromExpression + joinExpression + whereExpression);
         }
@@ -608,7 +607,7 @@ namespace ralsaLio.Repositories.CompanyDatabase
                 //Insert ids of stockItems to tmp table
                 foreach (var id in idsOfStockItems)
                 {
-                    Connection.Execute($"INSERT INTO {tmpTableName} ({nameof(GuidHolder.Id)}) VALUES ('{id}');");
+                    Connection.Execute($"INSERT INTO {tmpTableName} ({nameof(EntityBase.Id)}) VALUES ('{id}');");
                 }
 
                 var stockItemRelationTableMapping = Connection.Table<TStockItemRelation>().Table;

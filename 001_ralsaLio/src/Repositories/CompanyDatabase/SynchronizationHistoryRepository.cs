@@ -70,17 +70,17 @@ namespace ralsaLio.Repositories.CompanyDatabase
 
             if (syncType.HasValue)
             {
-                synchronizationHistoryQuery = synchronizationHistoryQuery.Where(sh => sh.SyncType == (int)syncType);
+                synchronizationHistoryQuery = synchronizationHistoryQuery.Where(sh => sh.SyncType == syncType.Value);
             }
 
             if (syncPackageType.HasValue)
             {
-                synchronizationHistoryQuery = synchronizationHistoryQuery.Where(sh => sh.PackageType == (int)syncPackageType);
+                synchronizationHistoryQuery = synchronizationHistoryQuery.Where(sh => sh.PackageType == syncPackageType.Value);
             }
 
             if (agendaType.HasValue)
             {
-                synchronizationHistoryQuery = synchronizationHistoryQuery.Where(sh => sh.Agenda == (int)agendaType);
+                synchronizationHistoryQuery = synchronizationHistoryQuery.Where(sh => sh.Agenda == agendaType.Value);
             }
 
             return synchronizationHistoryQuery;

@@ -140,8 +140,8 @@ namespace ralsaLio.Repositories.CompanyDatabase
 
             var warehouseDivisionRelations = GetWarehouseDivisionRelations();
             var parentChildRelationService = ContainerProvider.Resolve<IParentChildRelationService>();
-            var topParentWarehouseDivisionRelations = parentChildRelationService.GetTopParents(warehouseDivisionRelations);
-            var childWarehouseDivisionRelations = parentChildRelationService.GetChilds(warehouseDivisionRelations);
+            var topParentWarehouseDivisionRelations = parentChildRelationService.GetTopParents(warehouseDivisionRelations, null);
+            var childWarehouseDivisionRelations = parentChildRelationService.GetChilds(warehouseDivisionRelations, null);
             var parentChildDictionary = parentChildRelationService.GetEntityIdToTopParentIdDictionary(childWarehouseDivisionRelations, topParentWarehouseDivisionRelations);
 
             foreach (var warehouseDivisionRelation in topParentWarehouseDivisionRelations)

@@ -64,8 +64,8 @@ namespace ralsaLio.Services.ActionSheets
             if (RalsaLioEetClient.IsEetUsed(document.Date))
             {
                 if (document.EetStatus.In(SaleVoucherRepository.EetStatusesSentToEet) ||
-                    (document.EetStatus == DocumentEetStatusEnum.NotSent &&
-                     (document.PhSyncStatus == DocumentPhSyncStatusEnum.NotSent ||
+                    (document.EetStatus == DocumentEetStatusEnum.DoNotSend &&
+                     (document.PhSyncStatus == SyncStatusEnum.NotSynchronized ||
                       Settings.SyncType == SyncTypeEnum.MPohoda)))
                 {
                     if (document.PaymentTerminalStatus.In(SaleVoucherRepository.EetPaymentTerminalStatuses))
@@ -92,7 +92,7 @@ namespace ralsaLio.Services.ActionSheets
 
             // Confirmation is asked only for a first send; resending documents in other states
             // goes ahead without a prompt.
-            if (document.EetStatus == DocumentEetStatusEnum.NotSent)
+            if (document.EetStatus == DocumentEetStatusEnum.DoNotSend)
             {
                 if (!await DependencyService.Get<IDialogService>()
                     .ShowDialogAsync(Strings.EetSendDialog, Strings.DoYouWantToSendDocumentToEet,

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Prism.Commands;
 using Prism.Navigation;
-using Velsara.Calculations.Utils;
 using ralsaLio.Constants;
 using ralsaLio.Events;
 using ralsaLio.Models.DocumentFilters;

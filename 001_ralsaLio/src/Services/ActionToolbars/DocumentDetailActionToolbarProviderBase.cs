@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Prism.Commands;
 using Prism.Navigation;
 using Velsara.Common.Extensions;
-using ralsaLio.Extensions;
 using ralsaLio.Models.Documents;
 using ralsaLio.Providers;
 using ralsaLio.Repositories.CompanyDatabase.Documents;

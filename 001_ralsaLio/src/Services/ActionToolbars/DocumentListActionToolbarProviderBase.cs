@@ -9,7 +9,6 @@ using ralsaLio.Constants;
 using ralsaLio.Events;
 using ralsaLio.Events.Payloads;
 using ralsaLio.Exceptions;
-using ralsaLio.Extensions;
 using ralsaLio.Models.DocumentFilters;
 using ralsaLio.Models.Documents;
 using ralsaLio.Providers;

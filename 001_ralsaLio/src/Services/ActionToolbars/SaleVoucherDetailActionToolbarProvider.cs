@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using ralsaLio.Api;
-using ralsaLio.Api.Enums;
 using ralsaLio.Api.Services;
 using ralsaLio.Api.Services.DocumentManagers;
 using ralsaLio.Constants;
@@ -63,8 +62,8 @@ namespace ralsaLio.Services.ActionToolbars
             if (!Document.EetStatus.In(SaleVoucherRepository.EetStatusesSentToEet))
             {
                 // A receipt outside the sent-to-EET statuses may still be sent only when it is
-                // NonEet and either not yet synced (PhSyncStatus 0) or the sync type is MPohoda.
-                if (Document.EetStatus != DocumentEetStatusEnum.NonEet || Document.PhSyncStatus != 0 && CompanyCacheProvider.Settings.SyncType != SyncTypeEnum.MPohoda)
+                // DoNotSend and either not yet synced (PhSyncStatus 0) or the sync type is MPohoda.
+                if (Document.EetStatus != DocumentEetStatusEnum.DoNotSend || Document.PhSyncStatus != 0 && CompanyCacheProvider.Settings.SyncType != SyncTypeEnum.MPohoda)
                 {
                     return false;
                 }
@@ -87,7 +86,7 @@ namespace ralsaLio.Services.ActionToolbars
         private async void ExecuteSendDocument()
         {
             //Confirm send document
-            if (Document.EetStatus == DocumentEetStatusEnum.NonEet)
+            if (Document.EetStatus == DocumentEetStatusEnum.DoNotSend)
             {
                 bool confirmResult = await DependencyService.Get<IDialogService>().ShowDialogAsync(Strings.EetSendDialog, Strings.DoYouWantToSendDocumentToEet, Strings.Yes, Strings.No);
                 if (!confirmResult)

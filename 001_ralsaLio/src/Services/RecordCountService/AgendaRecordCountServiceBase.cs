@@ -12,7 +12,6 @@ using ralsaLio.Repositories.CompanyDatabase;
 using ralsaLio.Resources;
 using ralsaLio.Utils;
 using ralsaLio.Utils.Attributes;
-using ralsaLio.Validation.Rules.Types;
 using ralsaLio.ViewModels.Helpers;
 using Xamarin.Forms;
 

@@ -3,7 +3,6 @@ namespace ralsaLio.Services.Reports;
 using System.Collections.Generic;
 using Models.DocumentFilters;
 using Models.Documents;
-using Models.DocumentItems;
 using Models.GridRows.GridRowEntities;
 using Providers;
 using Repositories.CompanyDatabase.Documents;

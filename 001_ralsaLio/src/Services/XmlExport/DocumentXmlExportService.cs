@@ -2,7 +2,6 @@ using ralsaLio.Models.Documents;
 using ralsaLio.Providers;
 using ralsaLio.Utils;
 using ralsaLio.Utils.Attributes;
-using ralsaLio.Utils.Interfaces;
 using ralsaLio.Xml.SerializationServices.Documents;
 using Velsara.Common.Extensions;
 using System;

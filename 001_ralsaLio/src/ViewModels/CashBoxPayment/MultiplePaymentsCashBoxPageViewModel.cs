@@ -37,7 +37,7 @@ namespace ralsaLio.ViewModels.CashBoxPayment
     public abstract class MultiplePaymentsCashBoxPageViewModel<TDocument, TDocumentItem, TDocumentRepository, TDocumentCreatedEventParams>
         : CashBoxPaymentPageViewModelBase<TDocument, TDocumentItem, TDocumentRepository, TDocumentCreatedEventParams>, IMultiplePaymentsCashBoxPageViewModel, IViewModelWithEditedPayment
         where TDocument : DocumentWithMultiplePaymentsBase<TDocumentItem>, IEetDocument, new()
-        where TDocumentItem : SaleVoucher.DocumentItem, new()
+        where TDocumentItem : Models.Documents.SaleVoucher.DocumentItem, new()
         where TDocumentRepository : Repositories.CompanyDatabase.Documents.DocumentRepositoryBase<TDocument, TDocumentItem>
         where TDocumentCreatedEventParams : AppCenterDocumentCreatedEventParamsBase<TDocument, TDocumentItem>
     {
@@ -486,7 +486,7 @@ namespace ralsaLio.ViewModels.CashBoxPayment
         {
             // Payments already processed or preauthorized, and payments finished manually, are
             // never sent to the terminal again.
-            if (payment.PaymentTerminalStatus.In(PaymentTerminalStatusEnum.PROCESSED, PaymentTerminalStatusEnum.PREAUTHORIZED)
+            if (payment.PaymentTerminalStatus.In(PaymentTerminalStatusEnum.Success, PaymentTerminalStatusEnum.PreAuthorized)
                 || payment.IsManualPaymentTerminalFinishActive)
             {
                 return;
@@ -494,12 +494,12 @@ namespace ralsaLio.ViewModels.CashBoxPayment
 
             var statusAndAccounting = PaymentTerminalHelper.GetPaymentTerminalStatusAndAccounting(payment, PaymentMethods, Settings, Company);
             payment.PaymentTerminalStatus = statusAndAccounting.newPaymentTerminalStatus;
-            if (payment.PaymentTerminalStatus == PaymentTerminalStatusEnum.TO_BE_CONFIRMED)
+            if (payment.PaymentTerminalStatus == PaymentTerminalStatusEnum.Waiting)
             {
                 payment.PaymentTerminalStatus = await PaymentTerminalHelper.ConfirmPaymentTerminalRequest(payment, Settings.TerminalPaymentConfirmation);
             }
 
-            if (payment.PaymentTerminalStatus == PaymentTerminalStatusEnum.TO_PROCESS)
+            if (payment.PaymentTerminalStatus == PaymentTerminalStatusEnum.InProgress)
             {
                 // payment status is later changed during terminal processing, so we need to save the status now.
                 var saveDocumentResult = await ResolvePaymentTerminalStatusChange(payment);
@@ -553,7 +553,7 @@ namespace ralsaLio.ViewModels.CashBoxPayment
 
         private async Task ProcessCompletionOfPreauthorizationOnTerminal(GridDocumentPayment payment)
         {
-            if (payment.PaymentTerminalStatus != PaymentTerminalStatusEnum.PREAUTHORIZED)
+            if (payment.PaymentTerminalStatus != PaymentTerminalStatusEnum.PreAuthorized)
             {
                 return;
             }
@@ -821,7 +821,7 @@ namespace ralsaLio.ViewModels.CashBoxPayment
         private List<GridDocumentPayment> GetWaitingAutomaticTerminalPayments()
         {
             bool IsWaitingAutomaticTerminalPayment(GridDocumentPayment payment)
-                        => payment.PaymentTerminalStatus == PaymentTerminalStatusEnum.TO_BE_CONFIRMED && !payment.IsManualPaymentTerminalFinishActive;
+                        => payment.PaymentTerminalStatus == PaymentTerminalStatusEnum.Waiting && !payment.IsManualPaymentTerminalFinishActive;
 
             return GetWaitingTerminalPayments(IsWaitingAutomaticTerminalPayment);
         }
@@ -857,7 +857,7 @@ namespace ralsaLio.ViewModels.CashBoxPayment
         private List<GridDocumentPayment> GetPreauthorizedTerminalPayments()
         {
             return DocumentPayments
-                .Where(payment => payment.PaymentTerminalStatus == PaymentTerminalStatusEnum.PREAUTHORIZED)
+                .Where(payment => payment.PaymentTerminalStatus == PaymentTerminalStatusEnum.PreAuthorized)
                 .ToList();
         }
 
@@ -1158,7 +1158,7 @@ namespace ralsaLio.ViewModels.CashBoxPayment
                     // preauthorized, so the same card method can be used for several terminal
                     // payments. Other methods are offered only if unused, or if they are the
                     // method of the payment being edited.
-                    if (paymentMethod.PaymentType == PaymentType.creditCard && DocumentPayments.Count(i => i.PaymentMethodId == paymentMethod.Id && i.PaymentTerminalStatus.NotIn(PaymentTerminalStatusEnum.PROCESSED, PaymentTerminalStatusEnum.PREAUTHORIZED)) == 0)
+                    if (paymentMethod.PaymentType == PaymentType.creditCard && DocumentPayments.Count(i => i.PaymentMethodId == paymentMethod.Id && i.PaymentTerminalStatus.NotIn(PaymentTerminalStatusEnum.Success, PaymentTerminalStatusEnum.PreAuthorized)) == 0)
                     {
                         methods.Add(paymentMethod);
                     }

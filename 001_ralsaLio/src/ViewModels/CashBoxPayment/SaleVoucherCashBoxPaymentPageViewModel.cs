@@ -4,16 +4,12 @@ using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
-using ralsaLio.Api.DataContracts.Constants;
-using ralsaLio.Api.Interfaces.Managers;
 using ralsaLio.Api.Services.DocumentManagers;
 using ralsaLio.AppCenter.Params.Event.DocumentCreatedEvent;
 using ralsaLio.AppProperties;
 using ralsaLio.Constants;
 using ralsaLio.Converters;
 using ralsaLio.Eet;
-using ralsaLio.Enums;
-using ralsaLio.Factories.Comparers.DocumentComparers;
 using ralsaLio.Factories.DocumentConversions;
 using ralsaLio.Models;
 using ralsaLio.Models.Documents.IssueSlip;
@@ -53,8 +49,8 @@ namespace ralsaLio.ViewModels.CashBoxPayment
         /// </summary>
         public override bool IsChangeToOtherDocumentSupported =>
             Settings.CanCreateIssueSlipSecured && !IsDocumentInDb &&
-            (DocumentPayments?.All(x => x.PaymentTerminalStatus.In(PaymentTerminalStatusEnum.NotUsed,
-                PaymentTerminalStatusEnum.Accepted)) ?? true);
+            (DocumentPayments?.All(x => x.PaymentTerminalStatus.In(PaymentTerminalStatusEnum.DoNotSend,
+                PaymentTerminalStatusEnum.Success)) ?? true);
 
         protected override string OtherDocumentNavigationName => "IssueSlipCashBoxPaymentPage";
 

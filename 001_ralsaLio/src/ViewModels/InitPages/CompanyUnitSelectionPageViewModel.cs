@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Prism.Commands;
 using Prism.Navigation;
 using Velsara.Common.Constants.Enums;
-using ralsaLio.Helpers.Licence;
 using ralsaLio.Models.GlobalDatabase.Tables;
 using ralsaLio.Navigation;
 using ralsaLio.Providers;

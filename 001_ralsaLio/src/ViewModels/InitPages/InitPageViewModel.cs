@@ -23,8 +23,6 @@ using ralsaLio.MultiUnitSupport.Results;
 using ralsaLio.Navigation;
 using ralsaLio.Providers;
 using ralsaLio.Repositories.CompanyDatabase;
-using ralsaLio.Repositories.CompanyDatabase.Common;
-using ralsaLio.Repositories.MainDatabase;
 using ralsaLio.Resources;
 using ralsaLio.Services;
 using ralsaLio.Services.Restore;
@@ -89,6 +87,8 @@ namespace ralsaLio.ViewModels.InitPages
         public IApiAuthenticationService AuthenticationService => _authenticationService ?? (_authenticationService = ContainerProvider.Resolve<IApiAuthenticationService>());
         public ILinkCommandProvider LinkCommandProvider => _linkCommandProvider ?? (_linkCommandProvider = ContainerProvider.Resolve<ILinkCommandProvider>());
         private SettingsRepository SettingsRepository => _settingsRepository ?? (_settingsRepository = ContainerProvider.Resolve<SettingsRepository>());
+
+        private ResultMessage ResultMessage { get; } = new ResultMessage();
 
         #endregion
         

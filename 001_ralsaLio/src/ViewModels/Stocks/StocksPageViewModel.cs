@@ -6,7 +6,6 @@ using ralsaLio.Events;
 using ralsaLio.Providers;
 using ralsaLio.Repositories.CompanyDatabase;
 using ralsaLio.ViewModels.Stocks.Tabs;
-using mKaus.ViewModels.Base.PageTabs;
 
 namespace ralsaLio.ViewModels.Stocks
 {

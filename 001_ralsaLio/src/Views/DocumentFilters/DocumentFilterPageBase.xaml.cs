@@ -33,7 +33,7 @@ namespace ralsaLio.Views.DocumentFilters
         {
             InitializeComponent();
             UnfocusCommand = new DelegateCommand(ExecuteUnfocusCommand);
-            SetBinding(UnfocusCommandProperty, nameof(UnfocusCommand), BindingMode.OneWayToSource);
+            this.SetBinding(UnfocusCommandProperty, nameof(UnfocusCommand), BindingMode.OneWayToSource);
         }
 
         private void ExecuteUnfocusCommand()

@@ -51,7 +51,7 @@ namespace ralsaLio.Views.Hardware
 
             // No source is given, so this binds through BindingContext to the autowired view
             // model's property of the same name.
-            SetBinding(HardwareSettingsInvalidValueProperty, nameof(HardwareSettingsInvalidValue));
+            this.SetBinding(HardwareSettingsInvalidValueProperty, nameof(HardwareSettingsInvalidValue));
         }
 
         #endregion

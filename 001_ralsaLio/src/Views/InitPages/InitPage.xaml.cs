@@ -13,9 +13,9 @@ namespace ralsaLio.Views.InitPages
     public partial class InitPage : InitPageBase, IClearInstance
     {
         /// <summary>
-        /// Defaults to SetFirstForm, so the layout code runs before any binding value arrives.
+        /// Defaults to SyncTypeSelection, so the layout code runs before any binding value arrives.
         /// </summary>
-        private static readonly BindableProperty InitPageFormProperty = BindableProperty.Create(propertyName: nameof(InitPageForm), declaringType: typeof(InitPage), returnType: typeof(InitPageFormEnum), defaultValue: InitPageFormEnum.SetFirstForm, propertyChanged: OnInitPageFormPropertyChanged);
+        private static readonly BindableProperty InitPageFormProperty = BindableProperty.Create(propertyName: nameof(InitPageForm), declaringType: typeof(InitPage), returnType: typeof(InitPageFormEnum), defaultValue: InitPageFormEnum.SyncTypeSelection, propertyChanged: OnInitPageFormPropertyChanged);
         private InitPageFormEnum InitPageForm
         {
             get { return (InitPageFormEnum)GetValue(InitPageFormProperty); }
@@ -23,14 +23,14 @@ namespace ralsaLio.Views.InitPages
         }
 
         /// <summary>
-        /// Only SetFirstForm triggers a layout pass; other values leave the current arrangement
+        /// Only SyncTypeSelection triggers a layout pass; other values leave the current arrangement
         /// untouched.
         /// </summary>
         private static void OnInitPageFormPropertyChanged(BindableObject bindable, object oldvalue, object newvalue)
         {
             switch ((InitPageFormEnum)newvalue)
             {
-                case InitPageFormEnum.SetFirstForm:
+                case InitPageFormEnum.SyncTypeSelection:
                     ((InitPage)bindable).SetFirstPage();
                     break;
             }
@@ -42,7 +42,7 @@ namespace ralsaLio.Views.InitPages
             PageLayout.SizeChanged += OnPageLayoutSizeChanged;
             // One-way binding to the view model's InitPageForm; every change goes through
             // OnInitPageFormPropertyChanged.
-            SetBinding(InitPageFormProperty, nameof(InitPageForm), BindingMode.OneWay);
+            this.SetBinding(InitPageFormProperty, nameof(InitPageForm), BindingMode.OneWay);
         }
 
         /// <summary>
@@ -55,11 +55,11 @@ namespace ralsaLio.Views.InitPages
         }
 
         /// <summary>
-        /// Does nothing unless SetFirstForm is the active form.
+        /// Does nothing unless SyncTypeSelection is the active form.
         /// </summary>
         private void SetFirstPage()
         {
-            if (InitPageForm == InitPageFormEnum.SetFirstForm)
+            if (InitPageForm == InitPageFormEnum.SyncTypeSelection)
             {
                 // Both definition lists are rebuilt on every call, so the grid never keeps rows or
                 // columns from the previous orientation.

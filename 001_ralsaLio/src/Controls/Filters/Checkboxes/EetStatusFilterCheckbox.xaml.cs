@@ -1,5 +1,4 @@
 using ralsaLio.Converters;
-using ralsaLio.Pages;
 using Xamarin.Forms;
 
 namespace ralsaLio.Controls.Filters.Checkboxes

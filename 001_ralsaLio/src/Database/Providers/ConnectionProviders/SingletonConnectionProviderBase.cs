@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
-using ralsaLio.Database.Extensions;
 using ralsaLio.Migration.Metadata;
 using ralsaLio.Models.Attributtes;
 using ralsaLio.Providers;

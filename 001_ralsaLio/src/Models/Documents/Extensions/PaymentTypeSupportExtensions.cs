@@ -12,7 +12,7 @@ namespace ralsaLio.Models.Documents.Extensions
         public static void UpdateDocumentRoundingByPaymentMethod(this IPaymentTypeSupport paymentTypeSupport, IRoundable roundable)
         {
             bool isCashPaymentType = paymentTypeSupport.PaymentType.HasValue && PaymentMethodHelper.IsCashPaymentType(paymentTypeSupport.PaymentType.Value);
-            roundable.RoundingDocument = isCashPaymentType ? RoundingDocumentType.RoundToInteger : RoundingDocumentType.None;
+            roundable.RoundingDocument = isCashPaymentType ? RoundingDocumentType.Math2One : RoundingDocumentType.None;
         }
     }
 }

@@ -8,7 +8,6 @@ using ralsaLio.Models.Documents.Extensions;
 using ralsaLio.Models.Extensions;
 using ralsaLio.Models.Helpers;
 using ralsaLio.Models.Interfaces;
-using ralsaLio.Models.Interfaces.Eet;
 using ralsaLio.Providers;
 using ralsaLio.Services;
 using ralsaLio.Utils;

@@ -105,7 +105,7 @@ namespace ralsaLio.Models.Documents.SaleVoucher
             // Items without a template type, or with any other type, are left unchanged.
             if (ItemTemplateType.HasValue)
             {
-                if (ItemTemplateType.Value.In(Api.ItemTemplateType.Suite, Api.ItemTemplateType.Complet))
+                if (ItemTemplateType.Value.In((int)Constants.StockItemType.Suite, (int)Constants.StockItemType.Complet))
                 {
                     // Suite and complet lines keep their text but carry no price, VAT or stock
                     // effect.

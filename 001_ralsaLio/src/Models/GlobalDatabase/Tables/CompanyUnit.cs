@@ -2,7 +2,6 @@ using AutoMapper;
 using ralsaLio.Constants;
 using ralsaLio.Database.Attributes;
 using ralsaLio.Models;
-using ralsaLio.Models.GlobalDatabase.MemoryTables;
 using ralsaLio.Providers;
 using ralsaLio.Repositories.GlobalDatabase;
 using ralsaLio.Resources;

@@ -63,7 +63,7 @@ namespace ralsaLio.Models.PrintContainers.Documents
                 case PayerType.VatPayer:
                     canPrintWithVat = true;
                     break;
-                case PayerType.VatNonPayer:
+                case PayerType.NonVatPayer:
                     // An empty item list yields false here, so a non-payer with no items prints
                     // without VAT columns.
                     canPrintWithVat = Document.Items.Any(i => i.VatRate != 0);
@@ -109,9 +109,7 @@ namespace ralsaLio.Models.PrintContainers.Documents
                 return null;
             }
             var paymentMethodService = ContainerProvider.Resolve<PaymentMethodService>();
-            // download: false reads only what is already stored locally, so PDF generation does
-            // not fetch payment methods.
-            var paymentMethods = paymentMethodService.GetAll(DeletedRecord.Without, download: false).ToList();
+            var paymentMethods = paymentMethodService.GetAll(DeletedRecord.Without).ToList();
             if (paymentMethods.IsNullOrEmpty())
             {
                 return null;

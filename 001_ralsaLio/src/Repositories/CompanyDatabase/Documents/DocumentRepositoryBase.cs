@@ -431,12 +431,12 @@ namespace ralsaLio.Repositories.CompanyDatabase.Documents
         public override void Delete(Guid id)
         {
             // Sums the sold quantity per stock item across this document's lines, skipping lines
-            // without an item template and label lines. Several lines of the same template are
+            // without an item template and text lines. Several lines of the same template are
             // summed into one entry, so two lines of 2 and 3 pieces return 5 to stock.
             var quantities = Connection.Table<TDocumentItem>()
                 .Where(i => i.MasterId == id
                     && i.ItemTemplateId != default(Guid?)
-                    && i.ItemTemplateType != (int)eShopItemTemplateType.Label)
+                    && i.ItemTemplateType != (int)StockItemType.Text)
                 .GroupBy(i => i.ItemTemplateId)
                 .ToDictionary(i => i.Key.Value, i => i.Sum(j => j.Quantity));
 
@@ -497,7 +497,7 @@ namespace ralsaLio.Repositories.CompanyDatabase.Documents
                     .Query<TDocumentItem>("SELECT di.Id, di.ItemTemplateId, di.ItemTemplateType, di.Quantity FROM DeletingDocumentTemp AS d" +
                         $" INNER JOIN {typeof(TDocumentItem).Name} AS di ON di.MasterId = d.Id;")
                     .Where(i => i.ItemTemplateId.HasValue
-                        && i.ItemTemplateType != (int)eShopItemTemplateType.Label)
+                        && i.ItemTemplateType != (int)StockItemType.Text)
                     .GroupBy(i => i.ItemTemplateId)
                     .ToDictionary(i => i.Key.Value, i => i.Sum(j => j.Quantity));
                 // Summed quantities go through a temp table so the new stock values can be

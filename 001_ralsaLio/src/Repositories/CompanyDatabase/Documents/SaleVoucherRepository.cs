@@ -80,7 +80,7 @@ namespace ralsaLio.Repositories.CompanyDatabase.Documents
         /// <summary>
         /// Platební terminálové stavy pro export (obsahuje i stavy, které zajišťují, že doklad nebude iniciovat vznik fronty).
         /// </summary>
-        private static List<PaymentTerminalStatusEnum> ExportedPaymentTerminalStatuses => new List<PaymentTerminalStatusEnum> { PaymentTerminalStatusEnum.NonTerminalPayment, PaymentTerminalStatusEnum.Paid, PaymentTerminalStatusEnum.NonTerminalPayment_PaymentStatusNotApplicable, PaymentTerminalStatusEnum.Paid_PaymentStatusNotApplicable };
+        private static List<PaymentTerminalStatusEnum> ExportedPaymentTerminalStatuses => new List<PaymentTerminalStatusEnum> { PaymentTerminalStatusEnum.DoNotSend, PaymentTerminalStatusEnum.Success, PaymentTerminalStatusEnum.DoNotSend, PaymentTerminalStatusEnum.SuccessByUser };
 
         /// <summary>
         /// Platební terminálové stavy pro EET.
@@ -333,7 +333,7 @@ namespace ralsaLio.Repositories.CompanyDatabase.Documents
             // its last sync (EetSendingDate is later than PhSyncDate).
             IEnumerable<Document> documentsToSynchronizeBecauseOfDifferentStatus = GetAllWithItemsAndPayments(EetStatusExportWhereExpression, null, null).Where(i =>
                 PhSyncStatusMPhSynchronizationFilter(i)
-                || i.EetSendingDate.CompareTo(i.PhSyncDate) > 0);
+                || Nullable.Compare(i.EetSendingDate, i.PhSyncDate) > 0);
 
             return documentsToSynchronizeBecauseOfDifferentStatus;
         }
@@ -378,7 +378,7 @@ namespace ralsaLio.Repositories.CompanyDatabase.Documents
 
             // A receipt left out for both reasons appears in both lists, so the Ids are made
             // distinct first. For example, lists of 3 and 2 that share one Id give 4.
-            return notIncludedBusedOnBasicFilters.Concat(notIncludedBusedOnPaymentTerminalStatus).Distinct(i => i.Id).Count();
+            return notIncludedBusedOnBasicFilters.Concat(notIncludedBusedOnPaymentTerminalStatus).Select(i => i.Id).Distinct().Count();
         }
 
         /// <summary>
@@ -448,8 +448,8 @@ namespace ralsaLio.Repositories.CompanyDatabase.Documents
         /// <returns>Existuje doklad s EET</returns>
         public bool ExistsAnyDocumentWithEet()
         {
-            // Undefined and DoNotEnter both mean the receipt never took part in EET.
-            return GetQuery().Any(i => i.EetStatus != DocumentEetStatusEnum.Undefined && i.EetStatus != DocumentEetStatusEnum.DoNotEnter);
+            // DoNotSend and DoNotEnter both mean the receipt never took part in EET.
+            return GetQuery().Any(i => i.EetStatus != DocumentEetStatusEnum.DoNotSend && i.EetStatus != DocumentEetStatusEnum.DoNotEnter);
         }
 
         public override void DeleteWithCheck(Guid id, bool checkCanDelete = true)

@@ -17,9 +17,7 @@ using ralsaLio.Constants;
 using ralsaLio.Events;
 using ralsaLio.Events.WeakEvents;
 using ralsaLio.Eet;
-using ralsaLio.Localization;
 using ralsaLio.Models;
-using ralsaLio.Models.DocumentRecapitulations;
 using ralsaLio.Models.Documents.SaleVoucher;
 using ralsaLio.Models.Extensions;
 
@@ -85,7 +83,7 @@ namespace ralsaLio.ViewModels.DocumentDetails.SaleVoucherDetail
                     // Subscription goes through a weak reference so the document does not keep
                     // this view model alive. The handler on the previous document is not removed
                     // here.
-                    document.PropertyChanged += WeakRefEventAggregator.AddHandler(document, documentPropertyChangedAction);
+                    document.PropertyChanged += WeakRefEventAggregator.AddHandler<System.ComponentModel.PropertyChangedEventHandler>(document, documentPropertyChangedAction);
                 }
 
                 RaisePropertyChanged();
@@ -503,7 +501,7 @@ namespace ralsaLio.ViewModels.DocumentDetails.SaleVoucherDetail
                     if (removePaymentFromTerminal)
                     {
                         // Deleting the payment from the payment terminal
-                        await SetPaymentTerminalStatus(PaymentTerminalStatusEnum.None, null, false);
+                        await SetPaymentTerminalStatus(PaymentTerminalStatusEnum.DoNotSend, null, false);
                     }
                     else
                     {

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using ralsaLio.Api.Services;
-using ralsaLio.Common.Interfaces;
 using ralsaLio.Constants;
 using ralsaLio.Events;
 using ralsaLio.Events.WeakEvents;
@@ -25,10 +24,8 @@ using Velsara.Common.Extensions;
 using Velsara.Common.Services;
 using Velsara.Common.Util;
 using Velsara.Print.Constants;
-using Velsara.Print.Factories;
 using Velsara.Print.Interfaces;
 using Velsara.Print.Models;
-using Velsara.Print.Services;
 using Velsara.Print.Utils;
 using Xamarin.Forms;
 using IApplicationService = ralsaLio.Services.IApplicationService;
@@ -345,14 +342,13 @@ namespace ralsaLio.ViewModels.Hardware.Details
             {
                 if (!NetValidationUtils.IsIpAdress(Printer.Ip))
                 {
-                    message = message.ExtendText(
-                        string.Format(global::Velsara.Print.Resources.Strings.WrongFormatOfPrinterIp, Printer.Ip),
-                        lines: 1);
+                    message.ExtendText(
+                        string.Format(global::Velsara.Print.Resources.Strings.WrongFormatOfPrinterIp, Printer.Ip));
                     invalidValue |= HardwareSettingsInvalidValue.SelectedPrinterIp;
                 }
                 if (!NetValidationUtils.IsPort(Printer.TcpPort))
                 {
-                    message = message.ExtendText(Strings.PrinterTcpPortOutOfRange, lines: 1);
+                    message.ExtendText(Strings.PrinterTcpPortOutOfRange);
                     invalidValue |= HardwareSettingsInvalidValue.SelectedPrinterTcpPort;
                 }
             }
@@ -370,24 +366,24 @@ namespace ralsaLio.ViewModels.Hardware.Details
             {
                 if (string.IsNullOrWhiteSpace(Printer.SmbServer))
                 {
-                    message = message.ExtendText(Strings.EnterPrintServer, lines: 1);
+                    message.ExtendText(Strings.EnterPrintServer);
                     invalidValue |= HardwareSettingsInvalidValue.SelectedPrinterSmbServer;
                 }
                 if (string.IsNullOrWhiteSpace(Printer.SmbShare))
                 {
-                    message = message.ExtendText(Strings.EnterShareName, lines: 1);
+                    message.ExtendText(Strings.EnterShareName);
                     invalidValue |= HardwareSettingsInvalidValue.SelectedPrinterSmbShare;
                 }
                 if (!string.IsNullOrWhiteSpace(Printer.SmbDomain) &&
                     string.IsNullOrWhiteSpace(Printer.SmbUser))
                 {
-                    message = message.ExtendText(Strings.IfDomainThenUserName, lines: 1);
+                    message.ExtendText(Strings.IfDomainThenUserName);
                     invalidValue |= HardwareSettingsInvalidValue.SelectedPrinterSmbUser;
                 }
                 if (!string.IsNullOrWhiteSpace(Printer.SmbPassword) &&
                     string.IsNullOrWhiteSpace(Printer.SmbUser))
                 {
-                    message = message.ExtendText(Strings.IfPasswordThenUserName, lines: 1);
+                    message.ExtendText(Strings.IfPasswordThenUserName);
                     invalidValue |= HardwareSettingsInvalidValue.SelectedPrinterSmbUser;
                 }
             }

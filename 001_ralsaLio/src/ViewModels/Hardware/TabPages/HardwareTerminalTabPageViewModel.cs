@@ -13,6 +13,7 @@ using ralsaLio.ViewModels.Attributes;
 using ralsaLio.ViewModels.BaseViewModels;
 using ralsaLio.Views.Hardware.Tabs;
 using Prism.Commands;
+using Velsara.Common.Extensions;
 using Velsara.Common.Services;
 using Velsara.Eet;
 using Velsara.Terminals;

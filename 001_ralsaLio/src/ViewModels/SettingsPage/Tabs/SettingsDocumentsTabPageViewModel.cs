@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using ralsaLio.Constants;
 using ralsaLio.Events;
 using ralsaLio.Models;
-using ralsaLio.Models.Comparers;
 using ralsaLio.Providers;
 using ralsaLio.Repositories.CompanyDatabase;
 using ralsaLio.Resources;

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using ralsaLio.Constants;
 using ralsaLio.Eet;
 using ralsaLio.Exceptions;
+using ralsaLio.Models;
 using ralsaLio.Providers;
 using ralsaLio.Repositories.CompanyDatabase.Documents;
 using ralsaLio.Resources;

@@ -2,7 +2,6 @@ using Prism.Events;
 using Prism.Navigation;
 using ralsaLio.Constants;
 using ralsaLio.Resources;
-using ralsaLio.RestAPI.SynchronizationTypeSelection;
 using ralsaLio.Utils;
 using ralsaLio.ViewModels.Attributes;
 using ralsaLio.ViewModels.BaseViewModels;

@@ -7,22 +7,15 @@ using System.Threading.Tasks;
 using ralsaLio.Constants;
 using Xamarin.Essentials;
 using ralsaLio.Utils;
-using ralsaLio.Xml.DocumentsExport;
 using ralsaLio.Services;
 using Xamarin.Forms;
 using ralsaLio.Resources;
 using ralsaLio.Repositories;
-using Velsara.Common.Helpers;
 using ralsaLio.SecureStorage;
-using ralsaLio.RestApi.Client;
-using ralsaLio.RestAPI.SynchronizationTypeSelection;
-using ralsaLio.UseCases;
-using ralsaLio.RestAPI;
 using ralsaLio.Providers;
 using Velsara.Common.Extensions;
 using ralsaLio.Xml;
 using Velsara.Common.Services;
-using ralsaLio.AppNavigation;
 using ralsaLio.MultiUnitSupport;
 
 namespace ralsaLio.ViewModels.SettingsPage.Tabs

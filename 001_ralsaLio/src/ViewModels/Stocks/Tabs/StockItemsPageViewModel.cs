@@ -11,7 +11,6 @@ using ralsaLio.Services;
 using ralsaLio.Utils;
 using ralsaLio.ViewModels.Attributes;
 using ralsaLio.Views.Stocks.Tabs;
-using mKaus.ViewModels.Base.PageTabs;
 using Prism.Commands;
 using Prism.Navigation;
 using System;

@@ -8,7 +8,6 @@ using ralsaLio.Utils;
 using ralsaLio.ViewModels.Attributes;
 using ralsaLio.ViewModels.BaseViewModels;
 using ralsaLio.Views.Stocks.Tabs;
-using mKaus.ViewModels.Base.PageTabs;
 using Prism.Commands;
 using System.Collections.Generic;
 using System.Linq;

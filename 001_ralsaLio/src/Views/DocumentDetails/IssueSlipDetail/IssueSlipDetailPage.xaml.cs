@@ -32,7 +32,7 @@ namespace ralsaLio.Views.DocumentDetails.IssueSlipDetail
             // Assumes BindingContext already holds an IssueSlipDetailPageViewModel here; otherwise
             // viewModel is null and the tab setup below throws.
             viewModel = BindingContext as IssueSlipDetailPageViewModel;
-            SetBinding(IsVatPageVisibleProperty, nameof(viewModel.IsVatRecapitulationVisible), BindingMode.OneWay);
+            this.SetBinding(IsVatPageVisibleProperty, nameof(viewModel.IsVatRecapitulationVisible), BindingMode.OneWay);
 
             Children.Add(new IssueSlipHeaderPage {BindingContext = viewModel.IssueSlipHeaderPageViewModel});
             Children.Add(new IssueSlipItemsPage {BindingContext = viewModel.IssueSlipItemsPageViewModel});

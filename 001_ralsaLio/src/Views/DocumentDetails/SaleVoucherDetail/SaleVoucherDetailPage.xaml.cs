@@ -162,11 +162,11 @@ namespace ralsaLio.Views.DocumentDetails.SaleVoucherDetail
 
 			// Each binding is TwoWay, so a value the page sets here is written back to the view
 			// model property of the same path.
-			SetBinding(IsEetTabActiveProperty, "ShowDetailWithTabEet", BindingMode.TwoWay);
-			SetBinding(ShowEetTabProperty, "ShowEetTab", BindingMode.TwoWay);
-			SetBinding(IsVatPageVisibleProperty, "IsVatRecapitulationVisible", BindingMode.TwoWay);
-			SetBinding(IsItemPageVisibleProperty, "IsItemPageVisible", BindingMode.TwoWay);
-			SetBinding(IsEetPageVisibleProperty, "IsEetPageVisible", BindingMode.TwoWay);
+			this.SetBinding(IsEetTabActiveProperty, "ShowDetailWithTabEet", BindingMode.TwoWay);
+			this.SetBinding(ShowEetTabProperty, "ShowEetTab", BindingMode.TwoWay);
+			this.SetBinding(IsVatPageVisibleProperty, "IsVatRecapitulationVisible", BindingMode.TwoWay);
+			this.SetBinding(IsItemPageVisibleProperty, "IsItemPageVisible", BindingMode.TwoWay);
+			this.SetBinding(IsEetPageVisibleProperty, "IsEetPageVisible", BindingMode.TwoWay);
 			// These three tabs are always present, so Children starts at Header, Payments,
 			// Synchronization. The indexes passed to OnPageVisiblePropertyChanged assume this
 			// order. Adding or reordering fixed tabs shifts where the optional tabs land.

@@ -25,7 +25,7 @@ namespace ralsaLio.Views.Hardware.Details
 			InitializeComponent();
 			// Binds one way to a same-named property of the BindingContext, so validation results
 			// from the view model drive focus here and are never written back.
-			SetBinding( HardwareSettingsInvalidValueProperty, nameof( HardwareSettingsInvalidValue ), BindingMode.OneWay );
+			this.SetBinding( HardwareSettingsInvalidValueProperty, nameof( HardwareSettingsInvalidValue ), BindingMode.OneWay );
 		}
 
 		/// <summary>

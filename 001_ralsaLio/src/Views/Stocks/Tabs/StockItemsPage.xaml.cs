@@ -4,7 +4,6 @@ using ralsaLio.ViewModels.Stocks.Tabs;
 using ralsaLio.Controls;
 using ralsaLio.Controls.GridControls;
 using ralsaLio.Models;
-using ralsaLio.Extensions;
 using Xamarin.Forms.Internals;
 
 namespace ralsaLio.Views.Stocks.Tabs

@@ -1,7 +1,6 @@
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms;
 using ralsaLio.Controls.GridControls;
-using ralsaLio.Extensions;
 using ralsaLio.Models;
 using ralsaLio.ViewModels.Stocks.Tabs;
 using System.ComponentModel.DataAnnotations;

@@ -1,7 +1,6 @@
 using SQLite;
 using System;
 using System.Linq;
-using ralsaLio.Model;
 using ralsaLio.UITests.Constants;
 using ralsaLio.Eet;
 using Velsara.Common.Migration;

@@ -1,5 +1,4 @@
 using System;
-using ralsaLio.Migration.CompanyDatabase;
 using ralsaLio.Services;
 using Velsara.Common.Migration;
 using Xamarin.Forms;

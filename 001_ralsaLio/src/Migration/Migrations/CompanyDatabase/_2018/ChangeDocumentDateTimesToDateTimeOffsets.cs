@@ -21,7 +21,7 @@ namespace ralsaLio.Migration.Migrations.CompanyDatabase._2018
         {
             // Reading every document can take a while, so progress creeps forward on a timer until
             // the query returns.
-            StartTimeBasedProgress((decimal)48, 0.01m, TimeSpan.FromSeconds(1));
+            StartTimeBasedProgress(48, 0.01m, TimeSpan.FromSeconds(1));
             var oldDocuments = Connection.Query<OldDocument>($"SELECT * FROM {DocumentTable};");
             StopTimeBasedProgress();
 

@@ -1,5 +1,4 @@
 using System;
-using ralsaLio.Migration.CompanyDatabase;
 using Velsara.Common.Migration;
 
 namespace ralsaLio.Migration.Migrations.CompanyDatabase._2018

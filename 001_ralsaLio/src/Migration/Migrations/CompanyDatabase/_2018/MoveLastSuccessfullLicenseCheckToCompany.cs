@@ -1,6 +1,5 @@
 using System;
 using SQLite;
-using ralsaLio.Migration.CompanyDatabase;
 using ralsaLio.Constants;
 using Velsara.Common.Migration;
 

@@ -1,5 +1,4 @@
 using ralsaLio.Database.Connections;
-using ralsaLio.Migration.CompanyDatabase;
 using ralsaLio.Migration.Migrations.CompanyDatabase.Bases;
 using Velsara.Common.Migration;
 using Xamarin.Forms;

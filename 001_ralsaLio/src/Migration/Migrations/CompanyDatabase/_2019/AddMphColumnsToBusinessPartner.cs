@@ -1,4 +1,3 @@
-using ralsaLio.Migration.CompanyDatabase;
 using Velsara.Common.Migration;
 
 namespace ralsaLio.Migration.Migrations.CompanyDatabase._2019

@@ -1,11 +1,10 @@
 using System.Collections.Generic;
 using ralsaLio.Constants;
 using ralsaLio.Database.Connections;
-using ralsaLio.DependencyInterfaces;
-using ralsaLio.Migration.CompanyDatabase;
 using ralsaLio.Migration.Migrations.CompanyDatabase.Bases;
 using Velsara.Common.Migration;
 using Xamarin.Forms;
+using Restrictions = ralsaLio.Models.Settings;
 
 namespace ralsaLio.Migration.Migrations.CompanyDatabase._2019
 {
@@ -20,7 +19,7 @@ namespace ralsaLio.Migration.Migrations.CompanyDatabase._2019
         /// Each default here must equal the value used for the same flag in
         /// GetNewRestrictionsHashInput, otherwise the stored hashes will not match the rows.
         /// </summary>
-        protected override List<(string columnName, string dataType)> AddedColumns =>
+        protected override List<(string, string)> AddedColumns =>
             new List<(string columnName, string dataType)>
             {
                 (nameof(Restrictions.CreateCustomer), "integer NOT NULL DEFAULT 0"),// Vytvoření nového kontaktu

@@ -14,7 +14,7 @@ namespace ralsaLio.Migration.Migrations.CompanyDatabase._2020
         /// The default of 1 grants the new permission to every existing row, matching the trailing
         /// true in the new hash input.
         /// </summary>
-        protected override List<(string ColumnName, string Definition)> AddedColumns =>
+        protected override List<(string, string)> AddedColumns =>
             new List<(string ColumnName, string Definition)>
             {
                 ("CanCreateIssueSlip", "integer NOT NULL DEFAULT 1")

@@ -46,7 +46,7 @@ namespace ralsaLio.Migration.Migrations.CompanyDatabase._2020
             var serializedScanner = JsonConvert.SerializeObject(settings); //currently only one scanner is supported
             var scannerId = Guid.NewGuid().ToString();
             // The scanner is stored as its type code plus the settings as JSON.
-            Connection.Execute($"INSERT INTO {scannerTableName} ({scannerTableColumns}) VALUES (?, ?, ?)", scannerId, (int)Velsara.Eet.Constatns.ScannerType.Broadcast, serializedScanner);
+            Connection.Execute($"INSERT INTO {scannerTableName} ({scannerTableColumns}) VALUES (?, ?, ?)", scannerId, (int)Constants.ScannerTypeEnum.Broadcast, serializedScanner);
         }
 
         private class TmpBroadcastScanner

@@ -17,7 +17,6 @@ using ralsaLio.Providers;
 using ralsaLio.Utils;
 using ralsaLio.Repositories.CompanyDatabase;
 using ralsaLio.Models.Documents;
-using ralsaLio.RestAPI;
 
 namespace ralsaLio.ViewModels.SettingsPage.Tabs.SettingsSynchronization
 {

@@ -13,7 +13,6 @@ using ralsaLio.Views.SettingsPage.Tabs.SettingsSynchronization;
 using ralsaLio.Repositories.CompanyDatabase;
 using ralsaLio.MultiUnitSupport;
 using ralsaLio.Models.Documents;
-using ralsaLio.RestAPI;
 using ralsaLio.Providers;
 
 namespace ralsaLio.ViewModels.SettingsPage.Tabs.SettingsSynchronization

@@ -1,11 +1,4 @@
 using ralsaLio.Controls;
-using ralsaLio.Controls.CustomFrame;
-using ralsaLio.Controls.CustomLabel;
-using ralsaLio.Controls.DatePicker;
-using ralsaLio.Controls.Picker;
-using ralsaLio.Controls.SelectTextEntry;
-using ralsaLio.Controls.Stepper;
-using ralsaLio.Controls.Switch;
 using ralsaLio.Resources;
 using ralsaLio.ViewModels.DocumentDetails.IssueSlipDetail.TabPages;
 using Xamarin.Forms;

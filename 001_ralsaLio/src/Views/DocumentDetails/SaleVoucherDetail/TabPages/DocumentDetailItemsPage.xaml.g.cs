@@ -7,7 +7,21 @@ namespace ralsaLio.Views.DocumentDetails.SaleVoucherDetail.TabPages {
 
     public partial class DocumentDetailItemsPage : ContentPage {
 
+        private DocumentDetailItemsPage DocumentDatailItemsPage;
+
+        private void __InitComponentRuntime() {
+            Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(DocumentDetailItemsPage));
+            DocumentDatailItemsPage = this.FindByName<DocumentDetailItemsPage>("DocumentDatailItemsPage");
+        }
+
         private sealed partial class fc {
+
+            /// <summary>
+            /// The page that owns the template, and the elements around the list from the innermost
+            /// out, where the template looks up resources and names.
+            /// </summary>
+            internal DocumentDetailItemsPage root;
+            internal object[] parentValues;
 
             internal object LoadDataTemplate() {
                 var grid = new Grid {

@@ -6,6 +6,19 @@ namespace ralsaLio.Views.DocumentDetails.SaleVoucherDetail.TabPages
 {
     public partial class DocumentDetailPaymentsPage : ContentPage
     {
+        private DocumentDetailPaymentsPage DocumentDetailPaymentsPageName;
+
+        /// <summary>
+        /// Loads the row template of the payment list: one cell per payment.
+        /// </summary>
+        private sealed class fd
+        {
+            internal object[] parentValues;
+            internal DocumentDetailPaymentsPage root;
+
+            internal object LoadDataTemplate() => root.CreatePaymentCell();
+        }
+
         private ViewCell CreatePaymentCell()
         {
             var grid = new Grid

@@ -5,14 +5,8 @@ using ralsaLio.Resources;
 
 namespace ralsaLio.Views.DocumentDetails.SaleVoucherDetail.TabPages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DocumentDetailVatPage : ContentPage
     {
-        public DocumentDetailVatPage()
-        {
-            InitializeComponent();
-        }
-
         private void InitializeComponent()
         {
             Resources = new ResourceDictionary();

@@ -1,0 +1,9 @@
+namespace ralsaLio.AppProperties
+{
+    /// <summary>
+    /// Names of the properties stored per company unit, resolved by the unit's sync type.
+    /// </summary>
+    public interface ICompanyAppPropertyNamesProvider : IAppPropertyNamesProvider
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace ralsaLio.Services.OpenAgendaService
+{
+    /// <summary>
+    /// Opens agendas from the init page, relative to the current page.
+    /// </summary>
+    public interface IInitPageOpenAgendaService : IOpenAgendaService
+    {
+    }
+}
