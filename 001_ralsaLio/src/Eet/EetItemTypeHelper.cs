@@ -1,3 +1,5 @@
+using Velsara.Eet.Constants;
+
 namespace ralsaLio.Eet
 {
     internal static class EetItemTypeHelper
@@ -5,13 +7,13 @@ namespace ralsaLio.Eet
         /// <summary>
         /// A new array is built on each read, so callers cannot alter the shared list.
         /// </summary>
-        internal static EetItemType[] VatPayerUnsupportedEetItemTypes
+        internal static AlredorEetItemType[] VatPayerUnsupportedEetItemTypes
         {
             get
             {
-                return new EetItemType[]
+                return new AlredorEetItemType[]
                 {
-                    EetItemType.TravelService,
+                    AlredorEetItemType.TravelService,
                 };
             }
         }
@@ -19,16 +21,16 @@ namespace ralsaLio.Eet
         /// <summary>
         /// Used goods at any VAT rate and travel services cannot be reported by non-VAT payers.
         /// </summary>
-        internal static EetItemType[] NotVatPayerUnsupportedEetItemTypes
+        internal static AlredorEetItemType[] NotVatPayerUnsupportedEetItemTypes
         {
             get
             {
-                return new EetItemType[]
+                return new AlredorEetItemType[]
                 {
-                    EetItemType.UsedGoodsBasicVatRate,
-                    EetItemType.UsedGoodsFirstReducedVatRate,
-                    EetItemType.UsedGoodsSecondReducedVatRate,
-                    EetItemType.TravelService,
+                    AlredorEetItemType.UsedGoodsBasicVatRate,
+                    AlredorEetItemType.UsedGoodsFirstReducedVatRate,
+                    AlredorEetItemType.UsedGoodsSecondReducedVatRate,
+                    AlredorEetItemType.TravelService,
                 };
             }
         }

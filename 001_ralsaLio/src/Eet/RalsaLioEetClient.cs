@@ -598,7 +598,7 @@ namespace ralsaLio.Eet
 
         private static decimal GetDrawingVoucherAmount(System.Collections.Generic.IEnumerable<Models.Documents.SaleVoucher.DocumentItem> documentItems)
         {
-            return documentItems.Where(x => x.EetItemType == EetItemType.Coupon && x.PriceWithVat < decimal.Zero).Sum(x => x.PriceWithVat);
+            return documentItems.Where(x => x.EetItemType == AlredorEetItemType.Coupon && x.PriceWithVat < decimal.Zero).Sum(x => x.PriceWithVat);
         }
 
         /// <summary>

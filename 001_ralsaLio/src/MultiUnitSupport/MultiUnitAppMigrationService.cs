@@ -46,7 +46,7 @@ namespace ralsaLio.MultiUnitSupport
                 // so no open handle remains on it.
                 using (var tempConnectionProvider = ContainerProvider.Resolve<ITempConnectionProvider<Database.IOldCompanyDatabase>>())
                 {
-                    tempConnectionProvider.Initialize(oldCompanyDatabaseFilePath);
+                    tempConnectionProvider.Initialize(oldCompanyDatabaseFilePath, false);
                     var connection = tempConnectionProvider.GetConnection();
                     // When the Company or Settings table is missing or empty, the flag is set and
                     // the file is only deleted; no company unit is created.

@@ -145,7 +145,7 @@ namespace ralsaLio.MultiUnitSupport
         private async Task<bool> InitializeCompanyDatabase()
         {
             var dbInitService = ContainerProvider.Resolve<Database.Services.IDatabaseInitializationService<Database.ICompanyDatabase>>();
-            dbInitService.InitializeService(null);
+            dbInitService.InitializeService(null, null);
             return (await dbInitService.InitializeDatabase()).Success;
         }
     }

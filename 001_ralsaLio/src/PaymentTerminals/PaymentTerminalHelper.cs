@@ -28,9 +28,9 @@ namespace ralsaLio.PaymentTerminals
         public static List<PaymentTerminalTypeEnum> SupportedPaymentTerminals =>
             new List<PaymentTerminalTypeEnum>()
             {
-                PaymentTerminalTypeEnum.VelsaraPaymentTerminal,
-                PaymentTerminalTypeEnum.BProtocolPaymentTerminal,
-                PaymentTerminalTypeEnum.NexoPaymentTerminal
+                PaymentTerminalTypeEnum.IngenicoCsob,
+                PaymentTerminalTypeEnum.YomaniKb,
+                PaymentTerminalTypeEnum.SunmiNexo
             };
 
 

@@ -100,7 +100,7 @@ namespace ralsaLio.Providers
         /// Install id aplikace z AppCenter.
         /// </summary>
         /// <returns>Install id aplikace z AppCenter.</returns>
-        protected string GetAppCenterInstallId() => AppCenter.GetInstallIdAsync().Result?.ToString("D") ?? string.Empty;
+        protected string GetAppCenterInstallId() => Microsoft.AppCenter.AppCenter.GetInstallIdAsync().Result?.ToString("D") ?? string.Empty;
 
         private string GetApplicationApiKey() => ApplicationApiKey;
 

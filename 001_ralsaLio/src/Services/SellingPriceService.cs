@@ -30,7 +30,7 @@ namespace ralsaLio.Services
         /// </summary>
         public Guid GetSelectedSellingPriceId()
         {
-            var selectedSellingPriceId = ApplicationProperty.GetPropertyValue<Guid>(nameof(IApplicationProperty.SelectedSellingPriceId))
+            var selectedSellingPriceId = ApplicationProperty.GetPropertyValue<Guid>("SelectedSellingPriceId")
                 ?? ContainerProvider.Resolve<IDefaultSellingPriceService>(CompanyCacheProvider.Settings.SyncType).GetDefaultOrBasicSellingPrice()?.Id;
 
             if (selectedSellingPriceId == null)

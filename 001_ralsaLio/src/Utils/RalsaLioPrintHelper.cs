@@ -72,7 +72,7 @@ namespace ralsaLio.Utils
                     }
                     else
                     {
-                        AppCenterEventService.InvokeEvent(new AppCenterPrintEventParams(printer.Port, setName: printable.AppCenterSetName, cultureInfo: printable.CultureInfo));
+                        AppCenterEventService.InvokeEvent(new AppCenterPrintEventParams(printer.Port, setName: printable.AppCenterSetName, printFormat: null, isPreview: null, cultureInfo: printable.CultureInfo));
                         await PrintParagon(printable, printer, printService);
                     }
                 }, cancellationTokenSource.Token);
@@ -114,7 +114,7 @@ namespace ralsaLio.Utils
                 format = printer.Format;
             }
 
-            AppCenterEventService.InvokeEvent(new AppCenterPrintEventParams(printer.Port, setName: printable.AppCenterSetName, format: format, isPreview: true, cultureInfo: printable.CultureInfo));
+            AppCenterEventService.InvokeEvent(new AppCenterPrintEventParams(printer.Port, setName: printable.AppCenterSetName, printFormat: format, isPreview: true, cultureInfo: printable.CultureInfo));
 
             return printable.GetParagonForPreview();
         }
@@ -204,7 +204,7 @@ namespace ralsaLio.Utils
             where TPrintManager : BasePrintManager<TDataContainer>, new() 
             where TDataContainer : IPrintDataContainer
         {
-            var printManager = PrintHelper.GetPrintManager<TPrintManager, TDataContainer>(printer.GetPrinterSettings());
+            var printManager = PrintHelper.GetPrintManager<TPrintManager, TDataContainer>(PrinterHelper.GetPrinterSettings(printer));
             printManager.Init(cultureInfo, Velsara.Common.Constants.Enums.AlredorApplicationLocaleEnum.Czech);
             return printManager.GetPrintableData(dataContainer);
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using ralsaLio.Constants;
 using ralsaLio.Models;
 
 namespace ralsaLio.Utils
@@ -22,10 +23,10 @@ namespace ralsaLio.Utils
                 UnitOfMeasurement = RandomString(2).ToLower(),
                 DiscountPercentage = RandomNumberInterval(1, 99),
                 Quantity = 1,
-                Type = (int)StockItemType.GOODS,
+                Type = (int)StockItemType.Card,
                 Ean = RandomStringWithNumbers(5),
                 Plu = RandomNumber(3),
-                VatRate = (int)StockItemVatRateType.VAT_0,
+                VatRate = (int)VatSortType.ZeroVatRate,
                 IsVatIncluded = RandomBool(),
                 UnitPrice = RandomNumber(3),
                 Vat = 0

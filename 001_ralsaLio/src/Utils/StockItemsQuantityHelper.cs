@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using ralsaLio.Constants;
 using ralsaLio.Models;
 using ralsaLio.Models.Documents;
 using ralsaLio.Models.Documents.SaleVoucher;
@@ -19,7 +20,7 @@ namespace ralsaLio.Utils
         public static decimal GetAvailableQuantity(StockItem stockItem, Document document, CancellationToken token = default)
         {
             // Kit element items are never sold on their own, so they have no sellable quantity.
-            if (stockItem.Type == StockItemType.CompletElement)
+            if (stockItem.Type == (int)StockItemType.CompletElement)
                 return 0;
 
             var stockItemService = ContainerProvider.Resolve<StockItemService>();
@@ -32,7 +33,7 @@ namespace ralsaLio.Utils
 
         public static decimal GetAvailableQuantity(StockItem stockItem, decimal delayedQuantity, decimal currentDocumentQuantity)
         {
-            if (stockItem.Type == StockItemType.CompletElement)
+            if (stockItem.Type == (int)StockItemType.CompletElement)
                 return 0;
 
             return GetAvailableQuantity(stockItem.Quantity, stockItem.PhReservedQuantity, stockItem.ReclamationQuantity, delayedQuantity, currentDocumentQuantity, stockItem.ServicedQuantity);
@@ -79,7 +80,7 @@ namespace ralsaLio.Utils
             {
                 // Children with zero quantity per kit are skipped; GetCompletLimits divides by
                 // this quantity.
-                if (subStockItem.Type != StockItemType.CompletElement && subStockItem.Quantity != 0)
+                if (subStockItem.Type != (int)StockItemType.CompletElement && subStockItem.Quantity != 0)
                 {
                     // Stock comes from the freshly loaded item, while reservations, complaints and
                     // servicing come from the child record.
@@ -154,8 +155,8 @@ namespace ralsaLio.Utils
                 return null;
 
             // Suite children count only when every limiting child is a suite.
-            if (limits.Any(i => i.ChildStockItem.Type != StockItemType.Suite))
-                limits = limits.Where(i => i.ChildStockItem.Type != StockItemType.Suite).ToList();
+            if (limits.Any(i => i.ChildStockItem.Type != (int)StockItemType.Suite))
+                limits = limits.Where(i => i.ChildStockItem.Type != (int)StockItemType.Suite).ToList();
 
             // Example: maxima 3.5 and 5 with edited quantity 1 give 2.5, floored to 2; results of
             // zero or less become 0.
@@ -180,7 +181,7 @@ namespace ralsaLio.Utils
             // True when a non-suite child cannot cover the edited quantity and that child has some
             // reserved or serviced quantity.
             return completLimits
-                .Where(i => i.ChildStockItem.Type != StockItemType.Suite)
+                .Where(i => i.ChildStockItem.Type != (int)StockItemType.Suite)
                 .Any(i =>
                {
                    var availableQuantity = decimal.MaxValue;
@@ -217,7 +218,7 @@ namespace ralsaLio.Utils
                 return true;
             }
 
-            completLimits = completLimits.Where(i => i.ChildStockItem.Type != StockItemType.Suite).ToList();
+            completLimits = completLimits.Where(i => i.ChildStockItem.Type != (int)StockItemType.Suite).ToList();
 
             foreach (var completLimit in completLimits)
             {

@@ -216,7 +216,7 @@ namespace ralsaLio.ViewModels
 
         public AboutPageViewModel(INavigationService navigationService)
         {
-            AppCenterEventService.InvokeEvent(AppCenterEvent.OpenAboutAppMenu);
+            AppCenterEventService.InvokeEvent(AppCenterEvent.AboutPageOpened);
 
             this.NavigationService = navigationService;
 
@@ -286,7 +286,7 @@ namespace ralsaLio.ViewModels
         public DelegateCommand OpenLimitsPageCommand =>
             this.openLimitsPageCommand ??= new DelegateCommand(this.ExecuteOpenLimitsPageCommand, this.CanExecuteOpenLimitsPageCommand);
 
-        async void ExecuteOpenLimitsPageCommand() => await this.NavigationService.NavigateToAsync(nameof(ralsaLio.Pages.Settings.LimitsPage));
+        async void ExecuteOpenLimitsPageCommand() => await this.NavigationService.NavigateToAsync(nameof(Views.LimitsPage));
 
         bool CanExecuteOpenLimitsPageCommand()
         {

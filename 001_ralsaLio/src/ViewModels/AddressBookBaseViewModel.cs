@@ -191,7 +191,7 @@ namespace ralsaLio.ViewModels
                     };
                 }
 
-                await this.NavigationService.NavigateToAsync(nameof(Pages.AddressBookPages.AddressBookDetailPage), navigationParameters);
+                await this.NavigationService.NavigateToAsync(nameof(Views.AddressBookDetailPage), navigationParameters);
             }
             finally
             {

@@ -215,7 +215,7 @@ namespace ralsaLio.ViewModels
                 }
 
                 //Pro MPOHODA je nutne nejdrive provest spojeni s MPohoda serverem, pokud ma nove zaznamy
-                if (CompanyCacheProvider.Settings.SyncType == SyncTypeEnum.MPohoda && BusinessPartner.MphSyncStatus == MphSyncStatus.None)
+                if (CompanyCacheProvider.Settings.SyncType == SyncTypeEnum.MPohoda && BusinessPartner.MphSyncStatus == MphSyncStatus.Undefined)
                 {
                     await DependencyService.Get<IDialogService>().ShowDialogAsync(Resources.Strings.Error, Resources.Strings.CompleteSyncBeforeBusinessPartnerEditationRequired, Resources.Strings.Ok);
                     return;

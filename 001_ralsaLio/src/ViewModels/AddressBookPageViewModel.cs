@@ -9,6 +9,7 @@ using ralsaLio.Api.Services;
 using ralsaLio.Constants;
 using ralsaLio.Controls;
 using ralsaLio.Models;
+using ralsaLio.Models.Helpers;
 using ralsaLio.AppCenter;
 using ralsaLio.Api;
 using ralsaLio.Api.Models;

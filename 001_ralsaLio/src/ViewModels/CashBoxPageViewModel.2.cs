@@ -699,10 +699,10 @@ namespace ralsaLio.ViewModels
         /// </summary>
         private void ResolveUnsupportedEetItemTypes(IEnumerable<DocumentItem> documentItems)
         {
-            HashSet<Eet.EetItemType> removedEetItemTypes = new HashSet<Eet.EetItemType>();
+            HashSet<EetItemType> removedEetItemTypes = new HashSet<EetItemType>();
             foreach (DocumentItem documentItem in documentItems)
             {
-                Eet.EetItemType? removedEetItemType = documentItem.RemoveUnsupportedEetItemType();
+                EetItemType? removedEetItemType = documentItem.RemoveUnsupportedEetItemType();
                 if (removedEetItemType.HasValue)
                 {
                     removedEetItemTypes.Add(removedEetItemType.Value);

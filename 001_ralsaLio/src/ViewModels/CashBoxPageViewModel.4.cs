@@ -320,25 +320,24 @@ namespace ralsaLio.ViewModels
             {
                 // Complet and system-service items are checked through the available quantities of
                 // their child items, with quantities already on this document taken into account.
-                var completLimits = GetChildStockItemsAvailableQuantities(stockItem.Id, Document, GetSelectedSellingPrice(), token)
-                                    .GetCompletLimits();
+                var completLimits = GetCompletLimits(GetChildStockItemsAvailableQuantities(stockItem.Id, Document, GetSelectedSellingPrice(), token));
 
-                if (!completLimits.IsQuantityOfCompletValid(addedQuantity, Divisions))
+                if (!IsQuantityOfCompletValid(completLimits, addedQuantity, Divisions))
                 {
                     return (false, true, Strings.NotEnoughStockItemQuantity);
                 }
 
-                if (completLimits.HasCompletReservedChild(addedQuantity))
+                if (HasCompletReservedChild(completLimits, addedQuantity))
                 {
                     return (false, true, Strings.StockItemIsReserved);
                 }
 
-                if (completLimits.HasCompletServicedChild(addedQuantity))
+                if (HasCompletServicedChild(completLimits, addedQuantity))
                 {
                     return (false, true, Strings.StockItemIsUsedInService);
                 }
             }
-            else if (stockItem.Type.In((int)StockItemType.BillOfMaterial, (int)StockItemType.Service))
+            else if (stockItem.Type.In((int)StockItemType.Card, (int)StockItemType.Service))
             {
                 // Reloads the stored quantity from the database before computing availability, so
                 // the check does not rely on a stale loaded value.

@@ -75,7 +75,7 @@ namespace ralsaLio.ViewModels
                 InitializeForm(true);
             }
 
-            await NavigationService.NavigateToAsync(AppPages.DelayedDocumentsListPage.ToString());
+            await NavigationService.NavigateToAsync(nameof(Views.DelayedDocumentsListPage));
         }
 
         public DelegateCommand DeleteDocumentCommand { get; set; }
@@ -283,7 +283,7 @@ namespace ralsaLio.ViewModels
             if (IsBusinessPartnerSelected)
                 Document.UnsetBusinessPartner();
 
-            await NavigationService.NavigateToAsync(AppPages.DepositOrWithdrawalCashBoxPaymentPage.ToString());
+            await NavigationService.NavigateToAsync(nameof(Views.CashBoxPayment.DepositOrWithdrawalCashBoxPaymentPage));
         }
 
         public DelegateCommand<int?> LoadStockItemsCommand

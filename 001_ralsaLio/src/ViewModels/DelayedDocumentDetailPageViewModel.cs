@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ralsaLio.Api.Services;
+using ralsaLio.Eet;
 using ralsaLio.Models;
 using ralsaLio.Models.Documents;
 using ralsaLio.Models.Helpers;

@@ -184,6 +184,10 @@ namespace ralsaLio.ViewModels
 		}
 
 		public bool        IsDocumentItemSet   { get; set; }
+		/// <summary>
+		/// Set by the page while it is shown.
+		/// </summary>
+		public bool        IsActive            { get; set; }
 		public DocumentItem OriginalDocumentItem { get; set; }
 
 		private bool IsVatPayer
@@ -563,7 +567,7 @@ namespace ralsaLio.ViewModels
 			if( DocumentItem?.ItemTemplateId != null )
 			{
 				StockItemService stockItemService = ContainerProvider.Resolve<StockItemService>();
-				StockItem        stockItem        = stockItemService.GetStockItem( DocumentItem.ItemTemplateId.Value );
+				StockItem        stockItem        = stockItemService.GetStockItem( DocumentItem.ItemTemplateId.Value, null, true );
 				// A serial-numbered item keeps its quantity fixed; a stock item not found also
 				// makes quantity read-only, since only false enables it.
 				IsQuantityEditable = stockItem?.HasSerialNumber == false;

@@ -956,7 +956,7 @@ namespace ralsaLio.ViewModels
 
                 // The one second delay on iOS lets the list finish its touch handling before a new
                 // collection is bound.
-                if (DeviceInfo.Platform == DevicePlatform.iOS)
+                if (Xamarin.Essentials.DeviceInfo.Platform == DevicePlatform.iOS)
                 {
                     // Wait until ListView is no longer touching - Freeze is gone
                     await Task.Delay(1000);

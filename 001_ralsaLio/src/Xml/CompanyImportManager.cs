@@ -74,12 +74,12 @@ namespace ralsaLio.Xml
 
                 if (!ContainsCompanyConfigurationElement(xDocument))
                 {
-                    throw new SynchronizationException(SynchronizationExceptionType.KasaXmlMissingElement);
+                    throw new SynchronizationException(SynchronizationExceptionType.KasaXmlMissingElement, (Exception)null);
                 }
 
                 if (company?.IsTestCompany == true)
                 {
-                    throw new SynchronizationException(SynchronizationExceptionType.InitPackageUsedForTestCompany);
+                    throw new SynchronizationException(SynchronizationExceptionType.InitPackageUsedForTestCompany, (Exception)null);
                 }
             }
 
@@ -408,7 +408,7 @@ namespace ralsaLio.Xml
                 {
                     if (DelayedDocumentRepository.GetQuery().Any())
                     {
-                        throw new SynchronizationException(SynchronizationExceptionType.PendingDelayedDocuments);
+                        throw new SynchronizationException(SynchronizationExceptionType.PendingDelayedDocuments, (Exception)null);
                     }
                 }
             }

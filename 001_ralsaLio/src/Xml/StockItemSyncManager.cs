@@ -18,7 +18,7 @@ namespace ralsaLio.Xml
         {
             return new List<SynchronizeAgendaContainer>()
             {
-                new SynchronizeAgendaContainer(AgendaType.StockItem, SynchronizeStockItems, SynchronizationExceptionType.StockItem)
+                new SynchronizeAgendaContainer(SynchronizeStockItems, SynchronizationExceptionType.StockItem)
             };
         }
 

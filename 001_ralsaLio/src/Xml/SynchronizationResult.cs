@@ -19,7 +19,7 @@ namespace ralsaLio.Xml
         /// </summary>
         public List<SynchronizationResultDetail> GetDocumentSynchronizationResultDetail()
         {
-            return Items.Where(i => i.AgendaType == AgendaType.SaleVoucher || i.AgendaType == AgendaType.IssueSlip).ToList();
+            return Items.Where(i => i.AgendaType == AgendaType.Document || i.AgendaType == AgendaType.IssueSlip).ToList();
         }
     }
 }

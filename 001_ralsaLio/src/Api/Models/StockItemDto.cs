@@ -3,6 +3,7 @@ namespace ralsaLio.Api.Models
     using System;
     using System.Collections.Generic;
     using Eet;
+    using EetItemType = Velsara.Eet.Constants.AlredorEetItemType;
 
     /// <summary>
     /// Stock item as sent by the item-template route, together with its selling prices and child

@@ -22,5 +22,6 @@ namespace ralsaLio.Constants.Xml
         Accounting,
         IssueSlip,
         RegistrationNumber,
+        None,
     }
 }

@@ -1,6 +1,7 @@
 namespace ralsaLio.Eet.Extensions
 {
     using Velsara.Common.Extensions;
+    using EetItemType = Velsara.Eet.Constants.AlredorEetItemType;
 
     /// <summary>
     /// Converts enum EetItemType to its valid value.

@@ -17,12 +17,12 @@ namespace ralsaLio.License.ProgramFlowDirectives
         /// <summary>
         /// Initializes a new instance of the <see cref="AgendaLicenceProgramFlowDirective"/> class.
         /// </summary>
-        /// <param name="canOpenAgenda">True if licence allows to open agenda.</param>
-        public AgendaLicenceProgramFlowDirective(bool canOpenAgenda)
+        /// <param name="exitApp">True if licence allows to open agenda.</param>
+        public AgendaLicenceProgramFlowDirective(bool exitApp)
         {
             // ResolveLicence returns this value as its decision on whether an agenda may be
             // opened.
-            CanOpenAgenda = canOpenAgenda;
+            CanOpenAgenda = exitApp;
         }
     }
 }

@@ -51,12 +51,12 @@ namespace ralsaLio.License.ProgramFlowDirectives
         /// <summary>
         /// Initializes a new instance of the <see cref="InitLicenceProgramFlowDirective"/> class.
         /// </summary>
-        /// <param name="continueInit">true to continue init.</param>
-        /// <param name="errorMessage">The error message.</param>
+        /// <param name="loginSuccessfull">true to continue init.</param>
+        /// <param name="loginErrorMessage">The error message.</param>
         /// <param name="openCashBoxPage">true to open cash box page.</param>
         /// <param name="showLoginForm">true to show login form</param>
         /// <exception cref="System.ArgumentException">Constructor parameters 'openCashBoxPage' and 'showLoginForm' cannot be both TRUE!</exception>
-        public InitLicenceProgramFlowDirective(bool continueInit, string errorMessage, bool openCashBoxPage, bool showLoginForm)
+        public InitLicenceProgramFlowDirective(bool loginSuccessfull, string loginErrorMessage = null, bool openCashBoxPage = false, bool showLoginForm = false)
         {
             // The two targets exclude each other; the check runs only here, so setting the
             // properties later is not validated.
@@ -65,8 +65,8 @@ namespace ralsaLio.License.ProgramFlowDirectives
                 throw new ArgumentException("Constructor parameters 'openCashBoxPage' and 'showLoginForm' cannot be both TRUE!");
             }
 
-            ContinueInit = continueInit;
-            ErrorMessage = errorMessage;
+            ContinueInit = loginSuccessfull;
+            ErrorMessage = loginErrorMessage;
             // Derived only once; assigning ErrorMessage later does not update ShowError. Both null
             // and "" mean no error is shown.
             ShowError = !string.IsNullOrEmpty(ErrorMessage);

@@ -26,7 +26,7 @@ namespace ralsaLio.License.Services
 
 		protected override async Task ProcessNullLastLicenseCheck()
 		{
-			await ServerDependentLicenceService.ShowOutdatedLastLicenceCheckDialog(commercialIntroduction: false);
+			await ServerDependentLicenceService.ShowOutdatedLastLicenceCheckDialog(showCancelButton: false);
 			// The result is set before navigating away, so waiters are released even if navigation
 			// fails or takes long.
 			LicenceCheckCompletionSource.TrySetResult(new AgendaLicenceProgramFlowDirective(exitApp: false));
@@ -49,7 +49,7 @@ namespace ralsaLio.License.Services
 
 		protected override async Task ProcessOutdatedLastLicenseCheck()
 		{
-			await ServerDependentLicenceService.ShowOutdatedLastLicenceCheckDialog(commercialIntroduction: false);
+			await ServerDependentLicenceService.ShowOutdatedLastLicenceCheckDialog(showCancelButton: false);
 			LicenceCheckCompletionSource.TrySetResult(new AgendaLicenceProgramFlowDirective(exitApp: true));
 
 			await ExitAgenda();

@@ -20,7 +20,7 @@ namespace ralsaLio.License.Services
 		/// </summary>
 		protected override async Task ProcessNullLastLicenseCheck()
 		{
-			await ServerDependentLicenceService.ShowOutdatedLastLicenceCheckDialog(commercialIntroduction: false);
+			await ServerDependentLicenceService.ShowOutdatedLastLicenceCheckDialog(showCancelButton: false);
 			LicenceCheckCompletionSource.SetResult(GetDirective(new InitLicenceProgramFlowDirective(loginSuccessfull: true)));
 		}
 
@@ -44,9 +44,8 @@ namespace ralsaLio.License.Services
 		{
 			ServerDependentLicenceService.UnlockLicenceProtectedAgendas = true;
 			ServerDependentLicenceService.TurnOffRecordCountLimitsCheck = true;
-			// After a valid licence, connection error notifications are suppressed for the
-			// session.
-			LicenceCheckCompletionSource.SetResult(GetDirective(new InitLicenceProgramFlowDirective(loginSuccessfull: true, skipConnectionErrorNotifications: true)));
+			// After a valid licence the cash box page opens.
+			LicenceCheckCompletionSource.SetResult(GetDirective(new InitLicenceProgramFlowDirective(loginSuccessfull: true, openCashBoxPage: true)));
 		}
 
 		protected override Task ProcessIcoInvalid()
@@ -112,15 +111,15 @@ namespace ralsaLio.License.Services
 		{
 			ServerDependentLicenceService.UnlockLicenceProtectedAgendas = true;
 			ServerDependentLicenceService.TurnOffRecordCountLimitsCheck = true;
-			LicenceCheckCompletionSource.SetResult(GetDirective(new InitLicenceProgramFlowDirective(loginSuccessfull: true, skipConnectionErrorNotifications: true)));
+			LicenceCheckCompletionSource.SetResult(GetDirective(new InitLicenceProgramFlowDirective(loginSuccessfull: true, openCashBoxPage: true)));
 		}
 
 		protected override async Task ProcessUnauthenticatedException(UnauthenticatedException ue)
 		{
 			await ue.ShowException();
-			// The unauthenticatedUser flag lets the caller handle this apart from an ordinary
-			// licence refusal.
-			LicenceCheckCompletionSource.SetResult(GetDirective(new InitLicenceProgramFlowDirective(loginSuccessfull: false, unauthenticatedUser: true)));
+			// The login form lets the caller handle this apart from an ordinary licence
+			// refusal.
+			LicenceCheckCompletionSource.SetResult(GetDirective(new InitLicenceProgramFlowDirective(loginSuccessfull: false, showLoginForm: true)));
 		}
 
 		/// <summary>

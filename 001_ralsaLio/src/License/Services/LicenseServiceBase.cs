@@ -266,31 +266,31 @@ namespace ralsaLio.License.Services
                             await ServerDependentLicenceService.ProcessLicenceAlmostExpired(remainingDays);
                         }
 
-                        AppCenterEventService.InvokeEvent(AppCenterEvent.LicenseServiceProcessLicenseValid);
+                        AppCenterEventService.InvokeEvent(AppCenterEvent.LicenseValid);
                         ProcessLicenseValid();
                         break;
                     case LicenceState.IcoInvalid:
-                        AppCenterEventService.InvokeEvent(AppCenterEvent.LicenseServiceProcessIcoInvalid);
+                        AppCenterEventService.InvokeEvent(AppCenterEvent.IcoInvalid);
                         await ProcessIcoInvalid();
                         break;
                     case LicenceState.CustomerNotFound:
-                        AppCenterEventService.InvokeEvent(AppCenterEvent.LicenseServiceProcessCustomerNotFound);
+                        AppCenterEventService.InvokeEvent(AppCenterEvent.CustomerNotFound);
                         await ProcessCustomerNotFound();
                         break;
                     case LicenceState.LicenceNotFound:
-                        AppCenterEventService.InvokeEvent(AppCenterEvent.LicenseServiceProcessLicenseNotFound);
+                        AppCenterEventService.InvokeEvent(AppCenterEvent.LicenceNotFound);
                         await ProcessLicenseNotFound();
                         break;
                     case LicenceState.LicenceExpired:
-                        AppCenterEventService.InvokeEvent(AppCenterEvent.LicenseServiceProcessLicenseExpired);
+                        AppCenterEventService.InvokeEvent(AppCenterEvent.LicenceExpired);
                         await ProcessLicenseExpired();
                         break;
                     case LicenceState.DicInvalid:
-                        AppCenterEventService.InvokeEvent(AppCenterEvent.LicenseServiceProcessDicInvalid);
+                        AppCenterEventService.InvokeEvent(AppCenterEvent.DicInvalid);
                         await ProcessDicInvalid();
                         break;
                     case LicenceState.IcoInvalidLicenceValid:
-                        AppCenterEventService.InvokeEvent(AppCenterEvent.LicenseServiceProcessIcoInvalidLicenceValid);
+                        AppCenterEventService.InvokeEvent(AppCenterEvent.IcoInvalidLicenceValid);
                         await ProcessIcoInvalidLicenceValid();
                         break;
                     default:

@@ -13,15 +13,15 @@ namespace ralsaLio.PaymentTerminals.VariableSymbol
         #region Public Methods
 
         /// <summary>
-        /// Creates the variable symbol in the format of the given terminal protocol. The Velsara
-        /// and B-protocol terminals share the B-protocol format.
+        /// Creates the variable symbol in the format of the given terminal protocol. The Ingenico
+        /// ČSOB and YOMANI KB terminals share the B-protocol format.
         /// </summary>
         public string GetVariableSymbol(PaymentTerminalTypeEnum paymentTerminalType)
         {
             switch (paymentTerminalType)
             {
-                case PaymentTerminalTypeEnum.VelsaraPaymentTerminal:
-                case PaymentTerminalTypeEnum.BProtocolPaymentTerminal:
+                case PaymentTerminalTypeEnum.IngenicoCsob:
+                case PaymentTerminalTypeEnum.YomaniKb:
                     BProtocolVariableSymbolService BProtocoleService = new BProtocolVariableSymbolService();
                     // The B-protocol symbol depends on the ERC identification and today's date, so
                     // calls on different days can give different symbols.
@@ -30,7 +30,7 @@ namespace ralsaLio.PaymentTerminals.VariableSymbol
                         ErcIdentification = CompanyCacheProvider.Settings.TerminalErcId,
                         TransactionDate = DateTime.Today
                     });
-                case PaymentTerminalTypeEnum.NexoPaymentTerminal:
+                case PaymentTerminalTypeEnum.SunmiNexo:
                     NexoVariableSymbolService nexoService = new NexoVariableSymbolService();
                     return nexoService.CreateVariableSymbol(new NexoVariableSymbolData());
                 // Any terminal type without a case here throws instead of returning an empty

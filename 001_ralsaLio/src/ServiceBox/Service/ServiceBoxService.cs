@@ -106,7 +106,7 @@ namespace ralsaLio.ServiceBox.Service
 
             return await FileService.ZipFile(
                 FileService.TempPath, TempSubdir,
-                FileService.TempPath, ZipTempFileName);
+                FileService.TempPath, ZipTempFileName, null, false);
         }
 
         private async Task CreateTextInfoFile(object data, string fileName)

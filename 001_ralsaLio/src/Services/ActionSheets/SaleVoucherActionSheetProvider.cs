@@ -19,6 +19,7 @@ using Document = ralsaLio.Models.Documents.SaleVoucher.Document;
 using Velsara.Terminals.Enums;
 using ralsaLio.Api;
 using ralsaLio.Constants;
+using ralsaLio.Navigation;
 
 namespace ralsaLio.Services.ActionSheets
 {

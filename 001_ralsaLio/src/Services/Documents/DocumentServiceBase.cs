@@ -143,7 +143,7 @@ namespace ralsaLio.Services.Documents
 		{
 			// Lines are summed per item template and services are excluded, e.g. two lines of 2
 			// and 3 for one template subtract 5 from its stock.
-			Dictionary<Guid, decimal> itemQuantityById = document.Items.Where(i => i.ItemTemplateId.HasValue && i.ItemTemplateType != (int)ItemTemplateType.Service)
+			Dictionary<Guid, decimal> itemQuantityById = document.Items.Where(i => i.ItemTemplateId.HasValue && i.ItemTemplateType != (int)StockItemType.Service)
 				.GroupBy(i => i.ItemTemplateId.Value).ToDictionary(i => i.Key, i => i.Sum(j => j.Quantity));
 
 			// Templates with no stock record are skipped, so the returned map can hold fewer keys
@@ -165,7 +165,7 @@ namespace ralsaLio.Services.Documents
 		{
 			// Reads current quantities only; unlike the insert path, nothing is written back to
 			// stock here.
-			HashSet<Guid> stockItem_ids = document.Items.Where(i => i.ItemTemplateId.HasValue && i.ItemTemplateType != (int)ItemTemplateType.Service)
+			HashSet<Guid> stockItem_ids = document.Items.Where(i => i.ItemTemplateId.HasValue && i.ItemTemplateType != (int)StockItemType.Service)
 				.GroupBy(i => i.ItemTemplateId.Value).Select(group => group.Key).ToHashSet();
 
 			return this.StockItemRepository.GetStockItems(stockItem_ids).ToList().ToDictionary(stockItem => stockItem.Id, stockItem => stockItem.Quantity);
@@ -291,8 +291,8 @@ namespace ralsaLio.Services.Documents
 			// Services, price levels, stock item sets and cards are not checked against stock;
 			// other templated lines are grouped per template.
 			IEnumerable<IGrouping<Guid, ITemplatedItem>> groupedDocumentItems = documentItems.Where(i => i.ItemTemplateId.HasValue
-				&& i.ItemTemplateType.NotIn((int)ItemTemplateType.Service, (int)ItemTemplateType.PriceLevel,
-					(int)ItemTemplateType.StockItemSet, (int)ItemTemplateType.Card)).GroupBy(i => i.ItemTemplateId.Value);
+				&& i.ItemTemplateType.NotIn((int)StockItemType.Service, (int)StockItemType.PriceLevel,
+					(int)StockItemType.Complet, (int)StockItemType.Card)).GroupBy(i => i.ItemTemplateId.Value);
 
 			foreach (IGrouping<Guid, ITemplatedItem> group in groupedDocumentItems)
 			{

@@ -103,7 +103,7 @@ namespace ralsaLio.Services.Eet
 
 					// A server copy replaces the local document; with no copy, sending stops only
 					// if the series is online.
-					var syncServerDocument = await saleVoucherMphSyncManager.CheckAndMergeDocumentWithServerVersion(document, detailInfo: true);
+					var syncServerDocument = await saleVoucherMphSyncManager.CheckAndMergeDocumentWithServerVersion(document, loadItems: true);
 					if (syncServerDocument != null)
 					{
 						if (syncServerDocument.IsDeleted)
@@ -189,7 +189,7 @@ namespace ralsaLio.Services.Eet
 			}
 			// Reached only when no exception escaped; early returns skip the local save.
 			SaleVoucherRepository.UpdateDocument(document);
-			return document.IsEetError ? EetSendingResultEnum.SendingError : EetSendingResultEnum.SuccessSending;
+			return document.IsEetError ? EetSendingResultEnum.WasNotSent : EetSendingResultEnum.Sent;
 		}
 
 		/// <summary>

@@ -17,7 +17,7 @@ namespace ralsaLio.Services.OpenAgendaService
 				// "../..", one step up per segment.
 				var navigationPath = NavigationService
 					.GetNavigationUriPath()
-					.Replace($"/{Views.RootPage}/{Views.NavigationMenu}/", string.Empty);
+					.Replace("/RootPage/NavigationMenu/", string.Empty);
 				var navigationPathSlashes = navigationPath.Where(ch => ch == '/');
 				return @".." + string.Join(string.Empty, navigationPathSlashes.Select(slash => slash + ".."));
 			}

@@ -7,6 +7,6 @@ namespace ralsaLio.Services.OpenAgendaService
 	/// </summary>
 	class StartPageOpenAgendaService : OpenAgendaServiceBase, IStartPageOpenAgendaService
 	{
-		protected override string NavigationPathPrefix => $"/{Views.RootPage}/{Views.NavigationMenu}";
+		protected override string NavigationPathPrefix => "/RootPage/NavigationMenu";
 	}
 }

@@ -183,7 +183,7 @@ internal abstract class RestoreServiceBase
             () => this.FileService.SelectFileIntent(
                 BackupServiceBase.BackupFileExtension,
                 DependencyService.Get<BackupServiceBase>().GetCurrentBackupDir()),
-            nameof(MasterRootPage.OptionsButtons.RestoreButton));
+            "RestoreButton");
 
 
         if (string.IsNullOrEmpty(tempZipFilePath))

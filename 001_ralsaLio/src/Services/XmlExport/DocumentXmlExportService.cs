@@ -33,7 +33,7 @@ namespace ralsaLio.Services.XmlExport
             await Task.Run(() =>
              {
                  xDocuments = ContainerProvider.Resolve<IDocumentXmlSerializationService<TDocument, TDocumentItem>>()
-                                               .GetXmlDocuments(documents, documentItems)
+                                               .GetXmlDocuments(documents, documentItems, false)
                                                .ToList();
              });
 
@@ -61,7 +61,7 @@ namespace ralsaLio.Services.XmlExport
             var shareFile = result;
             if (result)
             {
-                var isOkClicked = await DependencyService.Get<IDialogService>().ShowReversedDialog(Resources.Notification, string.Format(Resources.XmlFileSavedAs, fileNamePreview), Resources.Ok, Resources.Share);
+                var isOkClicked = await DependencyService.Get<IDialogService>().ShowReversedDialog(Resources.Strings.Notification, string.Format(Resources.Strings.XmlFileSavedAs, fileNamePreview), Resources.Strings.Ok, Resources.Strings.Share);
                 shareFile = !isOkClicked;
             }
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using ralsaLio.Services;
 using ralsaLio.ViewModels.Interfaces;
 using Prism.Navigation;
 using Xamarin.Forms;

@@ -9,6 +9,7 @@ using ralsaLio.Models;
 using ralsaLio.Models.GridRowGroups;
 using ralsaLio.Providers;
 using ralsaLio.Utils;
+using ralsaLio.Utils.Extensions;
 using Prism.Commands;
 using ralsaLio.Models.QueryParams;
 using ralsaLio.Resources;
@@ -261,7 +262,7 @@ namespace ralsaLio.ViewModels.BaseViewModels
         protected virtual void RemoveAllItemsFromCollection()
         {
             // Removes only non-empty groups, so any empty group objects stay in the collection.
-            GroupedCollection.RemoveAll(x => x.Count > 0);
+            GroupedCollection.RemoveWhere(x => x.Count > 0);
         }
 
         protected async Task LoadItemsAsync(int itemsCountToLoad)
@@ -388,7 +389,7 @@ namespace ralsaLio.ViewModels.BaseViewModels
                         await MainThread.InvokeOnMainThreadAsync(() =>
                         {
                             // UWP adds items one at a time instead of using AddRange.
-                            if (DeviceInfo.Platform == DevicePlatform.UWP)
+                            if (Xamarin.Essentials.DeviceInfo.Platform == DevicePlatform.UWP)
                             {
                                 item.ForEach(i => foundGroup.Add(i));
 
@@ -411,7 +412,7 @@ namespace ralsaLio.ViewModels.BaseViewModels
 
             await MainThread.InvokeOnMainThreadAsync(() =>
             {
-                if (DeviceInfo.Platform == DevicePlatform.UWP)
+                if (Xamarin.Essentials.DeviceInfo.Platform == DevicePlatform.UWP)
                 {
                     newGroups.ForEach(g => GroupedCollection.Add(g));
 

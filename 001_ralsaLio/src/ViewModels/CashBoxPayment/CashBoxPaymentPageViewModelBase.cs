@@ -1019,7 +1019,7 @@ namespace ralsaLio.ViewModels.CashBoxPayment {
 
         private void UpdateStockItemQuantitiesOnCashBoxPage(Dictionary<Guid, decimal> newStockItemQuantities) {
             if (newStockItemQuantities != null) {
-                ViewModelHelpers.GetViewModelInstance<CashBoxPageViewModel>()?.ActualizeDbQuantities(newStockItemQuantities);
+                ViewModelHelpers.GetViewModelInstance<CashBoxPageViewModel>(false)?.ActualizeDbQuantities(newStockItemQuantities);
             }
         }
 

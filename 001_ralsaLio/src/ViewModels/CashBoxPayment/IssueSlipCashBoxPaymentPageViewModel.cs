@@ -93,7 +93,7 @@ namespace ralsaLio.ViewModels.CashBoxPayment
             issueSlip.PaymentMethodPhId = paymentMethod?.PhId;
             // Rounding depends on the payment method, so it must be updated after the payment
             // fields are assigned.
-            issueSlip.UpdateDocumentRoundingByPaymentMethod();
+            issueSlip.UpdateDocumentRoundingByPaymentMethod(issueSlip);
         }
 
         public IssueSlipReportType SelectedIssueSlipReportType

@@ -388,7 +388,7 @@ namespace ralsaLio.ViewModels.CashBoxPayment
             var payment = (GridDocumentPayment)sender;
             if (e.PropertyName.In(nameof(GridDocumentPayment.AcceptedAmountInCzk), nameof(GridDocumentPayment.PaymentMethodId)))
             {
-                payment.PaymentTerminalStatus = PaymentTerminalHelper.GetPaymentTerminalStatusAndAccounting(payment, PaymentMethods, Settings, Company).newPaymentTerminalStatus;
+                payment.PaymentTerminalStatus = PaymentTerminalHelper.GetPaymentTerminalStatusAndAccounting(payment, PaymentMethods, Settings, Company).Status;
                 SetEetStatus();
             }
 
@@ -493,7 +493,7 @@ namespace ralsaLio.ViewModels.CashBoxPayment
             }
 
             var statusAndAccounting = PaymentTerminalHelper.GetPaymentTerminalStatusAndAccounting(payment, PaymentMethods, Settings, Company);
-            payment.PaymentTerminalStatus = statusAndAccounting.newPaymentTerminalStatus;
+            payment.PaymentTerminalStatus = statusAndAccounting.Status;
             if (payment.PaymentTerminalStatus == PaymentTerminalStatusEnum.Waiting)
             {
                 payment.PaymentTerminalStatus = await PaymentTerminalHelper.ConfirmPaymentTerminalRequest(payment, Settings.TerminalPaymentConfirmation);
@@ -520,7 +520,7 @@ namespace ralsaLio.ViewModels.CashBoxPayment
                     var result = await SendPaymentToTerminal(Settings, payment);
                     if (result.Success)
                     {
-                        PaymentTerminalHelper.ResolveSuccessfulPaymentTerminal(payment, result, statusAndAccounting.accounting);
+                        PaymentTerminalHelper.ResolveSuccessfulPaymentTerminal(payment, result, statusAndAccounting.PaymentMethodAccounting);
                         RaisePropertyChanged(nameof(CountOfPaymentMethodsAvailableToUseInNewPayment));
                     }
                     else
@@ -626,7 +626,7 @@ namespace ralsaLio.ViewModels.CashBoxPayment
                 TotalAmount = payment.AcceptedAmountInCzk,
                 DocumentNumber = Document.DocumentNumber
             };
-            if (data.PaymentTerminalType == PaymentTerminalTypeEnum.CARD_TERMINAL)
+            if (data.PaymentTerminalType == PaymentTerminalTypeEnum.IngenicoCsob)
             {
                 purchaseTerminalData.IsPartialApprovementEnabled = true;
                 // Preauthorization is used unless this is the final save of a document that has a
@@ -796,11 +796,11 @@ namespace ralsaLio.ViewModels.CashBoxPayment
             var oldVariableSymbol = manualPayment.VariableSymbol;
 
             var newPaymentTerminalStatusAndAccounting = PaymentTerminalHelper.GetPaymentTerminalStatusAndAccounting(manualPayment, PaymentMethods, Settings, Company);
-            var newPaymentTerminalStatus = newPaymentTerminalStatusAndAccounting.newPaymentTerminalStatus;
+            var newPaymentTerminalStatus = newPaymentTerminalStatusAndAccounting.Status;
             string newBankAccountPhIds = null;
-            if (newPaymentTerminalStatusAndAccounting.accounting != null)
+            if (newPaymentTerminalStatusAndAccounting.PaymentMethodAccounting != null)
             {
-                newBankAccountPhIds = ContainerProvider.Resolve<Repositories.CompanyDatabase.BankAccountRepository>().GetBankAccountPhIds(newPaymentTerminalStatusAndAccounting.accounting.BankAccountId);
+                newBankAccountPhIds = ContainerProvider.Resolve<Repositories.CompanyDatabase.BankAccountRepository>().GetBankAccountPhIds(newPaymentTerminalStatusAndAccounting.PaymentMethodAccounting.BankAccountId);
             }
 
             var newVariableSymbol = manualPayment.ManualVariableSymbol;
@@ -994,7 +994,7 @@ namespace ralsaLio.ViewModels.CashBoxPayment
         {
             foreach (var payment in DocumentPayments)
             {
-                payment.PaymentTerminalStatus = PaymentTerminalHelper.GetPaymentTerminalStatusAndAccounting(payment, PaymentMethods, Settings, Company).newPaymentTerminalStatus;
+                payment.PaymentTerminalStatus = PaymentTerminalHelper.GetPaymentTerminalStatusAndAccounting(payment, PaymentMethods, Settings, Company).Status;
             }
         }
 

@@ -129,7 +129,7 @@ namespace ralsaLio.ViewModels.CashBoxPayment
         {
             var paymentMethodService = ContainerProvider.Resolve<PaymentMethodService>();
 
-            return paymentMethodService.GetOrderedForSaleVoucher().ToList();
+            return paymentMethodService.GetOrderedForSaleVoucher(true).ToList();
         }
 
         #endregion

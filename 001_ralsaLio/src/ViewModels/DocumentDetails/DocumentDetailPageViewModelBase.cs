@@ -120,7 +120,7 @@ namespace ralsaLio.ViewModels.DocumentDetails
 
         /// <summary>
         /// VAT payers always see the summary; non-payers see it only when some item has a rate
-        /// other than VatRate0; any other payer type hides it.
+        /// other than the zero rate (0); any other payer type hides it.
         /// </summary>
         protected virtual bool GetIsVatRecapitulationVisible()
         {
@@ -128,7 +128,7 @@ namespace ralsaLio.ViewModels.DocumentDetails
                 return true;
 
             if (CompanyCacheProvider.ActiveCompany.PayerType == Constants.PayerType.NonVatPayer)
-                return Document.Items.Any(i => i.VatRate != Constants.VatRate.VatRate0);
+                return Document.Items.Any(i => i.VatRate != 0);
 
             return false;
         }

@@ -76,8 +76,8 @@ namespace ralsaLio.ViewModels.Extensions
                         {
                             switch (twoFactorTypeResponse.Result)
                             {
-                                case TwoFactorType.SMS:
-                                case TwoFactorType.Email:
+                                case TwoFactorType.PhoneCode:
+                                case TwoFactorType.EmailCode:
                                     var codeResponse = await viewModel.AuthenticationService.SendTwoFactorCode(twoFactorTypeResponse.Result.ToString());
                                     if (codeResponse.Successful)
                                     {
@@ -143,7 +143,8 @@ namespace ralsaLio.ViewModels.Extensions
             {
                 var response = await viewModel.AuthenticationService.VerifyTwoFactorCode(
                     viewModel.ControlCode, 
-                    viewModel.TwoFactorType.ToString());
+                    viewModel.TwoFactorType.ToString(),
+                    false);
                 
                 if (!response.Successful)
                 {

@@ -743,7 +743,7 @@ namespace ralsaLio.ViewModels.InitPages
                     // not reuse an old location.
                     DependencyService.Get<IFileService>().UnsetPackageTempPath();
 
-                    var packageUnzipped = await importManager.UnzipPackage(selectedPackagePath);
+                    var packageUnzipped = await importManager.UnzipPackage(selectedPackagePath, null);
                     // Item1 is the unzip success flag and Item2 is the package password, which is
                     // saved after a successful import.
                     if (!packageUnzipped.Item1)
@@ -778,7 +778,7 @@ namespace ralsaLio.ViewModels.InitPages
                 {
                     await importManager.SavePackageImportToHistory();
                 
-                    var (warningMessage, contentMessage) = SynchronizationHelper.GetSynchronizationMessage(synchronizationResult);
+                    var (warningMessage, contentMessage) = SynchronizationHelper.GetSynchronizationMessage(synchronizationResult, false);
                     ResultMessage.Extend(warningMessage);
                     ResultMessage.Extend(contentMessage);
                 }
@@ -1053,7 +1053,7 @@ namespace ralsaLio.ViewModels.InitPages
                     return initializationResult;
                 }
                 
-                var (warningMessage, contentMessage) = SynchronizationHelper.GetSynchronizationMessage(synchronizationResult);
+                var (warningMessage, contentMessage) = SynchronizationHelper.GetSynchronizationMessage(synchronizationResult, true);
                 ResultMessage.Extend(warningMessage);
                 ResultMessage.Extend(contentMessage);
 
@@ -1247,7 +1247,7 @@ namespace ralsaLio.ViewModels.InitPages
                 // The check is saved against the company the sync created, not the temporary one.
                 licenseService.SaveLicenseCheck(CompanyCacheProvider.ActiveCompany, ContainerProvider.Resolve<ISingletonConnectionProvider<ICompanyDatabase>>().GetConnection());
 
-                var (warningMessage, contentMessage) = SynchronizationHelper.GetSynchronizationMessage(synchronizationResult);
+                var (warningMessage, contentMessage) = SynchronizationHelper.GetSynchronizationMessage(synchronizationResult, false);
                 ResultMessage.Extend(warningMessage);
                 ResultMessage.Extend(contentMessage);
                 

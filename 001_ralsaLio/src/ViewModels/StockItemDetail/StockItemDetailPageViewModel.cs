@@ -112,7 +112,7 @@ namespace ralsaLio.ViewModels.StockItemDetail
                     // Sets and suites have no stock of their own; availability is derived from
                     // their child items for the currently selected price list. A selected id with
                     // no matching price list passes null to the helper.
-                    if (StockItem.Type == (int)StockItemTypes.CompletOrSuite || StockItem.Type == (int)StockItemTypes.SuiteWithoutPriceOrParameters)
+                    if (StockItem.Type == (int)Constants.StockItemType.Complet || StockItem.Type == (int)Constants.StockItemType.Suite)
                     {
                         SellingPrice sellingPrice = SellingPrices.FirstOrDefault(s => s.Id == selectedSellingPriceId);
                         return StockItemsQuantityHelper.GetAvailableQuantityOfCompletOrSuite(StockItemsQuantityHelper.GetChildStockItemsAvailableQuantities(StockItem.Id, null, sellingPrice), 0);
@@ -156,7 +156,7 @@ namespace ralsaLio.ViewModels.StockItemDetail
                     {
                         // A VAT rate with id 0 is shown as blank for sets and suites.
                         if ((int)vatRate.Id == 0
-                            && StockItem.Type.In((int)StockItemTypes.CompletOrSuite, (int)StockItemTypes.SuiteWithoutPriceOrParameters))
+                            && StockItem.Type.In((int)Constants.StockItemType.Complet, (int)Constants.StockItemType.Suite))
                         {
                             return string.Empty;
                         }
@@ -182,12 +182,12 @@ namespace ralsaLio.ViewModels.StockItemDetail
         public bool IsStockItemChildrenGridVisible =>
             StockItem?.StockItemToStockItemChildren != null && StockItem.StockItemToStockItemChildren.Any();
 
-        public bool IsNotTextStockItemType => StockItem != null && StockItem.Type != (int)StockItemTypes.Text;
+        public bool IsNotTextStockItemType => StockItem != null && StockItem.Type != (int)Constants.StockItemType.Text;
 
         public bool IsNotTextOrCompletOrSuiteStockItemType =>
-            StockItem != null && StockItem.Type != (int)StockItemTypes.Text &&
-            StockItem.Type != (int)StockItemTypes.CompletOrSuite &&
-            StockItem.Type != (int)StockItemTypes.SuiteWithoutPriceOrParameters;
+            StockItem != null && StockItem.Type != (int)Constants.StockItemType.Text &&
+            StockItem.Type != (int)Constants.StockItemType.Complet &&
+            StockItem.Type != (int)Constants.StockItemType.Suite;
 
         public Guid SelectedSellingPriceId
         {

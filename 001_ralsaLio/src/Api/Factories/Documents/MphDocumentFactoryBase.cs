@@ -439,7 +439,7 @@ namespace ralsaLio.Api.Factories.Documents
         /// </summary>
         private SyncStatusEnum GetPhSyncStatus(TDocument originalDocument)
         {
-            return originalDocument.PhSyncStatus == SyncStatusEnum.Null
+            return originalDocument.PhSyncStatus == SyncStatusEnum.NotSynchronized
                     ? SyncStatusEnum.SynchronizedAndConfirmed
                     : originalDocument.PhSyncStatus;
         }

@@ -7,7 +7,7 @@ namespace ralsaLio.AppCenter.Params.Event
     /// </summary>
     internal class AppCenterSyncEventParams : AppCenterEventParamsBase
     {
-        public AppCenterSyncEventParams(SyncTypeEnum syncType, bool isInit, SyncRange? syncRange, SyncPackageType? packageType, ExportPackageType? exportPackageType)
+        public AppCenterSyncEventParams(SyncTypeEnum syncType, bool isInit, SyncRange? syncRange = null, SyncPackageType? packageType = null, ExportPackageType? exportPackageType = null)
         {
             this.Add("Type", syncType.ToString("G"));
             this.Add("IsInit", isInit.ToString());

@@ -30,7 +30,7 @@ namespace ralsaLio.Models.Documents.SaleVoucher
     [CompanyDatabase]
     [Table("Document")]
     [RecordCountAgendaType(RecordCountAgendaType.SaleVoucher)]
-    public class Document : DocumentWithMultiplePaymentsBase<DocumentItem>, IAlredorEetDocument, IEetDocument
+    public class Document : DocumentWithMultiplePaymentsBase<DocumentItem>, IAlredorEetDocument, IEetDocument, IDocumentBase
     {
         #region Document header
 

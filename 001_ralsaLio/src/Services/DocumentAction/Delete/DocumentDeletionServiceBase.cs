@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using ralsaLio.Events;
 using ralsaLio.Models.Documents;
 using ralsaLio.Models.Interfaces;
+using ralsaLio.Providers;
 using ralsaLio.Repositories.CompanyDatabase.Documents;
 using ralsaLio.Resources;
 using ralsaLio.Services.Documents;

@@ -89,7 +89,7 @@ namespace ralsaLio.Services.DocumentAction.Print
                 var actionSheetFactory = new ActionSheetButtonFactory(config.PrintSetName, () => new Task(async () =>
                 {
                     await SelectOperationByExportType(document, config, exportType);
-                }), mandatory: true);
+                }), applyIsBusy: true);
 
                 actionSheetFactories.Add(actionSheetFactory);
             }
@@ -176,8 +176,8 @@ namespace ralsaLio.Services.DocumentAction.Print
                 var printContainer = GetPrintable(printReportConfiguration, document);
                 var paragon = RalsaLioPrintHelper.GetParagonForPreview(printContainer, Printer);
 
-                var navigationParameters = new NavigationParameters() { { ParameterName.PrintPreview, paragon } };
-                await NavigationService.NavigateToAsync(Screens.PrintPreviewPage, navigationParameters);
+                var navigationParameters = new NavigationParameters() { { "PrintPreview", paragon } };
+                await NavigationService.NavigateToAsync("PrintPreviewPage", navigationParameters);
             }
         }
 

@@ -334,7 +334,7 @@ namespace ralsaLio.ViewModels.DocumentDetails.SaleVoucherDetail
         #region SELECTED DOCUMENT ITEM 
 
         public string DocumentItemQuantity => SelectedDocumentItem == null ? string.Empty : String.Format("{0:G}", SelectedDocumentItem.Quantity);
-        public bool IsEetItemTypeVisible => SelectedDocumentItem != null && SelectedDocumentItem.EetItemType != EetItemTypeEnum.None;
+        public bool IsEetItemTypeVisible => SelectedDocumentItem != null && SelectedDocumentItem.EetItemType != EetItemType.NotSet;
 
         #endregion
 
@@ -728,7 +728,7 @@ namespace ralsaLio.ViewModels.DocumentDetails.SaleVoucherDetail
                         // server's latest version. If the server reports an error, the method
                         // returns with successfullyChanged still false, so the rollback runs.
                         Document mergedDocument = await documentMphExportManager.CheckAndMergeDocumentWithServerVersion(Document, false);
-                        if (await documentMphExportManager.GetAndShowMphServerErrorFromMergedDocument(mergedDocument))
+                        if (await documentMphExportManager.GetAndShowMphServerErrorFromMergedDocument(mergedDocument, sendDocumentToMph))
                             return;
 
                         // Assigning Document re-runs the setter. That recalculates the per-rate

@@ -89,7 +89,7 @@ namespace ralsaLio.ViewModels.Hardware.TabPages
         /// Built-in terminals are offered only on Android with the integrated terminal type.
         /// </summary>
         public bool DeviceHasIntegratedTerminal =>
-            SelectedPaymentTerminalType == PaymentTerminalTypeEnum.IntegratedPaymentTerminal &&
+            SelectedPaymentTerminalType == PaymentTerminalTypeEnum.SunmiNexo &&
             Device.RuntimePlatform == Device.Android;
 
         public DelegateCommand TestTerminalConnectionCommand =>

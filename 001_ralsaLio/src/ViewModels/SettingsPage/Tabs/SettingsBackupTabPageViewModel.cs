@@ -10,6 +10,7 @@ using ralsaLio.Providers;
 using ralsaLio.Resources;
 using ralsaLio.SecureStorage.SecurePassword;
 using ralsaLio.Services;
+using ralsaLio.Utils;
 using ralsaLio.ViewModels.Attributes;
 using ralsaLio.Views.SettingsPage.Tabs;
 using Velsara.Common.Extensions;

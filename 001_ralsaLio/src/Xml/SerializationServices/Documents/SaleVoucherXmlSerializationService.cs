@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using Velsara.Common.Extensions;
+using Velsara.Terminals.Enums;
 using ralsaLio.Constants;
 using ralsaLio.Constants.Xml;
 using ralsaLio.Converters;
@@ -122,7 +123,7 @@ namespace ralsaLio.Xml.SerializationServices.Documents
         {
             // With fiscal registration off, plain products carry no fiscal item type; any other
             // item type is still written.
-            if(!Settings.IsEetUsed && eetItemType == EetItemType.Product)
+            if(!Settings.IsEetUsed && eetItemType == EetItemType.NotSet)
             {
                 return null;
             }
@@ -208,6 +209,23 @@ namespace ralsaLio.Xml.SerializationServices.Documents
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// A card payment that the terminal accepted carries its variable symbol and the short name
+        /// of the bank account the terminal pays to; any other card payment gets no group.
+        /// </summary>
+        private static XElement GetPaymentTerminalGroupElement(DocumentPayment documentPayment)
+        {
+            if (documentPayment.PaymentTerminalStatus.NotIn(PaymentTerminalStatusEnum.Success, PaymentTerminalStatusEnum.SuccessByUser))
+            {
+                return null;
+            }
+
+            return new XElement(SaleVoucherXmlName.ProPaymentAdvanced,
+                new XElement(SaleVoucherXmlName.ProPaymentTerminal, true),
+                string.IsNullOrEmpty(documentPayment.VariableSymbol) ? null : new XElement(SaleVoucherXmlName.ProSymVar, documentPayment.VariableSymbol),
+                string.IsNullOrEmpty(documentPayment.BankAccountPhIds) ? null : new XElement(SaleVoucherXmlName.ProAccount, new XElement(CommonXmlName.TypIds, documentPayment.BankAccountPhIds)));
         }
 
         private static XElement GetTicketGroupElement(DocumentPayment documentPayment)

@@ -15,13 +15,14 @@ using Velsara.Common.Extensions;
 using Xamarin.Forms;
 using ralsaLio.ViewModels.Attributes;
 using ralsaLio.Views.SettingsPage.Tabs.SettingsSynchronization;
-using Resources = ralsaLio.Resources.Strings;
 using ralsaLio.Models.Documents;
 using ralsaLio.Models.Documents.SaleVoucher;
 using ralsaLio.Models.Documents.IssueSlip;
 
 namespace ralsaLio.ViewModels.SettingsPage.Tabs.SettingsSynchronization
 {
+    using Resources = ralsaLio.Resources.Strings;
+
     public abstract class SettingsSynchronizationTabPageViewModelBase : SettingsTabPageViewModelBase
     {
         protected SettingsSynchronizationTabPageViewModelBase(SettingsPageViewModel parentViewModel) : base(parentViewModel)
