@@ -35,5 +35,10 @@ namespace Xamarin.Essentials
         {
             return Device.IsInvokeRequired ? Device.InvokeOnMainThreadAsync(funcTask) : funcTask();
         }
+
+        public static Task<T> InvokeOnMainThreadAsync<T>(Func<Task<T>> funcTask)
+        {
+            return Device.IsInvokeRequired ? Device.InvokeOnMainThreadAsync(funcTask) : funcTask();
+        }
     }
 }

@@ -18,7 +18,7 @@ namespace ralsaLio.Utils
     /// </summary>
     public static class ContainerExtensions
     {
-        public static void RegisterTypesToDependencyContainer(Assembly assembly)
+        public static void RegisterTypesToDependencyContainer(this Assembly assembly)
         {
             var availableTypes = GetAssemblyTypes(assembly);
 

@@ -44,19 +44,13 @@ public partial class CashBoxPageViewModel : ViewModelBase, IDirtyFlagSupport, IL
         var cts = new CancellationTokenSource();
         var token = cts.Token;
 
-        // The source is kept so the next warning can cancel this toast before its three seconds
-        // run out.
+        // The source is kept so the next warning can cancel this toast before it is shown.
         pendingWarnings.Add(cts);
 
         // explicitly does not use TaskExtensions.Forget()
         Task.Run(async () =>
         {
-            await IoC.DialogService.ShowWarningToastAsync(
-                warning,
-                DefaultDisplayedToastPositionConfig,
-                null,
-                TimeSpan.FromSeconds(3),
-                token);
+            await MainThread.InvokeOnMainThreadAsync(() => DependencyService.Get<IDialogService>().ShowNotification(warning));
         }, token);
     }
 
@@ -226,8 +220,6 @@ public partial class CashBoxPageViewModel : ViewModelBase, IDirtyFlagSupport, IL
         // explicitly does not use TaskExtensions.Forget()
         Task.Run(async () =>
         {
-            var expectedItemWidth = await ConfigurationService.GetExpectedWidthForNewStockItemTile();
-
             await Task.Delay(ColumnCountRecalculationWaitTimeInMilliseconds, token);
 
             if (token.IsCancellationRequested)
@@ -235,27 +227,9 @@ public partial class CashBoxPageViewModel : ViewModelBase, IDirtyFlagSupport, IL
                 return;
             }
 
-            var availableWidth = CalculateSfItemsCollectionViewWidth();
-
-            // A width change under 0.1 is treated as no change, to avoid relayouts from rounding
-            // noise.
-            if (Math.Abs(availableWidth - AvailableWidth) < 0.1)
-            {
-                return;
-            }
-
-            var columnCount = CalculateColumnCount(availableWidth, expectedItemWidth);
-            columnCount = ChangeColumnCountIfNeeded(columnCount);
-
-            if (Math.Abs(availableWidth - AvailableWidth) < 0.1)
-            {
-                return; // just to make sure availableWidth is still correct
-            }
-
-            // The keyboard is shown only when the items view is wider than 725.
-            IsKeyboardVisible = availableWidth > 725;
-            AvailableWidth = availableWidth;
-            NumberOfColumnsInItemsCollectionView = columnCount;
+            // As many tiles of the optimal width as fit into the tile area; the setter keeps the
+            // count within its bounds.
+            TileItemsCollectionViewColumnCount = (int)(TileItemsCollectionViewWidth / CashBoxTileItemOptimalWidth);
         }, token);
     }
 
@@ -406,7 +380,7 @@ public partial class CashBoxPageViewModel : ViewModelBase, IDirtyFlagSupport, IL
     /// </summary>
     private List<StockItemSimple> GetNewStockItemsFromLoadedStockItems(IEnumerable<StockItemSimple> loadedItems)
     {
-        return DeviceInfo.Platform == DevicePlatform.UWP
+        return Xamarin.Essentials.DeviceInfo.Platform == DevicePlatform.UWP
             ? loadedItems
                 .OrderByDescending(i => i.NameNormalized, StringComparer.CurrentCultureIgnoreCase).ToList()
             : loadedItems.OrderBy(i => i.NameNormalized, StringComparer.CurrentCultureIgnoreCase).ToList();

@@ -32,7 +32,7 @@ namespace ralsaLio.Api.Services
 
                     // A production build with no stored URL falls back to the default API URL.
                     // Other builds leave the URL null.
-                    if (settings.CustomApiUrl == null && ApplicationVersionConstants.GetVersion() == ApplicationVersionConstants.Version.Production)
+                    if (settings.CustomApiUrl == null && ApplicationVersionConstants.GetVersion() == ralsaLio.Constants.ApplicationVersionEnum.Store)
                     {
                         settings.CustomApiUrl = ApiConstants.Server.DefaultApiUrl;
                     }
