@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using ralsaLio.Constants;
 using ralsaLio.Database;
@@ -15,14 +16,16 @@ namespace ralsaLio.Tests.Data
     [Collection(TestDatabases.Collection)]
     public class RepositoryTests
     {
-        private static readonly DateTimeOffset Day = new DateTimeOffset(2021, 3, 10, 14, 30, 0, TimeSpan.FromHours(1));
+        /// <summary>
+        /// Local noon, so the day stays the same in any time zone.
+        /// </summary>
+        private static readonly DateTimeOffset Day = new DateTimeOffset(new DateTime(2021, 3, 10, 12, 0, 0));
 
         [Fact]
         public void SaleVoucherIsStoredAndLoadedWithItemsAndPayment()
         {
-            using (var databases = new TestDatabases())
+            using (MigratedDatabases())
             {
-                Assert.Null(databases.Migrate<ICompanyDatabase>());
                 var repository = new SaleVoucherRepository();
 
                 var document = NewSaleVoucher("P0001", Day, DocumentEetStatusEnum.Success);
@@ -45,13 +48,12 @@ namespace ralsaLio.Tests.Data
         [Fact]
         public void StockItemIsInsertedUpdatedByPhIdAndHiddenOnceDeleted()
         {
-            using (var databases = new TestDatabases())
+            using (MigratedDatabases())
             {
-                Assert.Null(databases.Migrate<ICompanyDatabase>());
                 var repository = new StockItemRepository();
 
-                var inserted = repository.InsertOrUpdate(new StockItem { PhId = 42, Code = "ROH", Name = "Rohlík", Quantity = 10m, UnitPrice = 2.5m, Type = (int)StockItemType.Card });
-                repository.InsertOrUpdate(new StockItem { PhId = 42, Code = "ROH", Name = "Rohlík", Quantity = 7m, UnitPrice = 2.5m, Type = (int)StockItemType.Card });
+                var inserted = repository.InsertOrUpdate(NewStockItem(10m));
+                repository.InsertOrUpdate(NewStockItem(7m));
 
                 var loaded = repository.GetByPhId(42);
                 Assert.Equal(inserted.Id, loaded.Id);
@@ -75,9 +77,8 @@ namespace ralsaLio.Tests.Data
         [InlineData(null, null, true, false, "P1,P2")]
         public void SaleVoucherFilterSelectsByDateAndEetState(int? dayFrom, int? dayTo, bool eetDoNotSend, bool eetVerificationMode, string expected)
         {
-            using (var databases = new TestDatabases())
+            using (MigratedDatabases())
             {
-                Assert.Null(databases.Migrate<ICompanyDatabase>());
                 var repository = new SaleVoucherRepository();
                 repository.InsertDocumentWithRelatedEntities(NewSaleVoucher("P1", Day.AddDays(-1), DocumentEetStatusEnum.Success));
                 repository.InsertDocumentWithRelatedEntities(NewSaleVoucher("P2", Day, DocumentEetStatusEnum.DoNotSend));
@@ -95,6 +96,25 @@ namespace ralsaLio.Tests.Data
                 var found = repository.GetFilteredDocuments(filter, null).Select(d => d.DocumentNumber).OrderBy(n => n);
                 Assert.Equal(expected, string.Join(",", found));
             }
+        }
+
+        /// <summary>
+        /// As at the app's start: the global database first, then the company database.
+        /// </summary>
+        private static TestDatabases MigratedDatabases()
+        {
+            var databases = new TestDatabases();
+            Assert.Null(databases.Migrate<IGlobalDatabase>());
+            Assert.Null(databases.Migrate<ICompanyDatabase>());
+            return databases;
+        }
+
+        /// <summary>
+        /// As the import makes it: the same PhId each time, with an empty selling price list.
+        /// </summary>
+        private static StockItem NewStockItem(decimal quantity)
+        {
+            return new StockItem { PhId = 42, Code = "ROH", Name = "Rohlík", Quantity = quantity, UnitPrice = 2.5m, Type = (int)StockItemType.Card, SellingPrices = new List<StockItemSellingPrice>() };
         }
 
         private static Document NewSaleVoucher(string number, DateTimeOffset date, DocumentEetStatusEnum eetStatus)

@@ -65,6 +65,19 @@ namespace ralsaLio.AppProperties
         }
 
         /// <summary>
+        /// Returns null when the key is missing or holds a value of another type.
+        /// </summary>
+        public static T? GetPropertyValue<T>(string applicationPropertyKey) where T : struct
+        {
+            if (!ContainsValue(applicationPropertyKey))
+            {
+                return null;
+            }
+
+            return GetPropertyValue(applicationPropertyKey) as T?;
+        }
+
+        /// <summary>
         /// A null value removes the key instead of storing null.
         /// </summary>
         public static Task SavePropertyValueAsync(string applicationPropertyKey, object value, bool saveImmediately = true)

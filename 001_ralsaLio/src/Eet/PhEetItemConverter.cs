@@ -1,4 +1,5 @@
 using System;
+using Velsara.Eet.Constants;
 
 namespace ralsaLio.Eet
 {
@@ -11,9 +12,9 @@ namespace ralsaLio.Eet
         /// <summary>
         /// A missing or unknown value reads as NotSet.
         /// </summary>
-        public static EetItemType Convert(string phEetItem)
+        public static AlredorEetItemType Convert(string phEetItem)
         {
-            foreach (EetItemType eetItemType in Enum.GetValues(typeof(EetItemType)))
+            foreach (AlredorEetItemType eetItemType in Enum.GetValues(typeof(AlredorEetItemType)))
             {
                 if (ConvertBack(eetItemType) == phEetItem)
                 {
@@ -21,10 +22,10 @@ namespace ralsaLio.Eet
                 }
             }
 
-            return EetItemType.NotSet;
+            return AlredorEetItemType.NotSet;
         }
 
-        public static string ConvertBack(EetItemType eetItemType)
+        public static string ConvertBack(AlredorEetItemType eetItemType)
         {
             var name = eetItemType.ToString();
             return char.ToLowerInvariant(name[0]) + name.Substring(1);

@@ -403,7 +403,7 @@ namespace ralsaLio.MultiUnitSupport
             if (CompanyCacheProvider.Settings?.IsNeededToFillPin() ?? false)
             {
                 NavigationParameters navigationParameters = new NavigationParameters();
-                navigationParameters.Add(nameof(SettingsPageViewModel.SettingsSecurityActionNeeded), SettingsInvalidValue.PinNullOrEmpty);
+                navigationParameters.Add("SettingsSecurityActionNeeded", SettingsInvalidValue.PinNullOrEmpty);
                 return navigationParameters;
             }
 

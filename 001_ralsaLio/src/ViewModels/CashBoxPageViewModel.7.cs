@@ -111,9 +111,50 @@ namespace ralsaLio.ViewModels
         /// </summary>
         public DelegateCommand<DocumentItem> DocumentItemClickCommand => Settings.DeleteRecordsSecured ? ShowActionSheetCommand : EditDocumentItemCommand;
 
+        /// <summary>
+        /// The menu button of a receipt line offers to edit or delete it.
+        /// </summary>
+        public DelegateCommand<DocumentItem> DocumentItemMenuCommand => documentItemMenuCommand ??=
+            new DelegateCommand<DocumentItem>(ExecuteShowActionSheet, documentItem => !IsBusy && IsEditable).ObservesProperty(() => IsBusy);
+
+        /// <summary>
+        /// Shows the camera scanner, ready to read, or hides it.
+        /// </summary>
+        public DelegateCommand ShowCameraScannerCommand => showCameraScannerCommand ??=
+            new DelegateCommand(ExecuteShowCameraScanner, () => !IsBusy).ObservesProperty(() => IsBusy);
+
+        /// <summary>
+        /// A code read by the camera is searched like one from a hardware scanner; without
+        /// continuous scanning the camera stops reading after each code.
+        /// </summary>
+        public DelegateCommand<ZXing.Result> ScanResultCommand => scanResultCommand ??=
+            new DelegateCommand<ZXing.Result>(ExecuteScanResult);
+
         #endregion
 
         #region Command handlers
+
+        private void ExecuteShowCameraScanner()
+        {
+            var isVisible = !IsCameraScannerVisible;
+            IsCameraScannerVisible = isVisible;
+            IsCameraScannerAnalyzing = isVisible;
+        }
+
+        private void ExecuteScanResult(ZXing.Result result)
+        {
+            if (string.IsNullOrWhiteSpace(result?.Text))
+            {
+                return;
+            }
+
+            if (!CameraScanner.IsContinuousScanningActive)
+            {
+                IsCameraScannerAnalyzing = false;
+            }
+
+            Device.BeginInvokeOnMainThread(async () => await AddItemFromScanner(result.Text));
+        }
 
         private void ExecuteAddNewDocumentItem()
         {

@@ -6,9 +6,6 @@ using System.Text;
 using Host.Platform;
 using ralsaLio;
 using ralsaLio.Effects;
-using ralsaLio.Eet;
-using ralsaLio.PaymentTerminals.Log;
-using ralsaLio.Providers;
 using ralsaLio.Resources;
 using ralsaLio.Services;
 using ralsaLio.ViewModels.Interfaces;
@@ -18,6 +15,7 @@ using Velsara.Eet.Droid;
 using Velsara.Print.Droid;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
+using Application = Xamarin.Forms.Application;
 
 namespace Host.Droid
 {

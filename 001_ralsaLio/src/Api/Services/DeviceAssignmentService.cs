@@ -101,7 +101,7 @@ namespace ralsaLio.Api.Services
             string title = Strings.DeviceAssignmentExceededTitle;
             string message = GetDeviceAssignmentExceededDialogMessage();
 
-            return DependencyService.Get<IDialogService>().ShowDialogAsync(title, message, Strings.Ok, okPressed: null);
+            return DependencyService.Get<IDialogService>().ShowDialogAsync(title, message, Strings.Ok, cancelButton: null);
         }
 
         private Task<bool> ShowAssignmentConfirmationDialog(int remainingAssignments)
@@ -243,7 +243,7 @@ namespace ralsaLio.Api.Services
 
             if (showInfoDialog)
             {
-                await DependencyService.Get<IDialogService>().ShowDialogAsync(title, message, Strings.Ok, okPressed: null).ConfigureAwait(false);
+                await DependencyService.Get<IDialogService>().ShowDialogAsync(title, message, Strings.Ok, cancelButton: null).ConfigureAwait(false);
             }
 
             return assigned;
