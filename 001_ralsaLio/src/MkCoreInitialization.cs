@@ -46,9 +46,9 @@ namespace ralsaLio
         protected virtual void RegisterTypes()
         {
             AlredorPrintInitialization.RegisterTypesToDependencyInjectionContainer();
-            AlredorCalculationInitialization.RegisterTypesToDependencyInjectionContainer(AlredorApplicationLocaleEnum.Undefined);
+            AlredorCalculationInitialization.RegisterTypesToDependencyInjectionContainer(AlredorApplicationLocaleEnum.Czech);
             AlredorEetInitialization.RegisterTypesToDependencyInjectionContainer();
-            TestCompanyProviderInitialization.RegisterTypesToDependencyInjectionContainer(AlredorApplicationLocaleEnum.Undefined);
+            TestCompanyProviderInitialization.RegisterTypesToDependencyInjectionContainer(AlredorApplicationLocaleEnum.Czech);
             // Also registers the types of the assembly that holds ContainerProvider, which is this
             // app's own assembly.
             typeof(ContainerProvider).Assembly.RegisterTypesToDependencyContainer();

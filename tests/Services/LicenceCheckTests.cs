@@ -10,8 +10,8 @@ using Xunit;
 namespace ralsaLio.Tests.Services
 {
     /// <summary>
-    /// The licence check when the app starts, with the licence server out of reach as it is here
-    /// (its address does not resolve): the last successful check stored with the company decides.
+    /// The licence check when the app starts, with the licence server out of reach as it is here:
+    /// no licence result comes back, so the last successful check stored with the company decides.
     /// </summary>
     [Collection(TestDatabases.Collection)]
     public class LicenceCheckTests

@@ -28,11 +28,11 @@ namespace ralsaLio.Tests.Services
         private static readonly XNamespace Typ = "http://www.velsara.cz/schema/version_2/type.xsd";
 
         [Fact]
-        public async Task DemoCompanyStockItemsAreImportedIntoTheirDivision()
+        public async Task DemoCompanyPackageBringsStockItemsIntoTheirDivision()
         {
             using (NewDemoCompanyUnit())
             {
-                await ImportDemoStockItems();
+                await ImportDemoPackage();
 
                 var division = Assert.Single(ContainerProvider.Resolve<WarehouseDivisionRepository>().GetAll());
                 var items = ContainerProvider.Resolve<StockItemRepository>().GetAll().OrderBy(i => i.PhId).ToList();
@@ -48,7 +48,7 @@ namespace ralsaLio.Tests.Services
         {
             using (NewDemoCompanyUnit())
             {
-                await ImportDemoStockItems();
+                await ImportDemoPackage();
                 var tea = ContainerProvider.Resolve<StockItemRepository>().GetByPhId(2);
 
                 var document = new Document
@@ -96,14 +96,18 @@ namespace ralsaLio.Tests.Services
         }
 
         /// <summary>
-        /// The demo company's package is the one built into the app.
+        /// The demo company's package is the one built into the app; every agenda of it imports
+        /// without an error.
         /// </summary>
-        private static async Task ImportDemoStockItems()
+        private static async Task ImportDemoPackage()
         {
-            var progress = new Progress<string>();
-            await new WarehouseDivisionImportManager().Process(true, progress);
-            var result = await new StockItemImportManager().Process(true, progress);
-            Assert.Equal((3, 0), (result.SynchronizedSuccesfullyCount, result.SynchronizedWithErrorCount));
+            var packageManager = new PackageManager();
+            packageManager.Initialize(true, new Progress<string>());
+
+            var result = await packageManager.InitializeAgendas();
+
+            Assert.All(result.Items, i => Assert.Equal(0, i.SynchronizedWithErrorCount));
+            Assert.Equal(3, result.Items.Single(i => i.AgendaType == AgendaType.StockItem).SynchronizedSuccesfullyCount);
         }
 
         private static TestCompanyUnit NewDemoCompanyUnit()
@@ -118,6 +122,8 @@ namespace ralsaLio.Tests.Services
                 IsTestCompany = true,
                 IsVatIncluded = true
             };
+            TestCompanyUnit.InitializePlatform();
+            company.LicenseHash = company.GetLicenseHashAsString();
             return new TestCompanyUnit(company, SyncTypeEnum.Package);
         }
     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
+using Prism.Events;
 using ralsaLio.Constants;
 using ralsaLio.Database;
 using ralsaLio.Models;
@@ -13,6 +14,10 @@ using ralsaLio.Repositories.GlobalDatabase;
 using ralsaLio.Services;
 using ralsaLio.Tests.Data;
 using ralsaLio.Tests.Stubs;
+using ralsaLio.Utils;
+using Unity;
+using Velsara.Calculations;
+using Velsara.Common.Constants.Enums;
 using Xamarin.Forms;
 using Xunit;
 
@@ -20,8 +25,8 @@ namespace ralsaLio.Tests.Services
 {
     /// <summary>
     /// A company unit as the app keeps it: the active unit in the global database, its company and
-    /// settings in the company database. The phone's dialogs and hashing are the test's: dialogs
-    /// are recorded and answered with OK.
+    /// settings in the company database. What the phone provides (dialogs, hashing, code page
+    /// 1250, app and device details) is the test's; dialogs are recorded and answered with OK.
     /// </summary>
     public sealed class TestCompanyUnit : IDisposable
     {
@@ -29,13 +34,18 @@ namespace ralsaLio.Tests.Services
 
         public static RecordingDialogService Dialogs { get; } = new RecordingDialogService();
 
-        public TestDatabases Databases { get; } = new TestDatabases();
+        public TestDatabases Databases { get; }
 
         public Settings Settings { get; }
 
         public TestCompanyUnit(Company company, SyncTypeEnum syncType)
         {
             InitializePlatform();
+            // Objects of earlier tests are finalized now, while a container is in place, not while
+            // the new one is being filled.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Databases = new TestDatabases();
             Dialogs.Clear();
             Assert.Null(Databases.Migrate<IGlobalDatabase>());
             Assert.Null(Databases.Migrate<ICompanyDatabase>());
@@ -54,9 +64,19 @@ namespace ralsaLio.Tests.Services
             ContainerProvider.Resolve<SettingsRepository>().Insert(Settings);
         }
 
+        /// <summary>
+        /// Settings leave the event aggregator in their finalizers, which would throw without a
+        /// container (the app always has one); after the test a container with an aggregator stays
+        /// in place for them.
+        /// </summary>
         public void Dispose()
         {
             Databases.Dispose();
+            var afterTest = new UnityContainer();
+            afterTest.RegisterInstance<IEventAggregator>(new EventAggregator());
+            ContainerProvider.UseCustomContainerInstance(afterTest);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
         }
 
         public static void InitializePlatform()
@@ -64,8 +84,15 @@ namespace ralsaLio.Tests.Services
             HeadlessForms.Initialize();
             if (!platformRegistered)
             {
+                // The phone's runtime reads code page 1250, which .NET has only from this provider.
+                Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
                 DependencyService.RegisterSingleton<IDialogService>(Dialogs);
                 DependencyService.RegisterSingleton<IHashService>(new SaltedHashService());
+                DependencyService.RegisterSingleton<IAppInfoProvider>(new PhoneInfo());
+                DependencyService.RegisterSingleton<IDeviceInfoProvider>(new PhoneInfo());
+                DeviceInfo.Initialize();
+                // What the app registers at its start for document calculations.
+                AlredorCalculationInitialization.RegisterTypesToDependencyInjectionContainer(AlredorApplicationLocaleEnum.Czech);
                 platformRegistered = true;
             }
         }
@@ -103,6 +130,16 @@ namespace ralsaLio.Tests.Services
             }
 
             public Task DisplayActionSheetAsync(string title, params Prism.Services.IActionSheetButton[] buttons) => Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// What the phone tells about the app and itself.
+        /// </summary>
+        private class PhoneInfo : IAppInfoProvider, IDeviceInfoProvider
+        {
+            public AppInfo GetAppInfo() => new AppInfo { Name = "ralsaLio", Version = "1.0.0", Build = "1" };
+
+            public DeviceInfo GetDeviceInfo() => new DeviceInfo { Os = "Android", OsRelease = "11", Manufacturer = "Test", Model = "Test" };
         }
 
         /// <summary>

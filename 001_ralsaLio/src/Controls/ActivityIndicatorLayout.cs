@@ -52,11 +52,14 @@ namespace ralsaLio.Controls
             base.OnChildAdded(child);
 
             // Content added after construction would cover the veil, so the veil and the indicator
-            // are moved back on top.
+            // are moved back on top, once the child list has finished changing.
             if (child != veil && child != indicatorLayout)
             {
-                RaiseChild(veil);
-                RaiseChild(indicatorLayout);
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    RaiseChild(veil);
+                    RaiseChild(indicatorLayout);
+                });
             }
         }
     }

@@ -17,7 +17,8 @@ namespace ralsaLio.Providers
             Mapper = new MapperConfiguration(configure =>
             {
                 // Profiles in this assembly are added first; the explicit map fills MphUser.Id
-                // from the DTO's Guid.
+                // from the DTO's Guid. Only properties are mapped.
+                configure.ShouldMapMethod = method => false;
                 configure.AddMaps(Assembly.GetAssembly(typeof(MapperProvider)));
 
                 configure.CreateMap<UserInfoDto, MphUser>()

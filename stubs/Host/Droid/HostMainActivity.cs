@@ -1,6 +1,7 @@
 // Stands in for 002's MainActivity: starts the app the way its OnCreate does (platform, core
 // registrations, the platform's services, the app, its start) and handles the back button the way
 // its OnBackPressed does.
+using System.Globalization;
 using System.IO;
 using System.Text;
 using Host.Platform;
@@ -31,6 +32,12 @@ namespace Host.Droid
             HeadlessPlatform.Loop.Attach();
             // The phone's runtime knows the code pages (windows-1250, 852) the app reads and writes.
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+            // A Czech phone: numbers, dates and money as the user writes and reads them.
+            CultureInfo czech = new CultureInfo("cs-CZ");
+            CultureInfo.DefaultThreadCurrentCulture = czech;
+            CultureInfo.DefaultThreadCurrentUICulture = czech;
+            CultureInfo.CurrentCulture = czech;
+            CultureInfo.CurrentUICulture = czech;
 
             // Before the app: App.CreateContainerExtension already reads the container that this sets
             // up (the phone runs it after LoadApplication).

@@ -8,7 +8,8 @@ namespace Host.Droid
     public class HostPackageService : IPackageService
     {
         /// <summary>
-        /// The package the app was started with (the host's --package option).
+        /// The package the phone opened the app with (a file opened from another app); the host is
+        /// never opened with one, so it stays empty.
         /// </summary>
         public static string StartPackageUri { get; set; }
 

@@ -43,18 +43,11 @@ namespace Host
         }
 
         /// <summary>
-        /// The Android platform's back: closes an open menu, else sends the back button to the page on
-        /// top (a navigation page pops, a modal page closes); a press nobody takes closes the app.
+        /// The Android platform's back: sends the back button to the page on top (a navigation page
+        /// pops, a modal page closes); a press nobody takes closes the app.
         /// </summary>
         public static void PlatformBack()
         {
-            FlyoutPage openFlyout = HeadlessPlatform.VisiblePages(false).OfType<FlyoutPage>().FirstOrDefault(f => f.IsPresented);
-            if (openFlyout != null)
-            {
-                openFlyout.IsPresented = false;
-                return;
-            }
-
             Page root = Application.Current?.MainPage;
             Page top = root?.Navigation.ModalStack.LastOrDefault() ?? root;
             if (top == null || !top.SendBackButtonPressed())
@@ -273,14 +266,20 @@ namespace Host
         }
 
         /// <summary>
-        /// The phone's back button: cancels an open dialog, else does <see cref="BackPressed"/>.
+        /// The phone's back button: cancels an open dialog, else closes an open menu (the drawer takes
+        /// the key), else does <see cref="BackPressed"/>.
         /// </summary>
         public void Back()
         {
             HeadlessPlatform.Loop.Attach();
+            FlyoutPage openFlyout = HeadlessPlatform.VisiblePages(false).OfType<FlyoutPage>().FirstOrDefault(f => f.IsPresented);
             if (HeadlessPlatform.Dialogs.Current != null)
             {
                 HeadlessPlatform.Dialogs.Cancel();
+            }
+            else if (openFlyout != null)
+            {
+                openFlyout.IsPresented = false;
             }
             else
             {

@@ -644,7 +644,9 @@ namespace Host
             string joined = string.Join(" | ", inside.Select(i => i.Short ?? i.Line).Where(s => !string.IsNullOrEmpty(s)));
             if (string.IsNullOrEmpty(joined))
             {
-                joined = view is Image image ? "(icon " + FileName(image.Source) + ")" : "(" + view.GetType().Name + ")";
+                // A view showing only an icon is named by the icon's file.
+                Image image = view as Image ?? ((IElementController)view).Descendants().OfType<Image>().FirstOrDefault(i => i.IsVisible && FileName(i.Source) != null);
+                joined = image != null ? "(icon " + FileName(image.Source) + ")" : "(" + view.GetType().Name + ")";
             }
 
             item.Names.Add(joined);
