@@ -21,6 +21,14 @@ namespace ralsaLio.Tests.App
         /// </summary>
         public static List<string> Run(string dataDir, params string[] commands)
         {
+            return Run(dataDir, null, commands);
+        }
+
+        /// <summary>
+        /// The same, with variables set in the host's environment (the addresses of stand-ins).
+        /// </summary>
+        public static List<string> Run(string dataDir, IDictionary<string, string> environment, params string[] commands)
+        {
             var info = new ProcessStartInfo(DotNet())
             {
                 RedirectStandardInput = true,
@@ -33,6 +41,10 @@ namespace ralsaLio.Tests.App
             info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Host.dll"));
             info.ArgumentList.Add("--data");
             info.ArgumentList.Add(dataDir);
+            foreach (var variable in environment ?? new Dictionary<string, string>())
+            {
+                info.Environment[variable.Key] = variable.Value;
+            }
 
             using (var process = Process.Start(info))
             {

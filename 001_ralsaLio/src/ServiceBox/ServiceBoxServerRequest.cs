@@ -13,6 +13,13 @@ namespace ralsaLio.ServiceBox
         {
             get
             {
+                // A ServiceBox stand-in on this machine, when its address is given.
+                string serviceUrl = System.Environment.GetEnvironmentVariable("SERVICEBOX_URL");
+                if (!string.IsNullOrEmpty(serviceUrl))
+                {
+                    return serviceUrl;
+                }
+
                 var version = ApplicationVersion.GetVersion();
 
                 // The address depends on the build: the Dev build uses the test server, Beta and

@@ -352,12 +352,23 @@ namespace ralsaLio.ViewModels
         {
             DocumentItemState = DocumentItemState.SelectedForChange;
 
-            await NavigationService.NavigateToAsync(nameof(Views.DocumentItemEditPage), new NavigationParameters
+            var parameters = new NavigationParameters
             {
                 { "DocumentItem", documentItem },
                 { "Document", Document },
                 { "Divisions", Divisions }
-            });
+            };
+
+            // The detail checks the stock left after the line; the line's own quantity is still
+            // counted on the receipt, so it is given back here.
+            var stockItem = documentItem.ItemTemplateId.HasValue ? StockItemService.GetStockItem(documentItem.ItemTemplateId.Value, GetSelectedSellingPrice(), true) : null;
+            if (stockItem != null)
+            {
+                parameters.Add("StockItem", stockItem);
+                parameters.Add("AvailableQuantity", StockItemsQuantityHelper.GetAvailableQuantity(stockItem, Document) + documentItem.Quantity);
+            }
+
+            await NavigationService.NavigateToAsync(nameof(Views.DocumentItemEditPage), parameters);
         }
 
         private async void ExecuteShowActionSheet(DocumentItem documentItem)

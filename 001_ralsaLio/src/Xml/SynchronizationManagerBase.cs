@@ -107,7 +107,7 @@ namespace ralsaLio.Xml
             {
                 using (var compressedStream = new GZipStream(await request.GetRequestStreamAsync(), CompressionMode.Compress))
                 {
-                    using (var writer = new StreamWriter(compressedStream))
+                    using (var writer = new StreamWriter(compressedStream, Encoding.GetEncoding("windows-1250")))
                     {
                         writer.Write(xDocument);
                         writer.Flush();

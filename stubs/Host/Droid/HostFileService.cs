@@ -25,9 +25,9 @@ namespace Host.Droid
     public class HostFileService : FileServiceBase, IFileService
     {
         /// <summary>
-        /// The phone's app folder on external storage.
+        /// The phone's app folder on external storage; like Android's, it is made when asked for.
         /// </summary>
-        public override string DocumentsPath => Path.Combine(HeadlessPlatform.DataDir, "Documents");
+        public override string DocumentsPath => Directory.CreateDirectory(Path.Combine(HeadlessPlatform.DataDir, "Documents")).FullName;
 
         public override string XmlPath => Path.Combine(DocumentsPath, "xml");
 

@@ -123,7 +123,7 @@ namespace ralsaLio.ViewModels.SettingsPage
 
         public override void InitializeTabPageCollection()
         {
-            TabPageCollection.AddRange(ContainerProvider.Resolve<ISettingsTabViewModelsProvider>().GetTabViewModels(this));
+            TabPageCollection.AddRange(ContainerProvider.Resolve<ISettingsTabViewModelsProvider>(Settings.SyncType).GetTabViewModels(this));
         }
 
         protected override async Task ExecuteInitializeViewModel()
