@@ -45,8 +45,8 @@ namespace ralsaLio.Ares
             try
             {
                 // The tax ID is appended to the query unencoded; callers are expected to pass a
-                // value checked with IsValidTaxId.
-                var request = (HttpWebRequest)WebRequest.Create(AresBasicServiceUrl + "?ico=" + taxId + "&jazyk=cz");
+                // value checked with IsValidTaxId. ARES_SERVICE_URL points it at a stand-in on this machine.
+                var request = (HttpWebRequest)WebRequest.Create((Environment.GetEnvironmentVariable("ARES_SERVICE_URL") ?? AresBasicServiceUrl) + "?ico=" + taxId + "&jazyk=cz");
                 var response = (HttpWebResponse)await request.GetResponseAsync();
 
                 using (var responseStream = response.GetResponseStream())

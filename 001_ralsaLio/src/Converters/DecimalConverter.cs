@@ -19,7 +19,9 @@ namespace ralsaLio.Converters
             }
 
             var decimalPlaces = parameter == null ? 2 : int.Parse(parameter.ToString(), CultureInfo.InvariantCulture);
-            return ((decimal)value).ToString("0." + new string('#', decimalPlaces), culture);
+            // The value keeps the decimal places it was typed with (3,00 stays 3,00), so what the
+            // entry shows and what it reads back agree and the two-way binding settles.
+            return Math.Round((decimal)value, decimalPlaces).ToString(culture);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

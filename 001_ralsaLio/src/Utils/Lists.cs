@@ -207,7 +207,7 @@ namespace ralsaLio.Utils
         public static IEnumerable<ComboListItem> TerminalTypes()
         {
             var converter = new PaymentTerminalConverter();
-            return PaymentTerminalHelper.SupportedPaymentTerminals.Select(t => new ComboListItem(t, converter.ConvertBack(t)));
+            return PaymentTerminalHelper.SupportedPaymentTerminals.Select(t => new ComboListItem(t, converter.ConvertBack(t))).ToList();
         }
 
         public static IEnumerable<ComboListItem> PrintReportTypes()

@@ -297,7 +297,6 @@ public partial class CashBoxPageViewModel : ViewModelBase, IDirtyFlagSupport, IL
                     .GetStockItemsAsync(queryParams, token);
 
                 var newItems = GetNewStockItemsFromLoadedStockItems(loadedItems);
-                System.Console.Error.WriteLine("DBG loaded " + newItems.Count);
 
                 newItemsCount = newItems.Count;
 
@@ -307,7 +306,6 @@ public partial class CashBoxPageViewModel : ViewModelBase, IDirtyFlagSupport, IL
                 }
             });
         }
-        catch (System.Exception e) { System.Console.Error.WriteLine("DBG " + e); throw; }
         finally
         {
             busyActionCancellationTokenSource?.Cancel();

@@ -324,9 +324,7 @@ namespace ralsaLio.ViewModels
         {
             DependencyService.Get<IApplicationService>().SetSoftInputModePan();
 
-            System.Console.Error.WriteLine("DBG init");
             var licenceValid = await this.ResolveLicence();
-            System.Console.Error.WriteLine("DBG licence " + licenceValid);
 
             if (!licenceValid)
                 return;

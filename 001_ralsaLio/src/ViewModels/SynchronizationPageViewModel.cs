@@ -44,6 +44,9 @@ namespace ralsaLio.ViewModels
         private DateTimeOffset? lastFullSyncDate;
         private DateTimeOffset? lastDiffSyncDate;
         private bool isStartPackageProcessed;
+        private string exportNewText;
+        private string exportNotConfirmedText;
+        private string exportAllText;
 
         private DelegateCommand exportNewDocumentsCommand;
         private DelegateCommand exportNotConfirmedDocumentsCommand;
@@ -71,11 +74,27 @@ namespace ralsaLio.ViewModels
 
         #region Texts
 
-        public string ExportNewText => string.Format(Strings.ExportNewDocuments, saleVoucherCounts.notSynchronized + issueSlipCounts.notSynchronized);
+        /// <summary>
+        /// Settable: the buttons bind these both ways, because a button that rewrites its own text
+        /// (upper case on Android) would otherwise drop a one-way binding.
+        /// </summary>
+        public string ExportNewText
+        {
+            get => exportNewText;
+            set => SetProperty(ref exportNewText, value);
+        }
 
-        public string ExportNotConfirmedText => string.Format(Strings.ExportNotConfirmedDocuments, saleVoucherCounts.notConfirmed + issueSlipCounts.notConfirmed);
+        public string ExportNotConfirmedText
+        {
+            get => exportNotConfirmedText;
+            set => SetProperty(ref exportNotConfirmedText, value);
+        }
 
-        public string ExportAllText => string.Format(Strings.ExportAllDocuments, saleVoucherCounts.all + issueSlipCounts.all);
+        public string ExportAllText
+        {
+            get => exportAllText;
+            set => SetProperty(ref exportAllText, value);
+        }
 
         public string LastFullSyncText => string.Format(Strings.LastSynchronization, FormatDate(lastFullSyncDate));
 
@@ -183,9 +202,9 @@ namespace ralsaLio.ViewModels
             RaisePropertyChanged(nameof(IsPackageSyncType));
             RaisePropertyChanged(nameof(IsMServerSyncType));
             RaisePropertyChanged(nameof(IsMPohodaSyncType));
-            RaisePropertyChanged(nameof(ExportNewText));
-            RaisePropertyChanged(nameof(ExportNotConfirmedText));
-            RaisePropertyChanged(nameof(ExportAllText));
+            ExportNewText = string.Format(Strings.ExportNewDocuments, saleVoucherCounts.notSynchronized + issueSlipCounts.notSynchronized);
+            ExportNotConfirmedText = string.Format(Strings.ExportNotConfirmedDocuments, saleVoucherCounts.notConfirmed + issueSlipCounts.notConfirmed);
+            ExportAllText = string.Format(Strings.ExportAllDocuments, saleVoucherCounts.all + issueSlipCounts.all);
             RaisePropertyChanged(nameof(LastFullSyncText));
             RaisePropertyChanged(nameof(LastDiffSyncText));
             RaisePropertyChanged(nameof(IsDifferentialSyncEnabled));

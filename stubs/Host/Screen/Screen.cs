@@ -2,6 +2,7 @@
 // user's commands (tap, type, pick, back), then lets the main loop run until the app is idle.
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using Host.Platform;
@@ -290,11 +291,19 @@ namespace Host
         }
 
         /// <summary>
-        /// Lets the main loop run until the app is idle.
+        /// Lets the main loop run until the app is idle, and on while the app shows it is working (a
+        /// running activity indicator) and asks nothing: a user waits for it. An answer that takes a
+        /// moment (a server on the network) leaves the loop quiet for a while without the app being
+        /// done.
         /// </summary>
         public void Settle()
         {
-            HeadlessPlatform.Loop.RunUntilIdle();
+            Stopwatch waiting = Stopwatch.StartNew();
+            do
+            {
+                HeadlessPlatform.Loop.RunUntilIdle();
+            }
+            while (waiting.Elapsed < TimeSpan.FromSeconds(60) && HeadlessPlatform.Dialogs.Current == null && this.Read().Any(i => i.Element is ActivityIndicator));
         }
 
         private bool Act(ScreenItem item, Action action)

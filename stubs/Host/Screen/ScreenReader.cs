@@ -250,6 +250,21 @@ namespace Host
             item.Indent = indent;
             item.Short = text;
             this.lastText = text;
+
+            // A span with a tap (a link inside the text) is tapped by its own text; the label's
+            // line stays as it is.
+            foreach (Span span in label.FormattedText?.Spans.Where(s => s.GestureRecognizers.OfType<TapGestureRecognizer>().Any() && !string.IsNullOrWhiteSpace(s.Text)) ?? Enumerable.Empty<Span>())
+            {
+                ScreenItem link = this.Add(ScreenItemKind.Button, null, label, span.Text);
+                link.Enabled = label.IsEnabled;
+                link.Tap = () =>
+                {
+                    foreach (TapGestureRecognizer recognizer in span.GestureRecognizers.OfType<TapGestureRecognizer>().ToList())
+                    {
+                        recognizer.SendTapped(label);
+                    }
+                };
+            }
         }
 
         private void ReadButton(Button button, int indent)

@@ -266,7 +266,6 @@ namespace ralsaLio.Repositories.CompanyDatabase
             var orderByExpression = GetStockItemOrderByExpression();
 
             var sql = selectExpression + fromExpression + joinExpression + whereExpression + orderByExpression + queryParams.TakeSkipToSqlite();
-            System.Console.Error.WriteLine("DBG " + sql);
             var command = Connection.CreateCommand(sql);
 
             return ExecuteGetStockItemSimples(() => ExecuteWithReservedQuantityTempTable(command.ExecuteQuery<StockItemSimple>));

@@ -40,6 +40,10 @@ namespace ralsaLio.ViewModels.SettingsPage
 
         protected override string ViewModelSavedMessage => Strings.SettingsWasSaved;
 
+        /// <summary>
+        /// A copy of the active company as well: the tabs compare their edits with the cached one
+        /// and write the company themselves.
+        /// </summary>
         public Company Company { get; }
 
         /// <summary>
@@ -117,7 +121,7 @@ namespace ralsaLio.ViewModels.SettingsPage
         public SettingsPageViewModel(INavigationService navigationService)
             : base(navigationService)
         {
-            Company = CompanyCacheProvider.ActiveCompany;
+            Company = JsonConvert.DeserializeObject<Company>(JsonConvert.SerializeObject(CompanyCacheProvider.ActiveCompany));
             Settings = CopyOfCachedSettings();
         }
 

@@ -115,10 +115,10 @@ namespace ralsaLio.ViewModels.Hardware.Details
         }
 
         /// <summary>
-        /// Throws if PrinterInfoList is still null, so SetPrinterInfoList must run before the
-        /// picker binding reads it.
+        /// False until SetPrinterInfoList has run: the page's bindings read it before the page
+        /// appears.
         /// </summary>
-        public bool ShowPrinterPicker => PrinterInfoList.Any();
+        public bool ShowPrinterPicker => PrinterInfoList?.Any() == true;
 
         public IEnumerable<PrintProtocolInfo> PrintProtocolInfoList =>
             printProtocolInfoList ?? (printProtocolInfoList = PrintProtocolInfo.GetNetworkPrinterProtocolInfos());
@@ -287,6 +287,9 @@ namespace ralsaLio.ViewModels.Hardware.Details
 
         public override async Task ExecuteSaveViewModelState()
         {
+            // Saving runs busy, as the scanner details do; a busy form counts as dirty.
+            using var doWithBusyAction = DoWithBusyAction();
+
             DependencyService.Get<IApplicationService>().DismissKeyboard();
             // With no changes, the page goes back without validating or saving.
             if (!IsFormDirty)
@@ -323,7 +326,8 @@ namespace ralsaLio.ViewModels.Hardware.Details
             UpdateOrInsertPrinter();
             EventSystem.Publish<HardwareSettingsChangedEvent>();
 
-            await NavigationService.NavigateBackAsync();
+            // The printer tab adds or refreshes the saved printer in its list.
+            await NavigationService.NavigateBackAsync(new NavigationParameters { { NavigationParameterName.PrinterWasCreatedOrUpdated, Printer.Id } });
         }
 
         protected override bool CanExecuteSaveViewModelState()

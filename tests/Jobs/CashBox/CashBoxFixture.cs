@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using Host.Droid;
+using ralsaLio.Converters;
+using ralsaLio.Database.Connections;
+using ralsaLio.Models;
+using ralsaLio.Tests.App;
+using Velsara.Terminals.Enums;
+
+namespace ralsaLio.Tests.Jobs.CashBox
+{
+    /// <summary>
+    /// What the cash-box tests set up for themselves in the demo company's database, as the
+    /// accounting program's data would bring it (a card terminal's bank account, the rights the
+    /// accounting program grants), and the commands that fill the receipt.
+    /// </summary>
+    internal static class CashBoxFixture
+    {
+
+        /// <summary>
+        /// The main warehouse's tile opens its stock items (the demo company puts them there).
+        /// </summary>
+        public const string OpenMainWarehouse = "tap HLAVNI";
+
+        public const string Pay = "tap zaplatit.png";
+
+        public static IEnumerable<string> ReceiptItems(params string[] names)
+        {
+            return new[] { OpenMainWarehouse }.Concat(names.Select(n => "tap " + n));
+        }
+
+        public static string[] Commands(params IEnumerable<string>[] parts)
+        {
+            return parts.SelectMany(p => p).ToArray();
+        }
+
+        public static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>
+        /// A YOMANI KB terminal (B-protocol over TCP) at 127.0.0.1, as the hardware tab stores it,
+        /// and the bank account of the accounting program that ties card payments to it.
+        /// </summary>
+        public static void UseTcpTerminal(string dataDir, int port)
+        {
+            string yomani = new PaymentTerminalConverter().ConvertBack(PaymentTerminalTypeEnum.YomaniKb);
+            Execute(dataDir, "update Settings set IsTerminalUsed = 1, TerminalIp = '127.0.0.1', TerminalPort = ?, PaymentTerminalType = ?", port, (int)PaymentTerminalTypeEnum.YomaniKb);
+            Execute(dataDir, "insert into BankAccount (PhId, IsDeleted, ShortName, Name, AccountNumber, BankCode, PaymentTerminal, Id) values (1, 0, 'KB', 'Účet KB', '123456789', '0100', ?, ?)", yomani, "b0000000-0000-0000-0000-000000000001");
+            Execute(dataDir, "insert into PaymentMethodAccounting (PhId, IsDeleted, PaymentMethodId, BankAccountId, Id) select 1, 0, Id, ?, ? from PaymentMethod where PaymentType = 3", "b0000000-0000-0000-0000-000000000001", "c0000000-0000-0000-0000-000000000001");
+        }
+
+        /// <summary>
+        /// The accounting program's right to make deposits and withdrawals, signed as the import
+        /// signs the restrictions (the app's hash input, the phone's hash).
+        /// </summary>
+        public static void AllowDepositsAndWithdrawals(string dataDir)
+        {
+            Execute(dataDir, "update Settings set DepositsWithdrawals = 1");
+
+            // The model's constructor needs the app's container, so the flags are copied onto a
+            // bare instance and the model itself joins them into the hash input.
+            var settings = (Settings)RuntimeHelpers.GetUninitializedObject(typeof(Settings));
+            foreach (string flag in new[] { "LockPin", "Administration", "CreateCustomer", "ChangePrice", "TextItems", "DepositsWithdrawals", "DelayedDocument", "AgendaHistory", "ChangeEet", "DeleteRecords", "ExportXml", "CreateBackup", "RestoreBackup", "CreateCashRegisterDoc", "AccountDayByDay", "CanDoDiffExport", "CanCreateIssueSlip" })
+            {
+                typeof(Settings).GetProperty(flag).SetValue(settings, Scalar<bool>(dataDir, "select " + flag + " from Settings"));
+            }
+
+            string input = (string)typeof(Settings).GetMethod("GetRestrictionsHashInput", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(settings, null);
+            Execute(dataDir, "update Settings set RestrictionsHash = ?", Convert.ToBase64String(new HostHashService().ComputeHash(input)));
+        }
+
+        /// <summary>
+        /// A network receipt printer at the printer stand-in, chosen for the cash box with
+        /// printing on, as the hardware page stores it.
+        /// </summary>
+        public static void UseNetworkPrinter(string dataDir, int port)
+        {
+            Execute(dataDir, "insert into Printer (Alias, Name, MacAddress, Type, Port, Ip, TcpPort, IsPrintedWithoutDiacritic, NumberOfCharsPrintedOnRow, NumberOfAppendedLines, IsPaperCut, IsCashDrawerOpened, TimeoutAfterPrint, Format, Id) values ('Pokladní', 'Pokladní', 'TcpMacAddress', 0, 2, '127.0.0.1', ?, 0, 32, 2, 1, 0, 1000, 0, 'a0000000-0000-0000-0000-000000000001')", port);
+            Execute(dataDir, "update Settings set SelectedPrinterId = 'a0000000-0000-0000-0000-000000000001', IsAutomaticPrintAllowed = 1");
+        }
+
+        public static void Execute(string dataDir, string sql, params object[] args)
+        {
+            using (var connection = new DatabaseConnection(CompanyUnitFixture.CompanyDatabase(dataDir)))
+            {
+                connection.Execute(sql, args);
+            }
+        }
+
+        public static T Scalar<T>(string dataDir, string sql, params object[] args)
+        {
+            using (var connection = new DatabaseConnection(CompanyUnitFixture.CompanyDatabase(dataDir)))
+            {
+                return connection.ExecuteScalar<T>(sql, args);
+            }
+        }
+
+        /// <summary>
+        /// The printer stand-in (stubs/PrinterServer) as a process on a free port, saving its jobs
+        /// as text in a folder.
+        /// </summary>
+        public sealed class PrinterStandIn : IDisposable
+        {
+            private readonly Process process;
+            private readonly string directory;
+
+            public int Port { get; } = FreePort();
+
+            public PrinterStandIn(string directory)
+            {
+                this.directory = directory;
+                var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
+                foreach (string argument in new[] { Path.Combine(AppContext.BaseDirectory, "PrinterServer.dll"), "--port", Port.ToString(), "--out", directory })
+                {
+                    start.ArgumentList.Add(argument);
+                }
+
+                process = Process.Start(start);
+                process.StandardOutput.ReadLine();
+            }
+
+            public string FirstJob()
+            {
+                for (int i = 0; i < 50 && !(Directory.Exists(directory) && Directory.EnumerateFiles(directory, "*.txt").Any()); i++)
+                {
+                    Thread.Sleep(100);
+                }
+
+                return File.ReadAllText(Directory.GetFiles(directory, "*.txt").OrderBy(f => f).First());
+            }
+
+            public void Dispose()
+            {
+                process.Kill(true);
+                process.WaitForExit();
+            }
+        }
+    }
+}
