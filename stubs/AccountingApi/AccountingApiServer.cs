@@ -199,7 +199,7 @@ namespace AccountingApi
                 reply = Error(500, e.Message);
             }
 
-            using HttpListenerResponse response = context.Response;
+            HttpListenerResponse response = context.Response;
             response.StatusCode = reply.Status;
             response.AddHeader("ServerTime", Json.Text(now));
             if (reply.Cookie != null)
@@ -210,6 +210,9 @@ namespace AccountingApi
             response.ContentType = reply.ContentType;
             response.ContentLength64 = body.Length;
             response.OutputStream.Write(body, 0, body.Length);
+            // Closed, not disposed: disposing drops the connection, which a client that keeps it
+            // alive may already be sending its next request on.
+            response.Close();
             Console.WriteLine($"{context.Request.HttpMethod} {context.Request.Url?.PathAndQuery} -> {reply.Status}");
         }
 

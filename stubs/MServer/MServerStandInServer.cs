@@ -66,13 +66,25 @@ namespace MServer
                 {
                     return;
                 }
-                _ = Task.Run(() => Handle(context));
+                _ = Task.Run(() =>
+                {
+                    // Closed, not disposed: disposing drops the connection, which a client that
+                    // keeps it alive may already be sending its next request on.
+                    try
+                    {
+                        Handle(context);
+                    }
+                    finally
+                    {
+                        context.Response.Close();
+                    }
+                });
             }
         }
 
         private void Handle(HttpListenerContext context)
         {
-            using HttpListenerResponse response = context.Response;
+            HttpListenerResponse response = context.Response;
             HttpListenerRequest request = context.Request;
             if (request.Url.AbsolutePath != "/xml")
             {

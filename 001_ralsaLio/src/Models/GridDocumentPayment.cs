@@ -92,11 +92,14 @@ namespace ralsaLio.Models
                 OnPropertyChanged(nameof(IsManualPaymentTerminalFinishActive));
 
                 // A symbol is generated only when turning on with none entered, using the
-                // configured terminal type. Turning off keeps the symbol.
+                // configured terminal type and the stored document's number (none yet before the
+                // document is stored, nor in a JSON copy, which sets DocumentId later). Turning off
+                // keeps the symbol.
                 if (isManualPaymentTerminalFinishActive && string.IsNullOrWhiteSpace(ManualVariableSymbol))
                 {
                     ManualVariableSymbol = ContainerProvider.Resolve<IVariableSymbolProvider>()
-                        .GetVariableSymbol(CompanyCacheProvider.Settings.PaymentTerminalType);
+                        .GetVariableSymbol(CompanyCacheProvider.Settings.PaymentTerminalType, ContainerProvider.Resolve<Repositories.CompanyDatabase.Documents.SaleVoucherRepository>()
+                            .GetQuery().FirstOrDefault(i => i.Id == DocumentId)?.DocumentNumber ?? string.Empty);
                 }
             }
         }

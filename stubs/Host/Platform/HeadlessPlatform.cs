@@ -6,6 +6,8 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -14,6 +16,15 @@ namespace Host.Platform
     public static class HeadlessPlatform
     {
         private static List<Page> appearedPages = new List<Page>();
+
+        private static readonly ConditionalWeakTable<NavigationPage, object> pushWatchedPages = new ConditionalWeakTable<NavigationPage, object>();
+
+        private static List<TaskCompletionSource<bool>> pushesComing = new List<TaskCompletionSource<bool>>();
+
+        /// <summary>
+        /// The phone's page transition of a push.
+        /// </summary>
+        private static readonly TimeSpan PushTransition = TimeSpan.FromMilliseconds(300);
 
         public static MainLoop Loop { get; private set; }
 
@@ -66,6 +77,7 @@ namespace Host.Platform
             }
 
             appearedPages = new List<Page>();
+            pushesComing = new List<TaskCompletionSource<bool>>();
             Application.Current = null;
         }
 
@@ -122,7 +134,7 @@ namespace Host.Platform
         /// <summary>
         /// What the page renderers do as pages come on and off screen: a page on screen is platform
         /// enabled (its alerts go out from then on); pages that left get SendDisappearing (deepest
-        /// first), pages that came get SendAppearing.
+        /// first), pages that came get SendAppearing; pushes whose page came end.
         /// </summary>
         private static void SyncPageLifecycle()
         {
@@ -142,6 +154,34 @@ namespace Host.Platform
             foreach (Page page in now.Where(p => !before.Contains(p)))
             {
                 page.SendAppearing();
+            }
+
+            // A push ends as the navigation renderer's transition does on the phone: the page is on
+            // screen, and the transition's time has passed. What is awaited after it (the
+            // navigation's OnNavigatedTo) comes after the page's Appearing and what that started.
+            List<TaskCompletionSource<bool>> pushesOnScreen = pushesComing;
+            pushesComing = new List<TaskCompletionSource<bool>>();
+            foreach (TaskCompletionSource<bool> push in pushesOnScreen)
+            {
+                Loop.StartTimer(PushTransition, () =>
+                {
+                    push.TrySetResult(true);
+                    return false;
+                });
+            }
+
+            foreach (NavigationPage navigationPage in now.OfType<NavigationPage>())
+            {
+                if (!pushWatchedPages.TryGetValue(navigationPage, out _))
+                {
+                    pushWatchedPages.Add(navigationPage, null);
+                    ((INavigationPageController)navigationPage).PushRequested += (sender, e) =>
+                    {
+                        TaskCompletionSource<bool> push = new TaskCompletionSource<bool>();
+                        pushesComing.Add(push);
+                        e.Task = push.Task;
+                    };
+                }
             }
         }
     }

@@ -57,9 +57,18 @@ namespace ralsaLio.Tests.Jobs.CashBox
         /// </summary>
         public static void UseTcpTerminal(string dataDir, int port)
         {
-            string yomani = new PaymentTerminalConverter().ConvertBack(PaymentTerminalTypeEnum.YomaniKb);
-            Execute(dataDir, "update Settings set IsTerminalUsed = 1, TerminalIp = '127.0.0.1', TerminalPort = ?, PaymentTerminalType = ?", port, (int)PaymentTerminalTypeEnum.YomaniKb);
-            Execute(dataDir, "insert into BankAccount (PhId, IsDeleted, ShortName, Name, AccountNumber, BankCode, PaymentTerminal, Id) values (1, 0, 'KB', 'Účet KB', '123456789', '0100', ?, ?)", yomani, "b0000000-0000-0000-0000-000000000001");
+            UseTerminal(dataDir, PaymentTerminalTypeEnum.YomaniKb, port);
+        }
+
+        /// <summary>
+        /// A terminal of the type at 127.0.0.1 (for Sunmi Nexo the terminal built into the device,
+        /// here at a free port), and the bank account that ties card payments to it.
+        /// </summary>
+        public static void UseTerminal(string dataDir, PaymentTerminalTypeEnum type, int port)
+        {
+            string name = new PaymentTerminalConverter().ConvertBack(type);
+            Execute(dataDir, "update Settings set IsTerminalUsed = 1, TerminalIp = '127.0.0.1', TerminalPort = ?, PaymentTerminalType = ?", port, (int)type);
+            Execute(dataDir, "insert into BankAccount (PhId, IsDeleted, ShortName, Name, AccountNumber, BankCode, PaymentTerminal, Id) values (1, 0, 'KB', 'Účet KB', '123456789', '0100', ?, ?)", name, "b0000000-0000-0000-0000-000000000001");
             Execute(dataDir, "insert into PaymentMethodAccounting (PhId, IsDeleted, PaymentMethodId, BankAccountId, Id) select 1, 0, Id, ?, ? from PaymentMethod where PaymentType = 3", "b0000000-0000-0000-0000-000000000001", "c0000000-0000-0000-0000-000000000001");
         }
 

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using ralsaLio.Resources;
 using ralsaLio.Tests.App;
 using TerminalServer;
+using Velsara.Terminals.Enums;
 using Xunit;
 using static ralsaLio.Tests.Jobs.CashBox.CashBoxFixture;
 
@@ -89,6 +90,31 @@ namespace ralsaLio.Tests.Jobs.CashBox
                 Assert.Contains("(SaleVoucherCashBoxPaymentPage)", screens[5]);
                 Assert.Contains("dialog: " + Strings.Error, screens[5]);
                 Assert.Equal("3 35.0 2 ", Scalar<string>(data.Path, "select PaymentType || ' ' || AcceptedAmount || ' ' || PaymentTerminalStatus || ' ' || ifnull(VariableSymbol, '') from DocumentPayment"));
+            }
+        }
+
+        /// <summary>
+        /// The Nexo terminal built into the device (HTTP) refuses the card; the payment is then
+        /// finished by hand, with the variable symbol a Nexo terminal makes from the voucher's number.
+        /// </summary>
+        [Fact]
+        public void CardRefusedAtTheNexoTerminalIsFinishedByHandWithTheVouchersNumberAsSymbol()
+        {
+            int port = FreePort();
+            using (var data = CompanyUnitFixture.OpenedDemoCompany())
+            using (var terminal = new TerminalStandInServer("http", "127.0.0.1", port, 45m))
+            {
+                terminal.Start();
+                UseTerminal(data.Path, PaymentTerminalTypeEnum.SunmiNexo, port);
+
+                List<string> screens = HostRun.Run(data.Path, Commands(ReceiptItems("Káva"), new[]
+                {
+                    Pay, "pick #1 Platební kartou", "tap " + Strings.Pay, "tap " + Strings.Ok, "tap " + Strings.No, "tap " + Strings.FinishManually, "tap " + Strings.Pay
+                }));
+
+                Assert.Contains("dialog: " + Strings.Error, screens[5]);
+                Assert.Contains("(CashBoxPage)", screens[9]);
+                Assert.Equal($"PR1|3 45.0 {(int)PaymentTerminalStatusEnum.SuccessByUser} 1 KB", Scalar<string>(data.Path, "select DocumentNumber || '|' || PaymentType || ' ' || AcceptedAmount || ' ' || PaymentTerminalStatus || ' ' || VariableSymbol || ' ' || BankAccountPhIds from Document join DocumentPayment on DocumentPayment.DocumentId = Document.Id"));
             }
         }
     }

@@ -2,11 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using EetServer;
+using ralsaLio.Constants.Xml;
 using ralsaLio.Eet;
-using ralsaLio.Models;
-using ralsaLio.Models.Documents.IssueSlip;
-using ralsaLio.Models.Documents.SaleVoucher;
 using ralsaLio.Resources;
 using ralsaLio.Tests.App;
 using ralsaLio.Tests.Pdf;
@@ -158,6 +157,57 @@ namespace ralsaLio.Tests.Jobs.Documents
                 Assert.Equal(new[] { "PR2" }, Rows(After(commands, screens, "tap " + Strings.Use, 2)));
                 Assert.Equal(new[] { "PR2", "PR1" }, Rows(Final(commands, screens)));
             }
+        }
+
+        /// <summary>
+        /// Two sales go out in a package; the accounting program's answer takes one with a warning
+        /// and refuses the other. The result page's links open the list with the predefined filter
+        /// of each group.
+        /// </summary>
+        [Fact]
+        public void PredefinedFiltersOfTheSynchronisationResultNarrowTheList()
+        {
+            using (var data = CompanyUnitFixture.OpenedDemoCompany())
+            {
+                HostRun.Run(data.Path, Commands(Sale(null, "Káva"), Sale(null, "Čaj"), OpenPage(Strings.Synchronization),
+                    new[] { "tap " + string.Format(Strings.ExportNewDocuments, 2).ToUpper(), "tap " + Strings.Ok }));
+                string answer = Answer(data.Path, Column<string>(data.Path, "select Id from Document order by DocumentNumber"));
+                string warnings = "tap " + Strings.SuccessfullyWithWarning + ":";
+                string errors = "tap " + Strings.Unsuccessfully + ":";
+                string[] commands = Commands(OpenPage(Strings.Synchronization), new[]
+                {
+                    "tap " + Strings.ImportPackage.ToUpper(), "type " + answer, "tap " + Strings.Ok, warnings, "back", errors
+                });
+                List<string> screens = HostRun.Run(data.Path, commands);
+
+                Shows("(SynchronizationResultPage)", After(commands, screens, "tap " + Strings.Ok));
+                Assert.Equal(new[] { "PR1" }, Rows(After(commands, screens, warnings)));
+                Shows("FilterOn.png", After(commands, screens, warnings));
+                Assert.Equal(new[] { "PR2" }, Rows(After(commands, screens, errors)));
+            }
+        }
+
+        /// <summary>
+        /// The answer package to the unit's first export: PR1 taken with a warning, PR2 refused.
+        /// </summary>
+        private static string Answer(string dataDir, List<string> documentIds)
+        {
+            Dictionary<string, XDocument> exported = Sync.SyncFixture.ReadPackage(Path.Combine(dataDir, "Documents", "balicky", "K12PH_001.ralsaLio"), null);
+            XDocument cashBox = Sync.SyncFixture.Template("Kasa.xml");
+            cashBox.Descendants(CompanyXmlName.KasaRalsaLioResponse).Single().AddFirst(new XElement(CashBoxXmlName.RalsaLioImportResponse,
+                new XElement(CashBoxXmlName.RalsaLioName, "K1"), exported["Kasa.xml"].Descendants(CashBoxXmlName.RalsaLioDeviceGuid).Single()));
+            XNamespace rsp = CommonXmlName.RspResponsePack.Namespace;
+            var vouchers = new XDocument(new XDeclaration("1.0", "Windows-1250", null),
+                new XElement(CommonXmlName.RspResponsePack, new XAttribute("version", "2.0"), new XAttribute("id", "001"), new XAttribute("state", "ok"), new XAttribute("ico", "87654326"),
+                    new XElement(CommonXmlName.RspResponsePackItem, new XAttribute("version", "2.0"), new XAttribute("id", documentIds[0]), new XAttribute("state", "ok"),
+                        new XElement(XmlNamespace.ProNamespace + "prodejkaResponse", new XAttribute("version", "2.0"), new XAttribute("state", "ok"),
+                            new XElement(XmlNamespace.RdcNamespace + "importDetails",
+                                new XElement(CommonXmlName.RdcDetail, new XElement(CommonXmlName.RdcState, "warning"), new XElement(CommonXmlName.RdcErrNo, "201"),
+                                    new XElement(CommonXmlName.RdcNote, "Zásoba byla vyskladněna do záporu."))))),
+                    new XElement(CommonXmlName.RspResponsePackItem, new XAttribute("version", "2.0"), new XAttribute("id", documentIds[1]), new XAttribute("state", "error"),
+                        new XAttribute("note", "Doklad nebyl přijat."))));
+            return Sync.SyncFixture.WritePackage(Path.Combine(dataDir, "K1-2.ralsaLio"), null,
+                new Dictionary<string, XDocument> { ["Kasa.xml"] = cashBox, ["PH/001.xml"] = vouchers });
         }
 
         [Fact]

@@ -72,7 +72,6 @@ namespace ralsaLio.Tests.Jobs.Sync
             using (var server = new StandIn(data.Path))
             {
                 var screens = HostRun.Run(data.Path, server.NewUnit("heslo"));
-                if (!screens[12].Contains("(BackupPage)")) System.IO.File.WriteAllText("/tmp/sync-dbg2-" + Guid.NewGuid() + ".txt", string.Join("\n=====\n", screens));
                 Assert.Contains("(BackupPage)", screens[12]);
                 CompanyUnitFixture.StoreLicenceCheck(data.Path, DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1));
                 using (var connection = new DatabaseConnection(CompanyUnitFixture.CompanyDatabase(data.Path)))

@@ -5,8 +5,8 @@ namespace ralsaLio.PaymentTerminals.VariableSymbol
     internal interface IVariableSymbolProvider
     {
         /// <summary>
-        /// Gives the variable symbol for the given terminal type.
+        /// Gives the variable symbol for the given terminal type (a Nexo one from the document number).
         /// </summary>
-        string GetVariableSymbol(PaymentTerminalTypeEnum paymentTerminalType);
+        string GetVariableSymbol(PaymentTerminalTypeEnum paymentTerminalType, string documentNumber);
     }
 }

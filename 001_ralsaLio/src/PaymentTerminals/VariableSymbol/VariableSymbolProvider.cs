@@ -16,7 +16,7 @@ namespace ralsaLio.PaymentTerminals.VariableSymbol
         /// Creates the variable symbol in the format of the given terminal protocol. The Ingenico
         /// ČSOB and YOMANI KB terminals share the B-protocol format.
         /// </summary>
-        public string GetVariableSymbol(PaymentTerminalTypeEnum paymentTerminalType)
+        public string GetVariableSymbol(PaymentTerminalTypeEnum paymentTerminalType, string documentNumber)
         {
             switch (paymentTerminalType)
             {
@@ -32,7 +32,7 @@ namespace ralsaLio.PaymentTerminals.VariableSymbol
                     });
                 case PaymentTerminalTypeEnum.SunmiNexo:
                     NexoVariableSymbolService nexoService = new NexoVariableSymbolService();
-                    return nexoService.CreateVariableSymbol(new NexoVariableSymbolData());
+                    return nexoService.CreateVariableSymbol(new NexoVariableSymbolData { DocumentNumber = documentNumber });
                 // Any terminal type without a case here throws instead of returning an empty
                 // symbol.
                 default:
