@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Prism.Events;
 using ralsaLio.Database;
 using ralsaLio.Database.Connections;
 using ralsaLio.Database.Providers;
@@ -51,11 +52,18 @@ namespace ralsaLio.Tests.Data
             return ContainerProvider.Resolve<ISingletonConnectionProvider<TDatabase>>().GetConnection();
         }
 
+        /// <summary>
+        /// Settings leave the event aggregator in their finalizers, which would throw without a
+        /// container (the app always has one); after the test a container with an aggregator stays
+        /// in place for them.
+        /// </summary>
         public void Dispose()
         {
             ContainerProvider.Resolve<ISingletonConnectionProvider<ICompanyDatabase>>().Close();
             ContainerProvider.Resolve<ISingletonConnectionProvider<IGlobalDatabase>>().Close();
-            ContainerProvider.UseCustomContainerInstance(null);
+            var afterTest = new UnityContainer();
+            afterTest.RegisterInstance<IEventAggregator>(new EventAggregator());
+            ContainerProvider.UseCustomContainerInstance(afterTest);
             Directory.Delete(directory, true);
         }
 

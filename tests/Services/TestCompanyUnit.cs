@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
-using Prism.Events;
 using ralsaLio.Constants;
 using ralsaLio.Database;
 using ralsaLio.Models;
@@ -65,16 +64,11 @@ namespace ralsaLio.Tests.Services
         }
 
         /// <summary>
-        /// Settings leave the event aggregator in their finalizers, which would throw without a
-        /// container (the app always has one); after the test a container with an aggregator stays
-        /// in place for them.
+        /// The finalizers of the test's settings run while the container left for them is in place.
         /// </summary>
         public void Dispose()
         {
             Databases.Dispose();
-            var afterTest = new UnityContainer();
-            afterTest.RegisterInstance<IEventAggregator>(new EventAggregator());
-            ContainerProvider.UseCustomContainerInstance(afterTest);
             GC.Collect();
             GC.WaitForPendingFinalizers();
         }

@@ -81,8 +81,10 @@ namespace ralsaLio.Tests.Jobs.CashBox
             Execute(dataDir, "update Settings set DepositsWithdrawals = 1");
 
             // The model's constructor needs the app's container, so the flags are copied onto a
-            // bare instance and the model itself joins them into the hash input.
+            // bare instance and the model itself joins them into the hash input. It has subscribed
+            // to nothing, so its finalizer, which leaves the app's event aggregator, must not run.
             var settings = (Settings)RuntimeHelpers.GetUninitializedObject(typeof(Settings));
+            GC.SuppressFinalize(settings);
             foreach (string flag in new[] { "LockPin", "Administration", "CreateCustomer", "ChangePrice", "TextItems", "DepositsWithdrawals", "DelayedDocument", "AgendaHistory", "ChangeEet", "DeleteRecords", "ExportXml", "CreateBackup", "RestoreBackup", "CreateCashRegisterDoc", "AccountDayByDay", "CanDoDiffExport", "CanCreateIssueSlip" })
             {
                 typeof(Settings).GetProperty(flag).SetValue(settings, Scalar<bool>(dataDir, "select " + flag + " from Settings"));
