@@ -17,7 +17,7 @@ using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
-using System.Threading.Tasks;
+using StandIns;
 
 namespace AccountingApi
 {
@@ -81,7 +81,7 @@ namespace AccountingApi
             ["Withdrawal"] = 110,
         };
 
-        private readonly HttpListener listener = new HttpListener();
+        private readonly LocalHttpListener listener;
         private readonly ApiStore store;
         private readonly Dictionary<string, Session> sessions = new Dictionary<string, Session>();
         private readonly object gate = new object();
@@ -89,7 +89,7 @@ namespace AccountingApi
         public AccountingApiServer(int port, ApiStore store)
         {
             this.store = store;
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener = new LocalHttpListener(port, Handle);
 
             // Seeded records that the client saves carry their change time like saved ones do.
             DateTimeOffset now = DateTimeOffset.Now;
@@ -106,12 +106,11 @@ namespace AccountingApi
         public void Start()
         {
             listener.Start();
-            _ = Task.Run(ListenAsync);
         }
 
         public void Dispose()
         {
-            listener.Close();
+            listener.Dispose();
         }
 
         private sealed class Session
@@ -160,23 +159,6 @@ namespace AccountingApi
             public string Cookie { get; set; }
         }
 
-        private async Task ListenAsync()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = await listener.GetContextAsync();
-                }
-                catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException)
-                {
-                    return;
-                }
-                _ = Task.Run(() => Handle(context));
-            }
-        }
-
         private void Handle(HttpListenerContext context)
         {
             // The time is taken under the lock, so a change is never stamped earlier than a list
@@ -210,9 +192,6 @@ namespace AccountingApi
             response.ContentType = reply.ContentType;
             response.ContentLength64 = body.Length;
             response.OutputStream.Write(body, 0, body.Length);
-            // Closed, not disposed: disposing drops the connection, which a client that keeps it
-            // alive may already be sending its next request on.
-            response.Close();
             Console.WriteLine($"{context.Request.HttpMethod} {context.Request.Url?.PathAndQuery} -> {reply.Status}");
         }
 

@@ -8,8 +8,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Text;
-using System.Threading.Tasks;
 using System.Xml.Linq;
+using StandIns;
 
 namespace AresServer
 {
@@ -18,12 +18,12 @@ namespace AresServer
         private static readonly XNamespace Answer = "http://wwwinfo.mfcr.cz/ares/xml_doc/schemas/ares/ares_answer_basic/v_1.0.3";
         private static readonly XNamespace Data = "http://wwwinfo.mfcr.cz/ares/xml_doc/schemas/ares/ares_datatypes/v_1.0.3";
 
-        private readonly HttpListener listener = new HttpListener();
+        private readonly LocalHttpListener listener;
         private readonly Dictionary<string, XElement> register;
 
         public AresStandInServer(int port, string registerFile)
         {
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener = new LocalHttpListener(port, Handle);
             IEnumerable<XElement> records = registerFile == null
                 ? BuiltInRegister()
                 : XDocument.Load(registerFile).Descendants(Data + "VBAS");
@@ -35,34 +35,16 @@ namespace AresServer
         public void Start()
         {
             listener.Start();
-            _ = Task.Run(ListenAsync);
         }
 
         public void Dispose()
         {
-            listener.Close();
-        }
-
-        private async Task ListenAsync()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = await listener.GetContextAsync();
-                }
-                catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException)
-                {
-                    return;
-                }
-                _ = Task.Run(() => Handle(context));
-            }
+            listener.Dispose();
         }
 
         private void Handle(HttpListenerContext context)
         {
-            using HttpListenerResponse response = context.Response;
+            HttpListenerResponse response = context.Response;
             if (context.Request.HttpMethod != "GET")
             {
                 response.StatusCode = (int)HttpStatusCode.MethodNotAllowed;

@@ -12,9 +12,9 @@ using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography.Xml;
 using System.Text;
 using System.Text.RegularExpressions;
-using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Linq;
+using StandIns;
 
 namespace EetServer
 {
@@ -25,13 +25,13 @@ namespace EetServer
         private static readonly XNamespace Wsu = "http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd";
         private static readonly XNamespace Eet = "http://fs.mfcr.cz/eet/schema/v3";
 
-        private readonly HttpListener listener = new HttpListener();
+        private readonly LocalHttpListener listener;
         private readonly RSA key = RSA.Create(2048);
         private readonly X509Certificate2 certificate;
 
         public EetStandInServer(int port)
         {
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener = new LocalHttpListener(port, Handle);
             certificate = new CertificateRequest("CN=EET stand-in", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
                 .CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1));
         }
@@ -39,35 +39,17 @@ namespace EetServer
         public void Start()
         {
             listener.Start();
-            _ = Task.Run(ListenAsync);
         }
 
         public void Dispose()
         {
-            listener.Close();
+            listener.Dispose();
             key.Dispose();
-        }
-
-        private async Task ListenAsync()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = await listener.GetContextAsync();
-                }
-                catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException)
-                {
-                    return;
-                }
-                _ = Task.Run(() => Handle(context));
-            }
         }
 
         private void Handle(HttpListenerContext context)
         {
-            using HttpListenerResponse response = context.Response;
+            HttpListenerResponse response = context.Response;
             if (context.Request.HttpMethod != "POST")
             {
                 response.StatusCode = (int)HttpStatusCode.MethodNotAllowed;

@@ -10,9 +10,9 @@ using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Text;
-using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Linq;
+using StandIns;
 
 namespace MServer
 {
@@ -23,7 +23,7 @@ namespace MServer
 
         private static readonly Encoding Windows1250;
 
-        private readonly HttpListener listener = new HttpListener();
+        private readonly LocalHttpListener listener;
         private readonly string userName;
         private readonly string password;
         private readonly AccountingRegister register;
@@ -36,7 +36,7 @@ namespace MServer
 
         public MServerStandInServer(int port, string userName, string password, AccountingRegister register)
         {
-            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener = new LocalHttpListener(port, Handle);
             this.userName = userName;
             this.password = password;
             this.register = register;
@@ -45,41 +45,11 @@ namespace MServer
         public void Start()
         {
             listener.Start();
-            _ = Task.Run(ListenAsync);
         }
 
         public void Dispose()
         {
-            listener.Close();
-        }
-
-        private async Task ListenAsync()
-        {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = await listener.GetContextAsync();
-                }
-                catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException)
-                {
-                    return;
-                }
-                _ = Task.Run(() =>
-                {
-                    // Closed, not disposed: disposing drops the connection, which a client that
-                    // keeps it alive may already be sending its next request on.
-                    try
-                    {
-                        Handle(context);
-                    }
-                    finally
-                    {
-                        context.Response.Close();
-                    }
-                });
-            }
+            listener.Dispose();
         }
 
         private void Handle(HttpListenerContext context)
