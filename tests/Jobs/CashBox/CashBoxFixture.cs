@@ -1,19 +1,14 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.CompilerServices;
-using System.Threading;
 using Host.Droid;
 using ralsaLio.Converters;
-using ralsaLio.Database.Connections;
 using ralsaLio.Models;
 using ralsaLio.Tests.App;
 using Velsara.Terminals.Enums;
+using static ralsaLio.Tests.App.CompanyUnitFixture;
 
 namespace ralsaLio.Tests.Jobs.CashBox
 {
@@ -40,15 +35,6 @@ namespace ralsaLio.Tests.Jobs.CashBox
         public static string[] Commands(params IEnumerable<string>[] parts)
         {
             return parts.SelectMany(p => p).ToArray();
-        }
-
-        public static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         /// <summary>
@@ -102,63 +88,6 @@ namespace ralsaLio.Tests.Jobs.CashBox
         {
             Execute(dataDir, "insert into Printer (Alias, Name, MacAddress, Type, Port, Ip, TcpPort, IsPrintedWithoutDiacritic, NumberOfCharsPrintedOnRow, NumberOfAppendedLines, IsPaperCut, IsCashDrawerOpened, TimeoutAfterPrint, Format, Id) values ('Pokladní', 'Pokladní', 'TcpMacAddress', 0, 2, '127.0.0.1', ?, 0, 32, 2, 1, 0, 1000, 0, 'a0000000-0000-0000-0000-000000000001')", port);
             Execute(dataDir, "update Settings set SelectedPrinterId = 'a0000000-0000-0000-0000-000000000001', IsAutomaticPrintAllowed = 1");
-        }
-
-        public static void Execute(string dataDir, string sql, params object[] args)
-        {
-            using (var connection = new DatabaseConnection(CompanyUnitFixture.CompanyDatabase(dataDir)))
-            {
-                connection.Execute(sql, args);
-            }
-        }
-
-        public static T Scalar<T>(string dataDir, string sql, params object[] args)
-        {
-            using (var connection = new DatabaseConnection(CompanyUnitFixture.CompanyDatabase(dataDir)))
-            {
-                return connection.ExecuteScalar<T>(sql, args);
-            }
-        }
-
-        /// <summary>
-        /// The printer stand-in (stubs/PrinterServer) as a process on a free port, saving its jobs
-        /// as text in a folder.
-        /// </summary>
-        public sealed class PrinterStandIn : IDisposable
-        {
-            private readonly Process process;
-            private readonly string directory;
-
-            public int Port { get; } = FreePort();
-
-            public PrinterStandIn(string directory)
-            {
-                this.directory = directory;
-                var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
-                foreach (string argument in new[] { Path.Combine(AppContext.BaseDirectory, "PrinterServer.dll"), "--port", Port.ToString(), "--out", directory })
-                {
-                    start.ArgumentList.Add(argument);
-                }
-
-                process = Process.Start(start);
-                process.StandardOutput.ReadLine();
-            }
-
-            public string FirstJob()
-            {
-                for (int i = 0; i < 50 && !(Directory.Exists(directory) && Directory.EnumerateFiles(directory, "*.txt").Any()); i++)
-                {
-                    Thread.Sleep(100);
-                }
-
-                return File.ReadAllText(Directory.GetFiles(directory, "*.txt").OrderBy(f => f).First());
-            }
-
-            public void Dispose()
-            {
-                process.Kill(true);
-                process.WaitForExit();
-            }
         }
     }
 }

@@ -3,6 +3,7 @@ using ralsaLio.Resources;
 using ralsaLio.Tests.App;
 using Xunit;
 using static ralsaLio.Tests.Jobs.CashBox.CashBoxFixture;
+using static ralsaLio.Tests.App.CompanyUnitFixture;
 
 namespace ralsaLio.Tests.Jobs.CashBox
 {

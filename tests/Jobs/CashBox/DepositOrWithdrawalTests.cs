@@ -4,6 +4,7 @@ using ralsaLio.Resources;
 using ralsaLio.Tests.App;
 using Xunit;
 using static ralsaLio.Tests.Jobs.CashBox.CashBoxFixture;
+using static ralsaLio.Tests.App.CompanyUnitFixture;
 
 namespace ralsaLio.Tests.Jobs.CashBox
 {
@@ -28,7 +29,7 @@ namespace ralsaLio.Tests.Jobs.CashBox
                 Assert.Contains("(DepositOrWithdrawalCashBoxPaymentPage)", screens[1]);
                 Assert.Equal("VB1|500.0", Scalar<string>(data.Path, "select DocumentNumber || '|' || TotalPrice from Document where SaleVoucherType = 3"));
                 Assert.Equal("1|500.0", Scalar<string>(data.Path, "select PaymentType || '|' || AcceptedAmount from DocumentPayment"));
-                Assert.Contains("VB1", printer.FirstJob());
+                Assert.Contains("VB1", printer.Jobs(1)[0]);
             }
         }
     }

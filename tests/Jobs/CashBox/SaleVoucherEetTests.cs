@@ -8,6 +8,7 @@ using ralsaLio.Tests.Jobs.Documents;
 using Velsara.Eet.Constants;
 using Xunit;
 using static ralsaLio.Tests.Jobs.CashBox.CashBoxFixture;
+using static ralsaLio.Tests.App.CompanyUnitFixture;
 
 namespace ralsaLio.Tests.Jobs.CashBox
 {

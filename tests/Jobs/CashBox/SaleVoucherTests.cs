@@ -5,6 +5,7 @@ using TerminalServer;
 using Velsara.Terminals.Enums;
 using Xunit;
 using static ralsaLio.Tests.Jobs.CashBox.CashBoxFixture;
+using static ralsaLio.Tests.App.CompanyUnitFixture;
 
 namespace ralsaLio.Tests.Jobs.CashBox
 {

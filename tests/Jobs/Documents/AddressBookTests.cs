@@ -5,6 +5,7 @@ using ralsaLio.Resources;
 using ralsaLio.Tests.App;
 using Xunit;
 using static ralsaLio.Tests.Jobs.Documents.DocumentsFixture;
+using static ralsaLio.Tests.App.CompanyUnitFixture;
 
 namespace ralsaLio.Tests.Jobs.Documents
 {

@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
-using System.Threading;
 using ralsaLio.Constants;
 using ralsaLio.Database.Connections;
 using ralsaLio.Models;
@@ -139,14 +135,6 @@ namespace ralsaLio.Tests.Jobs.Documents
             return All<StockItem>(dataDir).Single(i => i.Code == code).Quantity;
         }
 
-        public static void Execute(string dataDir, string sql, params object[] arguments)
-        {
-            using (var connection = new DatabaseConnection(CompanyUnitFixture.CompanyDatabase(dataDir)))
-            {
-                connection.Execute(sql, arguments);
-            }
-        }
-
         /// <summary>
         /// A network printer at the stand-in, chosen as the unit's printer: the row and the choice
         /// the hardware page saves.
@@ -198,60 +186,6 @@ namespace ralsaLio.Tests.Jobs.Documents
                 "tap menu", "tap " + Strings.Settings, "tap " + Strings.Eet, "tap #1", "tap eet_choose_certificate.png", "tap taxpayer.p12",
                 "type " + Strings.EetBusinessPremisesId + " 11", "type " + Strings.EetTimeout + " 5", "tap " + Strings.Save, "tap menu", "tap " + Strings.CashBox
             };
-        }
-
-        public static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
-        /// <summary>
-        /// The network printer stand-in (stubs/PrinterServer) as a process on a free port.
-        /// </summary>
-        public sealed class PrinterStandIn : IDisposable
-        {
-            private readonly Process process;
-
-            public PrinterStandIn(string directory)
-            {
-                Folder = directory;
-                var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
-                foreach (string argument in new[] { Path.Combine(AppContext.BaseDirectory, "PrinterServer.dll"), "--port", Port.ToString(), "--out", directory })
-                {
-                    start.ArgumentList.Add(argument);
-                }
-
-                process = Process.Start(start);
-                // It prints one line once it listens.
-                process.StandardOutput.ReadLine();
-            }
-
-            public int Port { get; } = FreePort();
-
-            public string Folder { get; }
-
-            /// <summary>
-            /// The texts of the jobs printed, waiting a little for the expected count to be written.
-            /// </summary>
-            public List<string> Jobs(int expected)
-            {
-                for (int i = 0; i < 50 && Directory.GetFiles(Folder, "*.txt").Length < expected; i++)
-                {
-                    Thread.Sleep(100);
-                }
-
-                return Directory.GetFiles(Folder, "*.txt").OrderBy(f => f).Select(File.ReadAllText).ToList();
-            }
-
-            public void Dispose()
-            {
-                process.Kill(true);
-                process.WaitForExit();
-            }
         }
     }
 }

@@ -7,6 +7,7 @@ using ralsaLio.Tests.App;
 using ralsaLio.Tests.Pdf;
 using Xunit;
 using static ralsaLio.Tests.Jobs.Documents.DocumentsFixture;
+using static ralsaLio.Tests.App.CompanyUnitFixture;
 
 namespace ralsaLio.Tests.Jobs.Documents
 {

@@ -95,7 +95,7 @@ namespace ralsaLio.Tests.Jobs.Sync
         {
             private readonly AccountingRegister register;
             private readonly MServerStandInServer server;
-            private readonly int port = SyncFixture.FreePort();
+            private readonly int port = CompanyUnitFixture.FreePort();
 
             public StandIn(string dataDir)
             {

@@ -94,7 +94,7 @@ namespace ralsaLio.Tests.Jobs.Sync
                     store = ApiStore.Load(seed.ReadToEnd(), DateTimeOffset.Now);
                 }
 
-                int port = SyncFixture.FreePort();
+                int port = CompanyUnitFixture.FreePort();
                 server = new AccountingApiServer(port, store);
                 server.Start();
                 new PropertiesDeserializer(Path.Combine(dataDir, ".isolated-storage")).SerializePropertiesAsync(new Dictionary<string, object>

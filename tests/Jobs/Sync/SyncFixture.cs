@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Xml.Linq;
@@ -26,15 +24,6 @@ namespace ralsaLio.Tests.Jobs.Sync
         {
             // The packages are written in Windows-1250.
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
-        }
-
-        public static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         /// <summary>

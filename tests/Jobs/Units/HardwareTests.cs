@@ -1,17 +1,15 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using ralsaLio.Converters;
-using ralsaLio.Database.Connections;
 using ralsaLio.Resources;
 using ralsaLio.Tests.App;
 using TerminalServer;
 using Velsara.Terminals.Enums;
 using Xunit;
 using PrintStrings = Velsara.Print.Resources.Strings;
+using static ralsaLio.Tests.App.CompanyUnitFixture;
 
 namespace ralsaLio.Tests.Jobs.Units
 {
@@ -36,7 +34,7 @@ namespace ralsaLio.Tests.Jobs.Units
 
                 Assert.Contains("1. [" + PrinterAlias + " |", screens[8]);
                 Assert.Equal(printer.Port, Scalar<int>(data.Path, "select TcpPort from Printer where Alias = ? and Ip = '127.0.0.1'", PrinterAlias));
-                Assert.Contains("Ukázková firma s.r.o.", printer.FirstJob());
+                Assert.Contains("Ukázková firma s.r.o.", printer.Jobs(1)[0]);
             }
         }
 
@@ -60,7 +58,7 @@ namespace ralsaLio.Tests.Jobs.Units
         [Fact]
         public void TerminalConnectionIsTestedAndItsLogExported()
         {
-            int port = UnitsFixture.FreePort();
+            int port = CompanyUnitFixture.FreePort();
             using (var data = CompanyUnitFixture.OpenedDemoCompany())
             using (var terminal = new TerminalStandInServer("tcp", "127.0.0.1", port, null))
             {
@@ -92,58 +90,6 @@ namespace ralsaLio.Tests.Jobs.Units
                 Assert.Contains(Strings.SettingsWasSaved, screens[6]);
                 Assert.Contains("(HardwareCameraScannerDetailPage)", screens[7]);
                 Assert.Contains("com.example.scan", Scalar<string>(data.Path, "select JsonSettings from Scanner where JsonSettings like '%ScannerBroadcast%'"));
-            }
-        }
-
-        private static T Scalar<T>(string dataDir, string sql, params object[] arguments)
-        {
-            using (var connection = new DatabaseConnection(CompanyUnitFixture.CompanyDatabase(dataDir)))
-            {
-                return connection.ExecuteScalar<T>(sql, arguments);
-            }
-        }
-
-        /// <summary>
-        /// The network printer stand-in (stubs/PrinterServer) as a process on a free port.
-        /// </summary>
-        private sealed class PrinterStandIn : IDisposable
-        {
-            private readonly Process process;
-            private readonly string directory;
-
-            public int Port { get; } = UnitsFixture.FreePort();
-
-            public PrinterStandIn(string directory)
-            {
-                this.directory = directory;
-                var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
-                foreach (string argument in new[] { Path.Combine(AppContext.BaseDirectory, "PrinterServer.dll"), "--port", Port.ToString(), "--out", directory })
-                {
-                    start.ArgumentList.Add(argument);
-                }
-
-                process = Process.Start(start);
-                // It prints one line once it listens.
-                process.StandardOutput.ReadLine();
-            }
-
-            /// <summary>
-            /// The text of the first job, waiting a little for it to be written.
-            /// </summary>
-            public string FirstJob()
-            {
-                for (int i = 0; i < 50 && !Directory.EnumerateFiles(directory, "*.txt").Any(); i++)
-                {
-                    Thread.Sleep(100);
-                }
-
-                return File.ReadAllText(Directory.GetFiles(directory, "*.txt").OrderBy(f => f).First());
-            }
-
-            public void Dispose()
-            {
-                process.Kill(true);
-                process.WaitForExit();
             }
         }
     }
