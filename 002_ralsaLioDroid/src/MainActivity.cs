@@ -105,13 +105,13 @@ namespace ralsaLio.Droid
             Xamarin.Forms.Forms.SetFlags("UseLegacyRenderers");
             Xamarin.Forms.Forms.Init(this, bundle);
             ZXing.Net.Mobile.Forms.Android.Platform.Init();
-            this.onAppInitializedAction = this.OnAppInitialized;
-            App app = new App();
-            app.AppInitialized += WeakRefEventAggregator.AddHandler<EventHandler>(app, this.onAppInitializedAction);
-            this.LoadApplication(app);
-            // Runs after LoadApplication, so type registrations here are not in place during App
+            // Runs before the app is built, so its registrations are in place during App
             // construction.
             this.InitializeIoc();
+            this.onAppInitializedAction = this.OnAppInitialized;
+            App app = new App(new AndroidPlatformInitializer());
+            app.AppInitialized += WeakRefEventAggregator.AddHandler<EventHandler>(app, this.onAppInitializedAction);
+            this.LoadApplication(app);
 
             DroidApplicationService.SetSoftInputModeAdjust(WindowSoftInputModeAdjust.Resize);
             WindowHelper.SetStatusBarResize(this);

@@ -42,7 +42,7 @@ namespace ralsaLio.Tests.Eet
             portFinder.Stop();
             Server = new EetStandInServer(port);
             Server.Start();
-            Environment.SetEnvironmentVariable(EetServiceUrlProvider.ServiceUrlVariableName, $"http://127.0.0.1:{port}/");
+            Environment.SetEnvironmentVariable("EET_SERVICE_URL", $"http://127.0.0.1:{port}/");
         }
 
         public static Task<EetClient> CreateClient()

@@ -13,24 +13,18 @@ namespace ralsaLio.ServiceBox
         {
             get
             {
-                // A ServiceBox stand-in on this machine, when its address is given.
-                string serviceUrl = System.Environment.GetEnvironmentVariable("SERVICEBOX_URL");
-                if (!string.IsNullOrEmpty(serviceUrl))
-                {
-                    return serviceUrl;
-                }
-
                 var version = ApplicationVersion.GetVersion();
 
                 // The address depends on the build: the Dev build uses the test server, Beta and
-                // Store share production, and any other value throws.
+                // Store share production, and any other value throws. SERVICEBOX_URL points it at a
+                // stand-in on this machine.
                 switch (version)
                 {
                     case ApplicationVersionEnum.Dev:
-                        return "http://test.servicebox.example:8089/zc/ServiceBoxWebService.asmx?Alredor-Server-Name=SiteTestRedirect";
+                        return System.Environment.GetEnvironmentVariable("SERVICEBOX_URL") ?? "http://test.servicebox.example:8089/zc/ServiceBoxWebService.asmx?Alredor-Server-Name=SiteTestRedirect";
                     case ApplicationVersionEnum.Beta:
                     case ApplicationVersionEnum.Store:
-                        return "https://www.servicebox.example/zc/ServiceBoxWebService.asmx";
+                        return System.Environment.GetEnvironmentVariable("SERVICEBOX_URL") ?? "https://www.servicebox.example/zc/ServiceBoxWebService.asmx";
                     default:
                         throw new ApplicationVersionEnumValueNotImplementedException();
                 }

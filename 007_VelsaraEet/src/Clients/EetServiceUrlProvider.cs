@@ -10,23 +10,15 @@ namespace Velsara.Eet.Clients {
 		private const string EetProductionUrl = "https://prod.eet.cz/eet/services/EETServiceSOAP/v3";
 
 		/// <summary>
-		/// When set, this environment variable's URL is used for every environment (an EET
-		/// service stand-in on this machine).
-		/// </summary>
-		public const string ServiceUrlVariableName = "EET_SERVICE_URL";
-
-		/// <summary>
-		/// Throws for any value other than Playground or Production.
+		/// Throws for any value other than Playground or Production. EET_SERVICE_URL points it at a
+		/// stand-in on this machine.
 		/// </summary>
 		public static string GetUrl(EetServiceEnvironment environmentType) {
-			string serviceUrl = Environment.GetEnvironmentVariable(ServiceUrlVariableName);
-			if (!string.IsNullOrEmpty(serviceUrl))
-				return serviceUrl;
 			switch (environmentType) {
 				case EetServiceEnvironment.Playground:
-					return EetPlaygroundUrl;
+					return Environment.GetEnvironmentVariable("EET_SERVICE_URL") ?? EetPlaygroundUrl;
 				case EetServiceEnvironment.Production:
-					return EetProductionUrl;
+					return Environment.GetEnvironmentVariable("EET_SERVICE_URL") ?? EetProductionUrl;
 			}
 			throw new Exception("Unsupported EET service environment");
 		}
