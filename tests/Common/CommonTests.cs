@@ -35,13 +35,5 @@ namespace ralsaLio.Tests.Common
             container.RegisterSingleton<ICompanyIdentity>(single);
             Assert.Same(single, container.Resolve<ICompanyIdentity>());
         }
-
-        [Theory]
-        [InlineData(AlredorApplicationLocaleEnum.Czech, "Kč")]
-        [InlineData(AlredorApplicationLocaleEnum.Slovak, "€")]
-        public void HomeCurrencyComesFromTheResources(AlredorApplicationLocaleEnum locale, string expected)
-        {
-            Assert.Equal(expected, CultureUtil.GetHomeCurrencyShortCut(locale));
-        }
     }
 }

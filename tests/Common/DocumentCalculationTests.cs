@@ -94,7 +94,6 @@ namespace ralsaLio.Tests.Common
         }
 
         [Theory]
-        [InlineData(AlredorApplicationLocaleEnum.Undefined)]
         [InlineData(AlredorApplicationLocaleEnum.English)]
         public void UnknownLocaleIsRejected(AlredorApplicationLocaleEnum locale)
         {

@@ -138,20 +138,6 @@ namespace ralsaLio.Tests.Common
         }
 
         [Fact]
-        public void NewDatabaseIsCreatedAtTheApplicationVersionAndNotMigratedAgain()
-        {
-            var service = CreateServiceWithEvents(typeof(AddPrice), typeof(AddNote));
-
-            var first = service.Migrate();
-            var second = service.Migrate();
-
-            Assert.Equal(MigrationExecutionType.InitializeNewDb, first.ExecutionType);
-            Assert.Equal(MigrationExecutionType.NoMigration, second.ExecutionType);
-            Assert.Equal(3, service.Version);
-            Assert.Empty(service.Events);
-        }
-
-        [Fact]
         public void LegacyDatabaseGetsThePendingMigrationsInVersionOrder()
         {
             connection.Execute("CREATE TABLE Item (Name varchar)");

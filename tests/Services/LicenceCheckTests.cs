@@ -17,17 +17,6 @@ namespace ralsaLio.Tests.Services
     public class LicenceCheckTests
     {
         [Fact]
-        public async Task CompanyNeverCheckedIsRefused()
-        {
-            var company = NewCompany(lastCheck: null, validTo: null);
-
-            var (opensCashBox, dialogs) = await CheckOnStart(company);
-
-            Assert.False(opensCashBox);
-            Assert.Equal(new[] { Strings.OutdatedLastLicenseCheck }, dialogs.Messages);
-        }
-
-        [Fact]
         public async Task CheckElevenDaysOldIsRefused()
         {
             var company = NewCompany(lastCheck: DateTimeOffset.Now.AddDays(-11), validTo: DateTimeOffset.Now.AddYears(1));

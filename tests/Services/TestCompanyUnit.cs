@@ -12,7 +12,6 @@ using ralsaLio.Repositories.CompanyDatabase;
 using ralsaLio.Repositories.GlobalDatabase;
 using ralsaLio.Services;
 using ralsaLio.Tests.Data;
-using ralsaLio.Tests.Stubs;
 using ralsaLio.Utils;
 using Unity;
 using Velsara.Calculations;

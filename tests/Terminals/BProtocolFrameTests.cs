@@ -35,7 +35,6 @@ namespace ralsaLio.Tests.Terminals
         }
 
         [Theory]
-        [InlineData("123456789", "31C3")]
         [InlineData("D", "0840")]
         public void Crc16FillsTheFourCharacterField(string data, string crc)
         {

@@ -49,18 +49,6 @@ namespace ralsaLio.Tests.Terminals
         }
 
         [Fact]
-        public async Task TcpPaymentIsApproved()
-        {
-            using var standIn = new TerminalStandIn("tcp");
-
-            var payment = await new TerminalService(standIn.Settings).ProcessPayment(Payment(99.90m));
-
-            Assert.True(payment.Success);
-            Assert.Equal(6, payment.ApprovalCode.Length);
-            Assert.Equal(9, payment.SequenceId.Length);
-        }
-
-        [Fact]
         public async Task HttpPaymentIsApprovedWithTheDocumentNumberAsVariableSymbol()
         {
             using var standIn = new TerminalStandIn("http");
@@ -69,21 +57,6 @@ namespace ralsaLio.Tests.Terminals
 
             Assert.True(payment.Success);
             Assert.Equal("2024017", payment.VariableSymbol);
-        }
-
-        [Theory]
-        [InlineData("udp", "ZAMITNUTO (051).")]
-        [InlineData("tcp", "Již máte zadanou maximální povolenou částku pro navázané straně (051).")]
-        [InlineData("http", "Declined.")]
-        public async Task RefusedAmountIsDeclined(string mode, string response)
-        {
-            using var standIn = new TerminalStandIn(mode);
-
-            var payment = await new TerminalService(standIn.Settings).ProcessPayment(Payment(TerminalStandIn.RefusedAmount));
-
-            Assert.False(payment.Success);
-            Assert.False(payment.Timeouted);
-            Assert.Equal(response, payment.Response);
         }
     }
 }

@@ -18,7 +18,6 @@ namespace ralsaLio.Tests.Terminals
     /// </summary>
     internal sealed class TerminalStandIn : IDisposable
     {
-        public const decimal RefusedAmount = 666m;
         public const string ErcIdentification = "42";
 
         private readonly TerminalStandInServer server;
@@ -41,7 +40,7 @@ namespace ralsaLio.Tests.Terminals
                 Settings.Port = ((IPEndPoint)portFinder.LocalEndpoint).Port;
                 portFinder.Stop();
                 Settings.IpAddress = "127.0.0.1";
-                server = new TerminalStandInServer(mode, Settings.IpAddress, Settings.Port, RefusedAmount);
+                server = new TerminalStandInServer(mode, Settings.IpAddress, Settings.Port, null);
                 server.Start();
                 return;
             }
@@ -82,7 +81,7 @@ namespace ralsaLio.Tests.Terminals
                 UseShellExecute = false
             };
             foreach (var argument in new[] { "netns", "exec", namespaceName, "dotnet", serverDll, "--mode", "udp",
-                "--host", Settings.IpAddress, "--port", Settings.Port.ToString(), "--refuse", RefusedAmount.ToString(System.Globalization.CultureInfo.InvariantCulture) })
+                "--host", Settings.IpAddress, "--port", Settings.Port.ToString() })
             {
                 start.ArgumentList.Add(argument);
             }

@@ -5,18 +5,14 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using Xunit;
 
-namespace ralsaLio.Tests.Stubs
+namespace ralsaLio.Tests.Services
 {
     /// <summary>
     /// Lets Xamarin.Forms run without a platform: UI-thread work runs on the calling thread.
-    /// Tests that use it share one collection, as Forms keeps its state in statics.
     /// </summary>
     public static class HeadlessForms
     {
-        public const string Collection = "Xamarin.Forms";
-
         private static bool initialized;
 
         public static void Initialize()
@@ -70,10 +66,5 @@ namespace ralsaLio.Tests.Stubs
         {
             public IResourceDictionary GetSystemResources() => new ResourceDictionary();
         }
-    }
-
-    [CollectionDefinition(HeadlessForms.Collection)]
-    public class HeadlessFormsCollection
-    {
     }
 }
