@@ -14,18 +14,16 @@ namespace Xamarin.RangeSlider.Forms
             BindableProperty.Create(nameof(MaximumValue), typeof(float), typeof(RangeSlider), 0f);
 
         /// <summary>
-        /// A change raises LowerValueChanged.
+        /// Set by code or a binding, it raises no event; the user's move goes through OnLowerValueChanged.
         /// </summary>
         public static readonly BindableProperty LowerValueProperty =
-            BindableProperty.Create(nameof(LowerValue), typeof(float), typeof(RangeSlider), 0f, BindingMode.TwoWay,
-                propertyChanged: (bindable, oldValue, newValue) => ((RangeSlider)bindable).LowerValueChanged?.Invoke(bindable, EventArgs.Empty));
+            BindableProperty.Create(nameof(LowerValue), typeof(float), typeof(RangeSlider), 0f, BindingMode.TwoWay);
 
         /// <summary>
-        /// A change raises UpperValueChanged.
+        /// Set by code or a binding, it raises no event; the user's move goes through OnUpperValueChanged.
         /// </summary>
         public static readonly BindableProperty UpperValueProperty =
-            BindableProperty.Create(nameof(UpperValue), typeof(float), typeof(RangeSlider), 0f, BindingMode.TwoWay,
-                propertyChanged: (bindable, oldValue, newValue) => ((RangeSlider)bindable).UpperValueChanged?.Invoke(bindable, EventArgs.Empty));
+            BindableProperty.Create(nameof(UpperValue), typeof(float), typeof(RangeSlider), 0f, BindingMode.TwoWay);
 
         public static readonly BindableProperty MaterialUIProperty =
             BindableProperty.Create(nameof(MaterialUI), typeof(bool), typeof(RangeSlider), false);
@@ -39,6 +37,24 @@ namespace Xamarin.RangeSlider.Forms
         public event EventHandler LowerValueChanged;
 
         public event EventHandler UpperValueChanged;
+
+        /// <summary>
+        /// The platform's renderer calls it when the user has moved the lower thumb.
+        /// </summary>
+        public void OnLowerValueChanged(float value)
+        {
+            LowerValue = value;
+            LowerValueChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// The platform's renderer calls it when the user has moved the upper thumb.
+        /// </summary>
+        public void OnUpperValueChanged(float value)
+        {
+            UpperValue = value;
+            UpperValueChanged?.Invoke(this, EventArgs.Empty);
+        }
 
         public float MinimumValue
         {

@@ -17,7 +17,7 @@ namespace Prism.Navigation
         /// </summary>
         public static async Task<bool> CanNavigateAsync(Page page, INavigationParameters parameters)
         {
-            foreach (IConfirmNavigationAsync confirm in GetTargets<IConfirmNavigationAsync>(page, false))
+            foreach (IConfirmNavigationAsync confirm in GetTargets<IConfirmNavigationAsync>(page, Tabs.None))
             {
                 if (!await confirm.CanNavigateAsync(parameters))
                 {
@@ -29,11 +29,12 @@ namespace Prism.Navigation
         }
 
         /// <summary>
-        /// The page, its view model and, for a TabbedPage, each tab and its view model.
+        /// The page, its view model and, for a TabbedPage, the tab on show (its CurrentPage) and
+        /// its view model, as Prism does: the other tabs are not told.
         /// </summary>
         public static void OnNavigatedFrom(Page page, INavigationParameters parameters)
         {
-            foreach (INavigatedAware aware in GetTargets<INavigatedAware>(page, true))
+            foreach (INavigatedAware aware in GetTargets<INavigatedAware>(page, Tabs.Shown))
             {
                 aware.OnNavigatedFrom(parameters);
             }
@@ -41,7 +42,7 @@ namespace Prism.Navigation
 
         public static void OnNavigatedTo(Page page, INavigationParameters parameters)
         {
-            foreach (INavigatedAware aware in GetTargets<INavigatedAware>(page, true))
+            foreach (INavigatedAware aware in GetTargets<INavigatedAware>(page, Tabs.Shown))
             {
                 aware.OnNavigatedTo(parameters);
             }
@@ -66,7 +67,7 @@ namespace Prism.Navigation
                     break;
             }
 
-            foreach (IDestructible destructible in GetTargets<IDestructible>(page, true))
+            foreach (IDestructible destructible in GetTargets<IDestructible>(page, Tabs.All))
             {
                 destructible.Destroy();
             }
@@ -123,12 +124,12 @@ namespace Prism.Navigation
             return pagesPoppedByNavigationService.Remove(page);
         }
 
-        private static IEnumerable<T> GetTargets<T>(Page page, bool includeTabs)
+        private static IEnumerable<T> GetTargets<T>(Page page, Tabs tabs)
         {
             var targets = new List<object> { page, page.BindingContext };
-            if (includeTabs && page is TabbedPage tabbedPage)
+            if (tabs != Tabs.None && page is TabbedPage tabbedPage)
             {
-                foreach (Page tab in tabbedPage.Children)
+                foreach (Page tab in tabbedPage.Children.Where(tab => tabs == Tabs.All || tab == tabbedPage.CurrentPage))
                 {
                     targets.Add(tab);
                     targets.Add(tab.BindingContext);
@@ -146,6 +147,16 @@ namespace Prism.Navigation
             }
 
             return distinctTargets;
+        }
+
+        /// <summary>
+        /// Which tabs of a TabbedPage are reached besides the page itself.
+        /// </summary>
+        private enum Tabs
+        {
+            None,
+            Shown,
+            All
         }
     }
 }

@@ -135,28 +135,32 @@ namespace ralsaLio.Tests.Jobs.Documents
 
         /// <summary>
         /// The filter page narrows the list: a day range takes the whole last day (a sale moved to
-        /// half an hour before midnight of yesterday), the amount typed as text takes its bound.
+        /// half an hour before midnight of yesterday), the amount typed as text takes its bound,
+        /// also on the issue slips' tab. VÝCHOZÍ leaves no bound: a sale larger than any before shows.
         /// </summary>
         [Fact]
         public void FilterNarrowsTheListByDayRangeAndAmount()
         {
             using (var data = CompanyUnitFixture.OpenedDemoCompany())
             {
-                HostRun.Run(data.Path, Commands(Sale(null, "Rohlík"), Sale(null, "Káva", "Káva")));
-                Execute(data.Path, "update Document set Date = ? where DocumentNumber = 'PR1'", new DateTimeOffset(DateTime.Today.AddMinutes(-30)).UtcTicks);
+                HostRun.Run(data.Path, Commands(Sale(null, "Rohlík"), Sale(null, "Káva", "Káva"), IssueSlip("Káva"), IssueSlip("Káva", "Káva", "Káva")));
+                Execute(data.Path, "update Document set Date = ? where DocumentNumber = 'PR2'", new DateTimeOffset(DateTime.Today.AddMinutes(-30)).UtcTicks);
                 string yesterday = DateTime.Today.AddDays(-1).ToString("dd.MM.yyyy");
                 string[] commands = Commands(OpenPage(Strings.Documents), new[]
                 {
                     "tap Filter", "type #1 " + yesterday, "type #2 " + yesterday, "tap " + Strings.Use,
-                    "tap Filter", "tap " + FormattedStrings.DefaultUpper, "type #3 50", "tap " + Strings.Use,
-                    "tap Filter", "tap " + FormattedStrings.DefaultUpper, "tap " + Strings.Use
-                });
+                    "tap Filter", "tap " + FormattedStrings.DefaultUpper, "type #4 50", "tap " + Strings.Use,
+                    "tap Filter", "tap " + FormattedStrings.DefaultUpper, "tap " + Strings.Use,
+                    "tap " + Strings.IssueSlips, "tap Filter", "type #3 100", "tap " + Strings.Use
+                }, OpenPage(Strings.CashBox), Sale(null, "Káva", "Káva", "Káva"), OpenPage(Strings.Documents));
                 List<string> screens = HostRun.Run(data.Path, commands);
 
-                Assert.Equal(new[] { "PR2", "PR1" }, Rows(After(commands, screens, "tap " + Strings.Documents)));
-                Assert.Equal(new[] { "PR1" }, Rows(After(commands, screens, "tap " + Strings.Use)));
-                Assert.Equal(new[] { "PR2" }, Rows(After(commands, screens, "tap " + Strings.Use, 2)));
-                Assert.Equal(new[] { "PR2", "PR1" }, Rows(Final(commands, screens)));
+                Assert.Equal(new[] { "PR1", "PR2" }, Rows(After(commands, screens, "tap " + Strings.Documents)));
+                Assert.Equal(new[] { "PR2" }, Rows(After(commands, screens, "tap " + Strings.Use)));
+                Assert.Equal(new[] { "PR1" }, Rows(After(commands, screens, "tap " + Strings.Use, 2)));
+                Assert.Equal(new[] { "VY2" }, Rows(After(commands, screens, "tap " + Strings.Use, 4)));
+                Assert.Equal(new[] { "PR3", "PR1", "PR2" }, Rows(Final(commands, screens)));
+                Assert.DoesNotContain("InvalidCastException", File.ReadAllText(Path.Combine(data.Path, "AppCenter", "appcenter.log")));
             }
         }
 
