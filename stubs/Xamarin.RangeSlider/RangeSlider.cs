@@ -14,13 +14,15 @@ namespace Xamarin.RangeSlider.Forms
             BindableProperty.Create(nameof(MaximumValue), typeof(float), typeof(RangeSlider), 0f);
 
         /// <summary>
-        /// Set by code or a binding, it raises no event; the user's move goes through OnLowerValueChanged.
+        /// Set by code or a binding, it raises no event: LowerValueChanged stands for the user's move, and
+        /// with no renderer here nothing moves the slider.
         /// </summary>
         public static readonly BindableProperty LowerValueProperty =
             BindableProperty.Create(nameof(LowerValue), typeof(float), typeof(RangeSlider), 0f, BindingMode.TwoWay);
 
         /// <summary>
-        /// Set by code or a binding, it raises no event; the user's move goes through OnUpperValueChanged.
+        /// Set by code or a binding, it raises no event: UpperValueChanged stands for the user's move, and
+        /// with no renderer here nothing moves the slider.
         /// </summary>
         public static readonly BindableProperty UpperValueProperty =
             BindableProperty.Create(nameof(UpperValue), typeof(float), typeof(RangeSlider), 0f, BindingMode.TwoWay);
@@ -37,24 +39,6 @@ namespace Xamarin.RangeSlider.Forms
         public event EventHandler LowerValueChanged;
 
         public event EventHandler UpperValueChanged;
-
-        /// <summary>
-        /// The platform's renderer calls it when the user has moved the lower thumb.
-        /// </summary>
-        public void OnLowerValueChanged(float value)
-        {
-            LowerValue = value;
-            LowerValueChanged?.Invoke(this, EventArgs.Empty);
-        }
-
-        /// <summary>
-        /// The platform's renderer calls it when the user has moved the upper thumb.
-        /// </summary>
-        public void OnUpperValueChanged(float value)
-        {
-            UpperValue = value;
-            UpperValueChanged?.Invoke(this, EventArgs.Empty);
-        }
 
         public float MinimumValue
         {
