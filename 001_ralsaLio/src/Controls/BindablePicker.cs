@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Linq;
 using System.Reflection;
 using Xamarin.Forms;
@@ -10,6 +11,20 @@ namespace ralsaLio.Controls
     /// </summary>
     public class BindablePicker : Picker
     {
+        /// <summary>
+        /// Takes any IEnumerable (a lazy Select too) and hands Picker's own ItemsSource, which
+        /// accepts only an IList, the list itself or a copy of the sequence.
+        /// </summary>
+        public static new readonly BindableProperty ItemsSourceProperty =
+            BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(BindablePicker),
+                propertyChanged: OnItemsSourcePropertyChanged);
+
+        public new IEnumerable ItemsSource
+        {
+            get => (IEnumerable)GetValue(ItemsSourceProperty);
+            set => SetValue(ItemsSourceProperty, value);
+        }
+
         public static readonly BindableProperty DisplayMemberPathProperty =
             BindableProperty.Create(nameof(DisplayMemberPath), typeof(string), typeof(BindablePicker),
                 propertyChanged: OnDisplayMemberPathPropertyChanged);
@@ -48,6 +63,16 @@ namespace ralsaLio.Controls
             picker.ItemDisplayBinding = string.IsNullOrEmpty((string)newValue) ? null : new Binding((string)newValue);
         }
 
+        private static void OnItemsSourcePropertyChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            var picker = (BindablePicker)bindable;
+            picker.SetValue(Picker.ItemsSourceProperty, newValue as IList ?? ((IEnumerable)newValue)?.Cast<object>().ToList());
+
+            // Picker has now cleared and refilled Items for the new list, which drops the
+            // selection, so it is found again from the bound value.
+            picker.SelectItemBySelectedValue();
+        }
+
         private static void OnSelectedValuePathPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             ((BindablePicker)bindable).SelectItemBySelectedValue();
@@ -62,12 +87,7 @@ namespace ralsaLio.Controls
         {
             base.OnPropertyChanged(propertyName);
 
-            if (propertyName == ItemsSourceProperty.PropertyName)
-            {
-                // A new item list drops the selection, so it is found again from the bound value.
-                SelectItemBySelectedValue();
-            }
-            else if (propertyName == SelectedItemProperty.PropertyName && !isSynchronizing && SelectedItem != null)
+            if (propertyName == SelectedItemProperty.PropertyName && !isSynchronizing && SelectedItem != null)
             {
                 SetValueOfSelectedItem();
             }
@@ -75,7 +95,8 @@ namespace ralsaLio.Controls
 
         private void SelectItemBySelectedValue()
         {
-            if (ItemsSource == null || string.IsNullOrEmpty(SelectedValuePath))
+            // Picker's own list: a lazy sequence gives other items each time it is read.
+            if (base.ItemsSource == null || string.IsNullOrEmpty(SelectedValuePath))
             {
                 return;
             }
@@ -83,7 +104,7 @@ namespace ralsaLio.Controls
             isSynchronizing = true;
             try
             {
-                SelectedItem = ItemsSource.Cast<object>().FirstOrDefault(item => Equals(GetPathValue(item, SelectedValuePath), SelectedValue));
+                SelectedItem = base.ItemsSource.Cast<object>().FirstOrDefault(item => Equals(GetPathValue(item, SelectedValuePath), SelectedValue));
             }
             finally
             {

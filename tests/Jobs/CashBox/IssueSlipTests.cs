@@ -18,11 +18,11 @@ namespace ralsaLio.Tests.Jobs.CashBox
         {
             using (var data = CompanyUnitFixture.OpenedDemoCompany())
             {
-                List<string> screens = HostRun.Run(data.Path, Commands(ReceiptItems("Káva", "Rohlík"), new[] { Pay, "tap " + Strings.Change, "tap " + Strings.Save }));
+                List<string> screens = HostRun.Run(data.Path, Commands(ReceiptItems("Káva", "Rohlík"), new[] { Pay, "tap " + Strings.Change, "pick " + Strings.PaymentMethod + " Platební kartou", "tap " + Strings.Save }));
 
                 Assert.Contains("(IssueSlipCashBoxPaymentPage)", screens[5]);
-                Assert.Contains("(CashBoxPage)", screens[6]);
-                Assert.Equal("VY1|48.0", Scalar<string>(data.Path, "select DocumentNumber || '|' || TotalPrice from IssueSlip"));
+                Assert.Contains("(CashBoxPage)", screens[7]);
+                Assert.Equal("VY1|48.0|Platební kartou", Scalar<string>(data.Path, "select DocumentNumber || '|' || TotalPrice || '|' || PaymentMethod.Name from IssueSlip join PaymentMethod on PaymentMethod.Id = IssueSlip.PaymentMethodId"));
                 Assert.Equal("Káva 1.0;Rohlík 1.0", Scalar<string>(data.Path, "select group_concat(Text || ' ' || Quantity, ';') from (select * from IssueSlipItem order by Text)"));
                 Assert.Equal("Káva 49.0;Rohlík 99.0;Čaj 40.0", Scalar<string>(data.Path, "select group_concat(Name || ' ' || Quantity, ';') from (select * from StockItem order by Name)"));
                 Assert.Equal(0, Scalar<int>(data.Path, "select count(*) from Document"));

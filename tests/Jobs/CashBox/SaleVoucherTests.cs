@@ -29,6 +29,7 @@ namespace ralsaLio.Tests.Jobs.CashBox
 
                 Assert.Contains("3. [Rohlík", screens[10]);
                 Assert.Contains("168,00 Kč", screens[10]);
+                Assert.Contains("picker #1: Hotově", screens[11]);
                 Assert.Contains(Strings.Refunded + "\n32,00", screens[12].Replace("\r", string.Empty));
                 Assert.Contains("(CashBoxPage)", screens[13]);
                 Assert.Equal("PR1|168.0|138.84|29.16", Scalar<string>(data.Path, "select DocumentNumber || '|' || TotalPrice || '|' || PriceHigh || '|' || PriceHighVat from Document"));

@@ -17,7 +17,8 @@ namespace ralsaLio.Tests.Jobs.Documents
     public class StockTests
     {
         /// <summary>
-        /// Three coffees sold take three from the stock; the deleted sale gives them back.
+        /// Three coffees sold take three from the stock; the deleted sale gives them back. The
+        /// rows follow the order picked under Řazení, which lists its orders on both tabs.
         /// </summary>
         [Fact]
         public void StockQuantityFollowsASaleAndItsDeletion()
@@ -26,13 +27,15 @@ namespace ralsaLio.Tests.Jobs.Documents
             {
                 string[] commands = Commands(OpenPage(Strings.Stocks), OpenPage(Strings.CashBox), Sale(null, "Káva", "Káva", "Káva"),
                     OpenPage(Strings.Stocks), OpenPage(Strings.Documents), new[] { "pick #1 1", "tap " + Strings.Delete, "tap " + Strings.Ok },
-                    OpenPage(Strings.Stocks), new[] { "tap " + Strings.WarehouseDivision });
+                    OpenPage(Strings.Stocks), new[] { "pick #1 Cena ↓", "tap " + Strings.WarehouseDivision, "tap " + Strings.Sorting });
                 List<string> screens = HostRun.Run(data.Path, commands);
 
                 Shows("Káva | 50,", After(commands, screens, "tap " + Strings.Stocks));
                 Shows("Káva | 47,", After(commands, screens, "tap " + Strings.Stocks, 2));
                 Shows("Káva | 50,", After(commands, screens, "tap " + Strings.Stocks, 3));
+                Assert.Equal(new[] { "Káva", "Čaj", "Rohlík" }, Rows(After(commands, screens, "pick #1 Cena ↓")));
                 Assert.Equal(new[] { "HLAVNI" }, Rows(Final(commands, screens)));
+                Shows("[Název ↑] [Název ↓] [Záporný stav ↑] [Záporný stav ↓]", Final(commands, screens));
                 Assert.Equal(50m, Quantity(data.Path, "KAVA"));
             }
         }
