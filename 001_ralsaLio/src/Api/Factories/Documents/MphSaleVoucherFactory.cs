@@ -201,9 +201,8 @@ namespace ralsaLio.Api.Factories.Documents
 		{
 			base.HandleIgnoredProperties(originalDocument, document);
 
-			// Pairs are matched by index up to the original count, so the new receipt must have at
-			// least as many payments as the original or indexing throws.
-			for (var i = 0; i < originalDocument.Payments.Count; i++)
+			// Pairs are matched by index up to the smaller of the two payment counts.
+			for (var i = 0; i < Math.Min(originalDocument.Payments.Count, document.Payments.Count); i++)
 			{
 				CompareWithOriginal(originalDocument.Payments[i], document.Payments[i], Enumerable.Empty<string>());
 			}
