@@ -234,6 +234,7 @@ namespace ralsaLio.Api.Services.ApiServices
             {
                 Code = code,
                 Provider = provider,
+                RememberMe = rememberMe,
                 CustomExceptionHandler = exception =>
                 {
                     exceptionOccurs = true;

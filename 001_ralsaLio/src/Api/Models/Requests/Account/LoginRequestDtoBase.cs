@@ -7,8 +7,8 @@ using System.Runtime.Serialization;
 namespace ralsaLio.Api.Models.Requests.Account
 {
     /// <summary>
-    /// Base for login-style requests; both flags are get-only, so every derived request always
-    /// sends RememberMe as false and never skips the device-mismatch resolution.
+    /// Base for login-style requests; RememberMe is sent as the caller sets it (false by
+    /// default), and the get-only device flag never skips the device-mismatch resolution.
     /// </summary>
     public abstract class LoginRequestDtoBase : ICustomExceptionHandlerSupport
     {
@@ -16,7 +16,7 @@ namespace ralsaLio.Api.Models.Requests.Account
         /// Gets or sets bool that determines whether login request is for temporal login request of special scanner worker.
         /// </summary>
         [JsonProperty]
-        public bool RememberMe { get; } = false;
+        public bool RememberMe { get; set; } = false;
 
         /// <summary> Gets or sets custom exception handler. </summary>
         [IgnoreDataMember]
