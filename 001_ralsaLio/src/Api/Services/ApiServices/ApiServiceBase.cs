@@ -299,7 +299,7 @@ namespace ralsaLio.Api.Services.ApiServices
                 }
 
                 mphException = webServiceException.GetMphException();
-                return true;
+                return mphException != null;
             };
 
             await SendRequest((IReturnVoid)deleteEntityRequestDto, cancellationToken).ConfigureAwait(false);
