@@ -173,6 +173,13 @@ namespace ralsaLio.Api.Services
             Models.CompanySettingsDto companySettings = importedEntityDto.CompanySettings;
             Models.CompanyInvoicingDto companyInvoicing = importedEntityDto.CompanyInvoicing;
 
+            // Refuses to overwrite the cached active company with data from a different company
+            // before any of its fields are changed.
+            if (CompanyCacheProvider.ActiveCompany != null && CompanyCacheProvider.ActiveCompany.IdentificationNumber != companySettings.IC)
+            {
+                throw new SynchronizationException(SynchronizationExceptionType.Company, ApiStrings.CompanyWasNotFoundInMph);
+            }
+
             company.Id = companySettings.Guid;
             company.IdentificationNumber = companySettings.IC;
             company.TaxIdentificationNumber = companySettings.DIC;
