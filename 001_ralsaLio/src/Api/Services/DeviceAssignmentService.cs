@@ -131,10 +131,10 @@ namespace ralsaLio.Api.Services
         {
             var numericalSeriesList = ContainerProvider.Resolve<INumericalSeriesRepository<NumericalSeriesMph>>().GetActiveNumericalSeriesForAllDocumentTypes(DateTimeOffset.Now);
 
-            // A choice is needed only if some active series is offline, meaning it is numbered on
-            // the device. With all series online, numbering is transferred and no full resync is
-            // forced.
-            if (numericalSeriesList.Any(ns => !ns.IsOnline))
+            // A choice is needed only if another device was assigned and some active series is
+            // offline, meaning it is numbered on the device. Otherwise, numbering is transferred
+            // and no full resync is forced.
+            if (AssignmentCheckResult.AssignedDeviceDto != null && numericalSeriesList.Any(ns => !ns.IsOnline))
             {
                 string lastUsedSaleVoucherDocumentNumber = AssignmentCheckResult.AssignedDeviceDto.SaleVoucherNextDocumentNumber ?? Strings.Unknown;
                 string currentNextSaleVoucherDocumentNumber = Strings.Unknown;
