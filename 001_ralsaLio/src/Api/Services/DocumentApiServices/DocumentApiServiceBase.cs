@@ -78,10 +78,9 @@ namespace ralsaLio.Api.Services.DocumentApiServices
                 return true;
             };
 
-            // Overwrites whatever the handler set. This relies on the send returning default on a
-            // handled error without the handler's value surviving. The deleted marker is lost
-            // unless SendRequest returns it.
-            resp = await SendRequest((IReturn<TDocumentDto>)getDocumentRequestDto, cancellationToken).ConfigureAwait(false);
+            // A successful send replaces whatever the handler set. When the send returns default
+            // on a handled error, the handler's value (such as the deleted marker) is kept.
+            resp = await SendRequest((IReturn<TDocumentDto>)getDocumentRequestDto, cancellationToken).ConfigureAwait(false) ?? resp;
 
             return resp;
         }
