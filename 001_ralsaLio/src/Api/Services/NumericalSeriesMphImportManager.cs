@@ -121,12 +121,14 @@ namespace ralsaLio.Api.Services
         }
 
         /// <summary>
-        /// async void: the base import does not wait for this to finish, so the counter upload and
-        /// the IgnoreLastSynchronizationTime flag may land after the download has started.
+        /// Waits for the server calls to finish, so the counter upload and the
+        /// IgnoreLastSynchronizationTime flag are in place before the download starts.
         /// </summary>
-        protected override async void BeforeProcessImport(IProgress<string> progressMessage)
+        protected override void BeforeProcessImport(IProgress<string> progressMessage)
         {
             base.BeforeProcessImport(progressMessage);
+            Task.Run(async () =>
+            {
             // Finish offline NS only for active numerical series
             foreach (var nsDocumentType in EnumHelper.GetEnumValuesAsList<NumericalSeriesDocumentType>())
             {
@@ -149,6 +151,7 @@ namespace ralsaLio.Api.Services
                     }
                 }
             }
+            }).GetAwaiter().GetResult();
         }
 
         private async Task SendNumericalSerie(NumericalSeriesMph offlineActiveNumericalSerie)
