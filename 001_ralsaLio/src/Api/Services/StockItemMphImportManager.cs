@@ -356,6 +356,7 @@ namespace ralsaLio.Api.Services
         private void DetermineWarehouseRights()
         {
             bool? currentIsAdmin = ApplicationProperty.GetPropertyValue<bool>("MphNewIsAdmin");
+            NewWarehouseRights = ApplicationProperty.GetObjectPropertyValue<List<WarehouseRightDto>>("MphNewWarehouseRights");
 
             // Becoming admin may expose any warehouse, so a full reload is forced.
             if (currentIsAdmin == true)
@@ -363,8 +364,6 @@ namespace ralsaLio.Api.Services
                 AddedRightToWarehouse = true;
                 return;
             }
-
-            NewWarehouseRights = ApplicationProperty.GetObjectPropertyValue<List<WarehouseRightDto>>("MphNewWarehouseRights");
 
             if (NewWarehouseRights != null)
             {
