@@ -35,14 +35,12 @@ namespace ralsaLio.Api.Services
             Repository.DropWarehouseDivisionTopCodeTempTable();
         }
 
-        protected override Task AfterProcessImport()
+        protected override async Task AfterProcessImport()
         {
-            // The returned task is not awaited, so the base work may not be finished before the
-            // negative stock flag is passed on to child divisions.
-            base.AfterProcessImport();
+            // The base work is awaited, so it is finished before the negative stock flag is
+            // passed on to child divisions.
+            await base.AfterProcessImport();
             ContainerProvider.Resolve<WarehouseDivisionService>().SetAllowNegativeStockQuantityToChildWarehouseDivisions();
-
-            return Task.CompletedTask;
         }
 
         protected override async Task<IEnumerable<WarehouseDivisionDto>> GetEntitiesFromMph(DateTimeOffset? date, int take, int skip)
