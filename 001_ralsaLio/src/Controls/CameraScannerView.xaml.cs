@@ -229,7 +229,10 @@ namespace ralsaLio.Controls
 					// IsAnalyzingOpposite is computed, so the XAML bindings need their own
 					// notification to swap the label and the scan button.
 					OnPropertyChanged("IsAnalyzingOpposite");
-					scannerView.IsAnalyzing = IsAnalyzing;
+					if (scannerView != null)
+					{
+						scannerView.IsAnalyzing = IsAnalyzing;
+					}
 					break;
 
 				case "ActualControlRatio":
