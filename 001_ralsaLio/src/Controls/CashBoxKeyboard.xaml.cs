@@ -98,7 +98,7 @@ namespace ralsaLio.Controls
         private List<Label> vatButtons;
         /// <summary>
         /// Built on first access from the TaxRates present at that moment and cached afterwards.
-        /// Later TaxRates assignments reuse the same list.
+        /// A later TaxRates assignment discards the list so it is built again.
         /// </summary>
         private List<Label> VatButtons => vatButtons ?? (vatButtons = CreateVatButtons());
         private Label MultiplyButton { get; set; }
@@ -343,6 +343,8 @@ namespace ralsaLio.Controls
         private static void OnTaxRatesPropertyChanged(BindableObject bindable, object oldvalue, object newvalue)
         {
             CashBoxKeyboard cashBox = (CashBoxKeyboard)bindable;
+            cashBox.grid.Children.RemoveWhere(i => i.ClassId == VatButtonClass);
+            cashBox.vatButtons = null;
             if (cashBox.IsVatPayer && cashBox.AreTextItemsEnabled)
             {
                 cashBox.grid.Children.AddRange(cashBox.VatButtons);
