@@ -7,12 +7,12 @@ namespace ralsaLio.Controls.SynchronizationSettings
 		: Grid
 	{
 		/// <summary>
-		/// Binds OneWayToSource by default, so values set on the control flow out to the bound
-		/// source; the default is None.
+		/// Binds TwoWay by default, so values flow both from the bound source to the control and
+		/// from the control to the source; the default is None.
 		/// </summary>
 		public static readonly BindableProperty SettingsInvalidValueProperty
 			= BindableProperty.Create(nameof(SettingsInvalidValue), typeof(Constants.SettingsInvalidValue), typeof(SynchronizationSettingsControlBase), Constants.SettingsInvalidValue.None,
-				BindingMode.OneWayToSource, null, OnSettingsInvalidValuePropertyChanged);
+				BindingMode.TwoWay, null, OnSettingsInvalidValuePropertyChanged);
 
 		private static void OnSettingsInvalidValuePropertyChanged(BindableObject bindable, object oldvalue, object newvalue)
 		{
