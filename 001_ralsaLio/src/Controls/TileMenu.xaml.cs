@@ -426,7 +426,7 @@ namespace ralsaLio.Controls
 
             if (selectedWarehouse != null)
             {
-                var color = menuTiles.WarehouseColors[selectedWarehouse.Id];
+                var color = menuTiles.WarehouseColors.ContainsKey(selectedWarehouse.Id) ? menuTiles.WarehouseColors[selectedWarehouse.Id] : NoWarehouseTileColor;
                 menuTiles.TileColor = color;
             }
             else
