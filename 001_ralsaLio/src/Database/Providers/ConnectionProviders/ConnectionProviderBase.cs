@@ -17,6 +17,10 @@ namespace ralsaLio.Database.Providers.ConnectionProviders
         /// Remembers the mode the current Instance was opened with, for comparison in SetInstance.
         /// </summary>
         private bool DateTimeAsTicks { get; set; }
+        /// <summary>
+        /// Remembers the path the current Instance was opened with, for comparison in SetInstance.
+        /// </summary>
+        private string OpenedPath { get; set; }
 
         /// <summary>
         /// The public connection always stores DateTime as text, not as ticks.
@@ -48,7 +52,7 @@ namespace ralsaLio.Database.Providers.ConnectionProviders
         }
 
         /// <summary>
-        /// Opens lazily. The comparison uses the current Path, so a singleton whose path moved to
+        /// Opens lazily. The comparison uses the path the Instance was opened with, so a singleton whose path moved to
         /// another company unit closes and reopens.
         /// </summary>
         private void SetInstance(string databasePath, bool storeDateTimeAsTicks)
@@ -59,7 +63,7 @@ namespace ralsaLio.Database.Providers.ConnectionProviders
                 return;
             }
 
-            if (Path != databasePath
+            if (OpenedPath != databasePath
                 || DateTimeAsTicks != storeDateTimeAsTicks)
             {
                 Instance.Close();
@@ -73,6 +77,7 @@ namespace ralsaLio.Database.Providers.ConnectionProviders
         protected virtual void SetNewConnection(string databasePath, bool storeDateTimeAsTicks)
         {
             DateTimeAsTicks = storeDateTimeAsTicks;
+            OpenedPath = databasePath;
             Instance = new DatabaseConnection(databasePath, storeDateTimeAsTicks);
         }
     }
