@@ -215,34 +215,31 @@ namespace ralsaLio.Migration.Migrations
                 }
 
                 // Sale, sending and received dates take the offset found in the stored tax
-                // authority response, so all three share one offset per document.
+                // authority response; without one, each takes the device's offset at its own date.
                 var eetResponseTimeZoneOffset = GetEetTimeZoneOffset(oldDocument.EetResponseXml);
 
                 if (oldDocument.EetSaleDate != null)
                 {
-                    EetSaleDate = new DateTimeOffset(oldDocument.EetSaleDate.Value, eetResponseTimeZoneOffset);
+                    EetSaleDate = new DateTimeOffset(oldDocument.EetSaleDate.Value, eetResponseTimeZoneOffset ?? TimeZoneInfo.Local.GetUtcOffset(oldDocument.EetSaleDate.Value));
                 }
 
                 if (oldDocument.EetSendingDate != null)
                 {
-                    EetSendingDate = new DateTimeOffset(oldDocument.EetSendingDate.Value, eetResponseTimeZoneOffset);
+                    EetSendingDate = new DateTimeOffset(oldDocument.EetSendingDate.Value, eetResponseTimeZoneOffset ?? TimeZoneInfo.Local.GetUtcOffset(oldDocument.EetSendingDate.Value));
                 }
 
                 if (oldDocument.EetReceivedDate != null)
                 {
-                    EetReceivedDate = new DateTimeOffset(oldDocument.EetReceivedDate.Value, eetResponseTimeZoneOffset);
+                    EetReceivedDate = new DateTimeOffset(oldDocument.EetReceivedDate.Value, eetResponseTimeZoneOffset ?? TimeZoneInfo.Local.GetUtcOffset(oldDocument.EetReceivedDate.Value));
                 }
             }
 
             /// <summary>
-            /// Returns the offset of the first dat_prij or dat_odmit attribute in the response;
-            /// with no response, no match or an unparsable value it falls back to the device's
-            /// current offset.
+            /// Returns the offset of the first dat_prij or dat_odmit attribute in the response, or
+            /// null with no response, no match or an unparsable value.
             /// </summary>
-            TimeSpan GetEetTimeZoneOffset(string eetResponse)
+            TimeSpan? GetEetTimeZoneOffset(string eetResponse)
             {
-                var defaultOffset = DateTimeOffset.Now.Offset;
-
                 if (!String.IsNullOrEmpty(eetResponse))
                 {
                     var datePatternRegex = new Regex("dat_(prij|odmit)=\"(.*?)\"");
@@ -254,7 +251,7 @@ namespace ralsaLio.Migration.Migrations
                     }
                 }
 
-                return defaultOffset;
+                return null;
             }
         }
 
