@@ -78,9 +78,9 @@ namespace ralsaLio.Migration.Migrations.CompanyDatabase._2016
 						if (match.Success && DateTimeOffset.TryParse(match.Groups[1].Value, out DateTimeOffset value))
 						{
 							// push value to db
-							string query = $"UPDATE Document SET EetReceivedDate = '{value.DateTime}' WHERE Id = '{id}';";
+							string query = $"UPDATE Document SET EetReceivedDate = ? WHERE Id = '{id}';";
 
-							Connection.Execute(query);
+							Connection.Execute(query, value.DateTime);
 						}
 					}
 				}
