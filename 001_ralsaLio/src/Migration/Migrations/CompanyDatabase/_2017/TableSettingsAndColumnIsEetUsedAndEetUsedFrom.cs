@@ -17,10 +17,10 @@ namespace ralsaLio.Migration.Migrations.CompanyDatabase._2017
             // EET counts as in use when any document has a non-zero EetStatus.
             int eetSendTransactions = string.IsNullOrEmpty(this.Connection.ExecuteScalar<string>("SELECT Id FROM Document WHERE EetStatus <> 0 LIMIT 1")) ? 0 : 1;
             DateTime eetUseFrom = new DateTime(2016, 12, 1);
-            // The date is formatted with the current culture, so the stored text depends on the
-            // device's locale.
-            string sql = string.Format("UPDATE Settings SET IsEetUsed = {0}, EetUsedFrom = '{1}'", eetSendTransactions, eetUseFrom);
-            this.Connection.Execute(sql);
+            // The date is bound as a parameter, so it is stored in the ORM's own date form whatever
+            // the device's locale.
+            string sql = string.Format("UPDATE Settings SET IsEetUsed = {0}, EetUsedFrom = ?", eetSendTransactions);
+            this.Connection.Execute(sql, eetUseFrom);
         }
     }
 }
