@@ -21,9 +21,9 @@ namespace ralsaLio.Migration.Migrations.CompanyDatabase._2020
         {
             CreateTableIfNotExists(scannerTableName, scannerTableCreationScript);
             CopyBroadcastScannerSettingsForAndroidPlatform();
-            // The one string is the full "ScannerBroadcast, ScannerDataField" list, passed as a
-            // single array element.
-            DropColumns(settingsTableName, new[] { scannerColumns });
+            // The "ScannerBroadcast, ScannerDataField" list is split into one array element per
+            // column name.
+            DropColumns(settingsTableName, scannerColumns.Split(',').Select(c => c.Trim()).ToArray());
         }
 
         private void CopyBroadcastScannerSettingsForAndroidPlatform()
