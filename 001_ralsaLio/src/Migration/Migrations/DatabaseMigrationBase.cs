@@ -248,8 +248,8 @@ namespace ralsaLio.Migration.Migrations
       var copyDataSql = $"INSERT INTO {tableName}({selectedColumns}) SELECT {selectedColumns} FROM {alteredTableName}";
       Connection.Execute(copyDataSql);
 
-      // An index is kept unless its name ends with "_" plus a deleted column; an index named
-      // otherwise that uses a deleted column would be recreated.
+      // An index is kept unless its name ends with "_" plus a deleted column or its sql names a
+      // deleted column.
       foreach (var index in tableInfo.Indices.Where(i => IsIndexRetained(i, deletedColumnNames)))
       {
         Connection.Execute(index.Sql);
@@ -279,7 +279,8 @@ namespace ralsaLio.Migration.Migrations
     private bool IsIndexRetained(DatabaseIndexInfo index, IEnumerable<string> deletedColumnNames)
     {
       return deletedColumnNames.All(
-        deletedColumnName => !index.Name.EndsWith("_" + deletedColumnName));
+        deletedColumnName => !index.Name.EndsWith("_" + deletedColumnName)
+          && !Regex.IsMatch(index.Sql, @"\b" + Regex.Escape(deletedColumnName) + @"\b"));
     }
 
     protected void ClearTableInfoCacheForTable(string tableName)
@@ -294,7 +295,7 @@ namespace ralsaLio.Migration.Migrations
 
     /// <summary>
     /// Each column definition is removed with its leading or trailing comma, keeping the list
-    /// valid; the name is matched as a prefix, so "Price" also matches "PriceVat".
+    /// valid; the name is matched as a whole word, so "Price" does not match "PriceVat".
     /// </summary>
     protected string RemoveColumnsFromCreateTableSql(string sql, params string[] deletedColumnNames)
     {
@@ -302,7 +303,7 @@ namespace ralsaLio.Migration.Migrations
 
       foreach (var deletedColumnName in deletedColumnNames)
       {
-        var pattern = @"(?<startPart>\(\s*|,\s*)""?" + deletedColumnName + @".+?(?<endPart>,\s*|\)\s*$)";
+        var pattern = @"(?<startPart>\(\s*|,\s*)""?" + deletedColumnName + @"\b.+?(?<endPart>,\s*|\)\s*$)";
         sql = Regex.Replace(
           sql,
           pattern,
