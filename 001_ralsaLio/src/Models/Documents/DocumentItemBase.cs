@@ -83,7 +83,7 @@ namespace ralsaLio.Models.Documents
         /// Text shorten to 18 chars for easy template search
         /// </summary>
         [Ignore]
-        public string TextShort => Text.Length <= 18 ? Text : Text.Substring(0, 18) + "…";
+        public string TextShort => Text == null || Text.Length <= 18 ? Text : Text.Substring(0, 18) + "…";
 
         /// <summary>
         /// Document item vat rate type
