@@ -491,6 +491,7 @@ namespace ralsaLio.Models
             OnPropertyChanged("CreateBackupSecured");
             OnPropertyChanged("RestoreBackupSecured");
             OnPropertyChanged("DepositsWithdrawalsSecured");
+            OnPropertyChanged("AgendaHistorySecured");
             OnPropertyChanged("CanCreateIssueSlipSecured");
         }
 
