@@ -134,7 +134,10 @@ namespace ralsaLio.Navigation
             }
 
             Services.ExceptionService.LogException(navigationResult.Exception);
-            NeverThrowException(navigationResult.Exception, name);
+            if (!NeverThrowException(navigationResult.Exception, name))
+            {
+                throw navigationResult.Exception;
+            }
         }
 
         private static bool NeverThrowException(Exception exception, string name)
