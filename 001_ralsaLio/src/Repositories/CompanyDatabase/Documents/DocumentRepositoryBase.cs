@@ -554,7 +554,7 @@ namespace ralsaLio.Repositories.CompanyDatabase.Documents
         public int DeleteSynchronized(int olderThanDays)
         {
             var deletedDocumentsCount = 0;
-            var deleteWhere = $"WHERE {nameof(DocumentBase<TDocumentItem>.PhSyncStatus)} = {(int)SyncStatusEnum.Synchronized}";
+            var deleteWhere = $"WHERE {nameof(DocumentBase<TDocumentItem>.PhSyncStatus)} = {(int)SyncStatusEnum.SynchronizedAndConfirmed}";
             if (olderThanDays > 0)
             {
                 // Date is compared as UTC ticks, so the limit is now minus the given days in
