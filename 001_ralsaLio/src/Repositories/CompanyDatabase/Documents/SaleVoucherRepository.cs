@@ -533,7 +533,7 @@ namespace ralsaLio.Repositories.CompanyDatabase.Documents
             // Payments are linked to a payment method by local Id when PaymentMethodId is set, and
             // by PhId when it is null. The two halves of the UNION cover each payment exactly
             // once.
-            string select = $"{selectBase}LEFT JOIN {nameof(PaymentMethod)} pm ON dp.{nameof(DocumentPayment.PaymentMethodId)} = pm.{nameof(PaymentMethod.Id)} {whereCondition} dp.{nameof(DocumentPayment.PaymentMethodId)} IS NOT NULL UNION {selectBase}LEFT JOIN {nameof(PaymentMethod)} pm ON dp.{nameof(DocumentPayment.PaymentMethodPhId)} = pm.{nameof(PaymentMethod.PhId)} {whereCondition} dp.{nameof(DocumentPayment.PaymentMethodId)} IS NULL;";
+            string select = $"{selectBase}LEFT JOIN {nameof(PaymentMethod)} pm ON dp.{nameof(DocumentPayment.PaymentMethodId)} = pm.{nameof(PaymentMethod.Id)} {whereCondition} dp.{nameof(DocumentPayment.PaymentMethodId)} IS NOT NULL UNION ALL {selectBase}LEFT JOIN {nameof(PaymentMethod)} pm ON dp.{nameof(DocumentPayment.PaymentMethodPhId)} = pm.{nameof(PaymentMethod.PhId)} {whereCondition} dp.{nameof(DocumentPayment.PaymentMethodId)} IS NULL;";
 
             List<PaymentReportGridRowEntity> paymentMethods = Connection.Query<PaymentReportGridRowEntity>(select);
 
