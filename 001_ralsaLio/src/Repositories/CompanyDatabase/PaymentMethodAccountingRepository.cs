@@ -43,9 +43,9 @@ namespace ralsaLio.Repositories.CompanyDatabase
             // 5)" and null gives "(pma.Centre IS NULL)".
             var associationQuery = $"(pma.{nameof(PaymentMethodAccounting.Centre)} IS NULL" + (cashboxCentre.HasValue ? $" OR pma.{nameof(PaymentMethodAccounting.Centre)} = {cashboxCentre.Value}" : string.Empty) + ")";
             // The inner join drops accountings whose bank account is missing, so only rows tied to
-            // a terminal are returned. Unlike GetPaymentMethodAccountings, rows marked deleted are
-            // not filtered here.
-            var query = $"SELECT pma.{nameof(PaymentMethodAccounting.PaymentMethodId)}, pma.{nameof(PaymentMethodAccounting.BankAccountId)} FROM {nameof(PaymentMethodAccounting)} as pma " + $"INNER JOIN {nameof(BankAccount)} as ba ON pma.{nameof(PaymentMethodAccounting.BankAccountId)} == ba.{nameof(BankAccount.Id)} " + $"WHERE ba.{nameof(BankAccount.PaymentTerminal)} == '{convertedTerminal}' AND {associationQuery};";
+            // a terminal are returned. As in GetPaymentMethodAccountings, rows marked deleted are
+            // excluded.
+            var query = $"SELECT pma.{nameof(PaymentMethodAccounting.PaymentMethodId)}, pma.{nameof(PaymentMethodAccounting.BankAccountId)} FROM {nameof(PaymentMethodAccounting)} as pma " + $"INNER JOIN {nameof(BankAccount)} as ba ON pma.{nameof(PaymentMethodAccounting.BankAccountId)} == ba.{nameof(BankAccount.Id)} " + $"WHERE ba.{nameof(BankAccount.PaymentTerminal)} == '{convertedTerminal}' AND pma.{nameof(PaymentMethodAccounting.IsDeleted)} == 0 AND {associationQuery};";
             var result = Connection.Query<PaymentMethodAccounting>(query);
 
             return result;
