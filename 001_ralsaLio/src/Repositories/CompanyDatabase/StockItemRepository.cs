@@ -85,6 +85,12 @@ namespace ralsaLio.Repositories.CompanyDatabase
             return " LEFT JOIN StockItemSellingPrice ON StockItem.Id = StockItemSellingPrice.StockItemId";
         }
 
+        private static string GetStockItemSellingPriceJoinExpression(Guid sellingPriceGuid)
+        {
+            return GetStockItemSellingPriceJoinExpression() + string.Format(@" AND {0}.{1} LIKE '{2}'", nameof(StockItemSellingPrice), nameof(StockItemSellingPrice.SellingPriceId),
+                                 sellingPriceGuid);
+        }
+
         static string GetBasicStockItemWhereExpression()
         {
             // Every tile, grid and search list shows only items that are not deleted and have
@@ -150,7 +156,7 @@ namespace ralsaLio.Repositories.CompanyDatabase
                     // so first is switched to other.
                     first = other;
 
-                    joinExpression += GetStockItemSellingPriceJoinExpression();
+                    joinExpression += GetStockItemSellingPriceJoinExpression(queryParams.SellingPriceGuid.Value);
                 }
                 else
                 {
@@ -166,13 +172,14 @@ namespace ralsaLio.Repositories.CompanyDatabase
                     selectExpression += GetStockItemSellingPriceSelectExpression();
                     whereExpression += GetStockItemSellingPriceWhereExpression(queryParams.SellingPriceGuid.Value);
 
-                    joinExpression += GetStockItemSellingPriceJoinExpression();
+                    joinExpression += GetStockItemSellingPriceJoinExpression(queryParams.SellingPriceGuid.Value);
                 }
             }
 
             if (!queryParams.CodeNormalized.IsNullOrWhiteSpace())
             {
                 whereExpression += $" {first} StockItem.CodeNormalized LIKE @codeNormalizedLikeName";
+                first = other;
             }
 
             if (!queryParams.EanNormalized.IsNullOrWhiteSpace())
@@ -188,20 +195,28 @@ namespace ralsaLio.Repositories.CompanyDatabase
                         " OR (StockItem.EanNormalized LIKE @weigthEanLike AND StockItem.IsWeightEan = 1)";
                 }
 
-                // This and the later filters use other, not first. With FilterByAll the group
-                // opener "AND (" is emitted only when a price or code filter came before; the
-                // closing bracket comes from last, which is appended only with the PLU filter.
-                whereExpression += $" {other} ({eanExpression})";
+                // This and the later filters use first and then switch it to other. With
+                // FilterByAll the closing bracket from last is appended once after all filters,
+                // only when a group was opened.
+                whereExpression += $" {first} ({eanExpression})";
+                first = other;
             }
 
             if (!queryParams.NameNormalized.IsNullOrWhiteSpace())
             {
-                whereExpression += $" {other} StockItem.NameNormalized LIKE @nameNormalizedLike";
+                whereExpression += $" {first} StockItem.NameNormalized LIKE @nameNormalizedLike";
+                first = other;
             }
 
             if (!queryParams.PluString.IsNullOrWhiteSpace())
             {
-                whereExpression += $" {other} StockItem.PluString LIKE @pluStringName {last}";
+                whereExpression += $" {first} StockItem.PluString LIKE @pluStringName";
+                first = other;
+            }
+
+            if (first == other)
+            {
+                whereExpression += $" {last}";
             }
 
             var orderByExpression = GetStockItemOrderByExpression();
@@ -236,7 +251,7 @@ namespace ralsaLio.Repositories.CompanyDatabase
                 selectExpression += GetStockItemSellingPriceSelectExpression();
                 whereExpression += GetStockItemSellingPriceWhereExpression(queryParams.SellingPriceGuid.Value);
 
-                joinExpression += GetStockItemSellingPriceJoinExpression();
+                joinExpression += GetStockItemSellingPriceJoinExpression(queryParams.SellingPriceGuid.Value);
             }
             else 
             {
@@ -287,7 +302,7 @@ namespace ralsaLio.Repositories.CompanyDatabase
                 selectExpression += GetStockItemSellingPriceSelectExpression();
                 whereExpression += GetStockItemSellingPriceWhereExpression(queryParams.SellingPriceGuid.Value);
 
-                joinExpression += GetStockItemSellingPriceJoinExpression();
+                joinExpression += GetStockItemSellingPriceJoinExpression(queryParams.SellingPriceGuid.Value);
             }
             else
             {
@@ -387,7 +402,7 @@ namespace ralsaLio.Repositories.CompanyDatabase
                 // The join column name is read from the table mapping because the property
                 // StockItemRelationId may map to a different column name.
                 var stockItemRelationIdColumnName = stockItemSellingPriceTableMapping.FindColumnWithPropertyName(nameof(StockItemChildSellingPrice.StockItemRelationId)).Name;
-                joinExpression += $" LEFT JOIN {stockItemSellingPriceTableName} ON {stockItemToChildTableName}.Id={stockItemSellingPriceTableName}.{stockItemRelationIdColumnName}" +
+                joinExpression += $" LEFT JOIN {stockItemSellingPriceTableName} ON {stockItemToChildTableName}.Id={stockItemSellingPriceTableName}.{stockItemRelationIdColumnName} AND {stockItemSellingPriceTableName}.{nameof(StockItemChildSellingPrice.SellingPriceId)}='{sellingPriceId}'" +
                                  $" LEFT JOIN {sellingPriceTableName} ON {stockItemSellingPriceTableName}.SellingPriceId={sellingPriceTableName}.Id";
                 whereExpression += $" AND ({stockItemSellingPriceTableName}.{nameof(StockItemChildSellingPrice.SellingPriceId)}='{sellingPriceId}' OR {stockItemSellingPriceTableName}.{nameof(StockItemChildSellingPrice.SellingPriceId)} IS NULL)";
             }
@@ -432,7 +447,7 @@ namespace ralsaLio.Repositories.CompanyDatabase
                 selectExpression += $", ifnull({tiedStockItemSellingPriceTableName}.Amount, {stockItemTableName}.UnitPrice) as UnitPrice, ifnull({sellingPriceTableName}.IsVatIncluded, {stockItemTableName}.IsVatIncluded) as IsVatIncluded";
                 var tiedStockItemSellingPriceTableMapping = Connection.Table<TiedStockItemSellingPrice>().Table;
                 var stockItemRelationIdColumnName = tiedStockItemSellingPriceTableMapping.FindColumnWithPropertyName(nameof(TiedStockItemSellingPrice.StockItemRelationId)).Name;
-                joinExpression += $" LEFT JOIN {tiedStockItemSellingPriceTableName} ON {tiedStockItemTableName}.Id={tiedStockItemSellingPriceTableName}.{stockItemRelationIdColumnName}" +
+                joinExpression += $" LEFT JOIN {tiedStockItemSellingPriceTableName} ON {tiedStockItemTableName}.Id={tiedStockItemSellingPriceTableName}.{stockItemRelationIdColumnName} AND {tiedStockItemSellingPriceTableName}.{nameof(TiedStockItemSellingPrice.SellingPriceId)}='{sellingPriceId}'" +
                                   $" LEFT JOIN {sellingPriceTableName} ON {tiedStockItemSellingPriceTableName}.SellingPriceId={sellingPriceTableName}.Id";
                 whereExpression += $" AND ({tiedStockItemSellingPriceTableName}.{nameof(TiedStockItemSellingPrice.SellingPriceId)}='{sellingPriceId}' OR {tiedStockItemSellingPriceTableName}.{nameof(TiedStockItemSellingPrice.SellingPriceId)} IS NULL)";
             }
