@@ -79,8 +79,8 @@ namespace ralsaLio.Repositories
 
         private static string GetStockItemSellingPriceWhereExpression(Guid sellingPriceGuid)
         {
-            // The IS NULL branch keeps items that have no StockItemSellingPrice row at all.
-            // Without it, the left join would act like an inner join and drop them.
+            // Appended to the price-list join's ON clause, so only this price list's row is joined
+            // and items without such a row keep a null row and the fallback price.
             return $" AND ({nameof(StockItemSellingPrice)}.{nameof(StockItemSellingPrice.SellingPriceId)} LIKE '{sellingPriceGuid}'" +
                    $" OR {nameof(StockItemSellingPrice)}.{nameof(StockItemSellingPrice.SellingPriceId)} IS NULL)";
         }
@@ -128,12 +128,12 @@ namespace ralsaLio.Repositories
                 if (queryParams.SellingPriceGuid.HasValue)
                 {
                     selectExpression += GetStockItemSellingPriceSelectExpression();
-                    whereExpression += GetStockItemSellingPriceWhereExpression(queryParams.SellingPriceGuid.Value) + $" {basicFilteringOperator}" +
+                    whereExpression += $" {basicFilteringOperator}" +
                                        " IFNULL(StockItemSellingPrice.Amount, StockItem.UnitPrice) LIKE @unitPriceLike";
                     // After the first condition has used the opening operator, later conditions
                     // switch to the similarity operator so the bracket is opened only once.
                     basicFilteringOperator = similarityOperator;
-                    joinExpression += GetStockItemSellingPriceJoinExpression();
+                    joinExpression += GetStockItemSellingPriceJoinExpression() + GetStockItemSellingPriceWhereExpression(queryParams.SellingPriceGuid.Value);
                 }
                 else
                 {
@@ -145,13 +145,17 @@ namespace ralsaLio.Repositories
             else if (queryParams.SellingPriceGuid.HasValue)
             {
                 selectExpression += GetStockItemSellingPriceSelectExpression();
-                whereExpression += GetStockItemSellingPriceWhereExpression(queryParams.SellingPriceGuid.Value);
-                joinExpression += GetStockItemSellingPriceJoinExpression();
+                joinExpression += GetStockItemSellingPriceJoinExpression() + GetStockItemSellingPriceWhereExpression(queryParams.SellingPriceGuid.Value);
+            }
+            else
+            {
+                selectExpression += $",StockItem.{nameof(StockItem.UnitPrice)} as UnitPrice";
             }
 
             if (!queryParams.CodeNormalized.IsNullOrWhiteSpace())
             {
                 whereExpression += $" {basicFilteringOperator} StockItem.{nameof(StockItem.CodeNormalized)} LIKE @codeNormalizedLikeName";
+                basicFilteringOperator = similarityOperator;
             }
 
             if (!queryParams.EanNormalized.IsNullOrWhiteSpace())
@@ -170,19 +174,27 @@ namespace ralsaLio.Repositories
 
                 // The EAN conditions are bracketed so their inner OR cannot leak into the
                 // surrounding AND/OR chain.
-                whereExpression += $" {similarityOperator} ({eanCondition})";
+                whereExpression += $" {basicFilteringOperator} ({eanCondition})";
+                basicFilteringOperator = similarityOperator;
             }
 
             if (!queryParams.NameNormalized.IsNullOrWhiteSpace())
             {
-                whereExpression += $" {similarityOperator} StockItem.{nameof(StockItem.NameNormalized)} LIKE @nameNormalizedLike";
+                whereExpression += $" {basicFilteringOperator} StockItem.{nameof(StockItem.NameNormalized)} LIKE @nameNormalizedLike";
+                basicFilteringOperator = similarityOperator;
             }
 
             if (!queryParams.PluString.IsNullOrWhiteSpace())
             {
-                // The closing bracket is added only here, so in FilterByAll mode it pairs with the
-                // opening one only when PluString is filled.
-                whereExpression += $" {similarityOperator} StockItem.{nameof(StockItem.PluString)} LIKE @pluStringName {closingBracket}";
+                whereExpression += $" {basicFilteringOperator} StockItem.{nameof(StockItem.PluString)} LIKE @pluStringName";
+                basicFilteringOperator = similarityOperator;
+            }
+
+            // The closing bracket is added once after all conditions, and only when one of them
+            // opened it.
+            if (basicFilteringOperator == similarityOperator)
+            {
+                whereExpression += closingBracket;
             }
 
             var orderByExpression = GetStockItemOrderByExpression();
@@ -220,8 +232,7 @@ namespace ralsaLio.Repositories
             if (queryParams.SellingPriceGuid.HasValue)
             {
                 selectExpression += GetStockItemSellingPriceSelectExpression();
-                whereExpression += GetStockItemSellingPriceWhereExpression(queryParams.SellingPriceGuid.Value);
-                joinExpression += GetStockItemSellingPriceJoinExpression();
+                joinExpression += GetStockItemSellingPriceJoinExpression() + GetStockItemSellingPriceWhereExpression(queryParams.SellingPriceGuid.Value);
             }
             else
             {
@@ -292,7 +303,7 @@ namespace ralsaLio.Repositories
                 var stockItemRelationIdColumnName = stockItemChildSellingPriceTable.FindColumnWithPropertyName(nameof(StockItemChildSellingPrice.StockItemRelationId)).Name;
 
                 innerJoinSection += $" LEFT JOIN {stockItemChildSellingPriceTableName} ON {stockItemToStockItemChildTableName}.{nameof(StockItemToStockItemChild.Id)}" +
-                                    $"={stockItemChildSellingPriceTableName}.{stockItemRelationIdColumnName} LEFT JOIN {sellingPriceTableName}" +
+                                    $"={stockItemChildSellingPriceTableName}.{stockItemRelationIdColumnName} AND {stockItemChildSellingPriceTableName}.{nameof(StockItemChildSellingPrice.SellingPriceId)}='{sellingPriceId}' LEFT JOIN {sellingPriceTableName}" +
                                     $" ON {stockItemChildSellingPriceTableName}.{nameof(StockItemChildSellingPrice.SellingPriceId)}={sellingPriceTableName}.{nameof(SellingPrice.Id)}";
                 // Components with no price-list row are kept through IS NULL; this matches the
                 // fallback in the select.
@@ -349,7 +360,7 @@ namespace ralsaLio.Repositories
                 var stockItemRelationIdColumnName = tiedItemTable.FindColumnWithPropertyName(nameof(TiedStockItemSellingPrice.StockItemRelationId)).Name;
 
                 innerJoinSection += $" LEFT JOIN {tiedStockItemSellingPriceTableName} ON {tiedItemTableName}.{nameof(TiedStockItem.Id)}" +
-                                    $"={tiedStockItemSellingPriceTableName}.{stockItemRelationIdColumnName}" +
+                                    $"={tiedStockItemSellingPriceTableName}.{stockItemRelationIdColumnName} AND {tiedStockItemSellingPriceTableName}.{nameof(TiedStockItemSellingPrice.SellingPriceId)}='{sellingPriceId}'" +
                                     $" LEFT JOIN {sellingPriceTableName} ON {tiedStockItemSellingPriceTableName}.{nameof(TiedStockItemSellingPrice.SellingPriceId)}={sellingPriceTableName}.{nameof(SellingPrice.Id)}";
                 whereSection += $" AND ({tiedStockItemSellingPriceTableName}.{nameof(TiedStockItemSellingPrice.SellingPriceId)}='{sellingPriceId}'" +
                                 $" OR {tiedStockItemSellingPriceTableName}.{nameof(TiedStockItemSellingPrice.SellingPriceId)} IS NULL)";
