@@ -153,6 +153,12 @@ namespace ralsaLio.Services.ActionSheets
                 await ContainerProvider.Resolve<IDocumentDeletionService<TDocument, TDocumentItem>>()
                     .DeleteDocumentWithShowDialog(document.Id);
             }
+            catch (Exception ex)
+            {
+                ExceptionService.LogException(ex);
+
+                DependencyService.Get<IDialogService>().ShowNotification(ex.Message);
+            }
             finally
             {
                 EventSystem.Publish<ViewModelBusyStateChangedEvent, ViewModelBusyState>(
@@ -219,8 +225,8 @@ namespace ralsaLio.Services.ActionSheets
         }
 
         /// <summary>
-        /// Unlike the other export actions, preview has no catch, so a failure propagates out of
-        /// the Task after busy is cleared.
+        /// Like the other export actions, a preview failure is logged and shown to the user, and
+        /// busy is cleared afterwards.
         /// </summary>
         private async Task DocumentPrintPreview(Guid documentId)
         {
@@ -238,6 +244,10 @@ namespace ralsaLio.Services.ActionSheets
 
                 await documentPrintService.ShowReportSelectionAndExecuteExportAction(
                     documentId, ExportTypeEnum.Preview);
+            }
+            catch (Exception ex)
+            {
+                HandlePrintError(ex);
             }
             finally
             {
