@@ -41,17 +41,20 @@ namespace ralsaLio.Services
             var stack = new Stack<IParentChildRelation>();
             childs.ForEach(child => stack.Push(child));
             var dict = new Dictionary<Guid, Guid>();
+            var unresolved = new HashSet<Guid>();
+            var waiting = new HashSet<Guid>();
 
             while (stack.Any())
             {
                 IParentChildRelation currentEntity = stack.Pop();
-                if (dict.ContainsKey(currentEntity.Id))
+                if (dict.ContainsKey(currentEntity.Id) || unresolved.Contains(currentEntity.Id))
                 {
                     continue;
                 }
 
                 if (!currentEntity.ParentId.HasValue)
                 {
+                    unresolved.Add(currentEntity.Id);
                     continue;
                 }
 
@@ -70,8 +73,9 @@ namespace ralsaLio.Services
                 }
 
                 var parent = childs.FirstOrDefault(relation => relation.Id.Equals(currentEntity.ParentId.Value));
-                if (parent == null)
+                if (parent == null || unresolved.Contains(parent.Id) || waiting.Contains(parent.Id))
                 {
+                    unresolved.Add(currentEntity.Id);
                     continue;
                 }
 
@@ -80,11 +84,13 @@ namespace ralsaLio.Services
                 if (parent.ParentId != null
                     && parent.ParentId.Value.Equals(currentEntity.Id))
                 {
+                    unresolved.Add(currentEntity.Id);
                     continue;
                 }
 
                 // The child is pushed back below its parent, so the parent resolves first and the
                 // child then finds it in dict.
+                waiting.Add(currentEntity.Id);
                 stack.Push(currentEntity);
                 stack.Push(parent);
             }
