@@ -84,9 +84,9 @@ namespace ralsaLio.Utils.Calculations
         }
         public void InitializeVatCalculationMethodDeterminingInfo(VatCalculationMethodDeterminingInfo vatCalculationMethodDeterminingInfo)
         {
-            // The cached library service is not reset here. New info only applies if that service
-            // was never built or is rebuilt after a payment type change.
+            // The cached library service is cleared here, so the next use builds it with the new info.
             this.vatCalculationMethodDeterminingInfo = vatCalculationMethodDeterminingInfo;
+            alredorDocumentCalculationService = null;
         }
 
         public void SetIsCashPaymentType(RoundingDocumentType roundingDocumentType)
