@@ -28,8 +28,8 @@ namespace ralsaLio.ViewModels.BaseViewModels
         where TGroupedCollection : GridRowGroupBase<TEntity>, new()
     {
         /// <summary>
-        /// Allows one load at a time. A second load blocks its caller until the running load
-        /// releases it in its finally block.
+        /// Allows one load at a time. A second load waits until the running load releases it in
+        /// its finally block.
         /// </summary>
         private readonly Semaphore loadItemsSemaphore = new Semaphore(1, 1);
         private const int InitialLoadCount = 100;
@@ -286,7 +286,7 @@ namespace ralsaLio.ViewModels.BaseViewModels
 
         private async Task LoadItemsAsync(Func<Task<IEnumerable<TEntity>>> getItemsAsync)
         {
-            loadItemsSemaphore.WaitOne();
+            await Task.Run(() => loadItemsSemaphore.WaitOne());
 
             IsLoadingInProgress = true;
             // Cancelling the previous busy token stops an earlier delayed busy flag from turning
@@ -444,7 +444,7 @@ namespace ralsaLio.ViewModels.BaseViewModels
         {
             // Every keystroke cancels the previous pending search and its delay, so only the last
             // change within 2 seconds runs a search.
-            Interlocked.Exchange(ref loadItemsCancellationTokenSource, new CancellationTokenSource()).Cancel();
+            Interlocked.Exchange(ref loadItemsCancellationTokenSource, new CancellationTokenSource())?.Cancel();
 
             // OnlyOnRanToCompletion skips the search when the delay was cancelled. The
             // continuation runs on the caller's synchronization context.
