@@ -643,11 +643,13 @@ public partial class CashBoxPageViewModel : ViewModelBase, IDirtyFlagSupport, IL
                 itemNotDeleted = true;
             }
 
-            // The items are saved to the app property before they are removed.
+            var removed = Document.Items.RemoveRangeSafely(itemsToDelete);
+
+            // The items are saved to the app property after they are removed.
             SaveDocItemsToAppProperty();
 
             // A failed removal shows the out of range warning instead of the not-allowed notice.
-            if (!Document.Items.RemoveRangeSafely(itemsToDelete))
+            if (!removed)
             {
                 await DisplayOutOfRangeRemoveWarningAsync(documentItem.Text);
             }
