@@ -77,7 +77,7 @@ namespace ralsaLio.ViewModels
 
         /// <summary>
         /// Every report button gets the same visibility: shown only for a read-only user, hidden
-        /// otherwise, whatever the platform value set at creation.
+        /// otherwise; the period report buttons are further limited to their own platform.
         /// </summary>
         private void UpdateReportButtons()
         {
@@ -87,8 +87,11 @@ namespace ralsaLio.ViewModels
             // before that.
             if (AllReportButtons != null)
             {
+                var isIos = DeviceInfo.Platform.Equals(DevicePlatform.iOS);
                 foreach (var command in AllReportButtons)
-                    command.IsVisible = readOnly;
+                    command.IsVisible = readOnly
+                        && (!ReferenceEquals(command.Command, GetPeriodReportCommand) || !isIos)
+                        && (!ReferenceEquals(command.Command, GetPeriodReportIosCommand) || isIos);
             }
         }
 
