@@ -334,6 +334,7 @@ namespace ralsaLio.ViewModels.CashBoxPayment {
 
                 var numSerie = NumericalSeriesMphRepository.GetActiveNumericalSerie(Document.Date.DateTime, Document.DocumentType);
                 if (numSerie == null) {
+                    syncDocumentWithMph = null;
                     throw new Exception(NumericalSeriesMphRepository.GetNoActiveNumSeriesError(Document.Date));
                 }
 
