@@ -518,7 +518,7 @@ namespace ralsaLio.ViewModels.CashBoxPayment
                 try
                 {
                     var result = await SendPaymentToTerminal(Settings, payment);
-                    if (result.Success)
+                    if (result != null && result.Success)
                     {
                         PaymentTerminalHelper.ResolveSuccessfulPaymentTerminal(payment, result, statusAndAccounting.PaymentMethodAccounting);
                         RaisePropertyChanged(nameof(CountOfPaymentMethodsAvailableToUseInNewPayment));
@@ -562,7 +562,7 @@ namespace ralsaLio.ViewModels.CashBoxPayment
             try
             {
                 var result = await SendCompletionOfPreauthorizationToTerminal(Settings, payment);
-                if (result.Success)
+                if (result != null && result.Success)
                 {
                     PaymentTerminalHelper.ResolveSuccessfulCompeltionOfPreauthorization(payment);
                 }
@@ -657,8 +657,8 @@ namespace ralsaLio.ViewModels.CashBoxPayment
                 await DependencyService.Get<IDialogService>().ShowDialogAsync(Resources.Strings.Error, exception.Message, Resources.Strings.Ok, null);
             }
 
-            // This is null when the terminal call threw. The caller then reads result.Success, and
-            // that line throws inside its own try/finally.
+            // This is null when the terminal call threw. The caller then treats the payment as
+            // unsuccessful.
             return terminalResult;
         }
 
@@ -742,8 +742,10 @@ namespace ralsaLio.ViewModels.CashBoxPayment
                 await ProcessPaymentOnTerminal(payment);
             }
 
+            // A failed save before the terminal call leaves a payment in InProgress, not charged.
+            var notCharged = waitingPayments.Any(i => i.PaymentTerminalStatus == PaymentTerminalStatusEnum.InProgress);
             waitingPayments = GetWaitingAutomaticTerminalPayments();
-            return !waitingPayments.Any();
+            return !notCharged && !waitingPayments.Any();
         }
 
         private async Task<bool> ResolvePreauthorizedTerminalPayments()
@@ -965,8 +967,12 @@ namespace ralsaLio.ViewModels.CashBoxPayment
 
                 // When storage gave no payments, a single default payment is created for the
                 // remaining amount. CreateGridDocumentPayment returns null when no method is
-                // offered, and that null is still added here.
-                DocumentPayments.Add(CreateGridDocumentPayment(Document, DocumentPayments, OfferedPaymentMethods));
+                // offered, and then nothing is added here.
+                var defaultPayment = CreateGridDocumentPayment(Document, DocumentPayments, OfferedPaymentMethods);
+                if (defaultPayment != null)
+                {
+                    DocumentPayments.Add(defaultPayment);
+                }
             }
             finally
             {
@@ -992,6 +998,11 @@ namespace ralsaLio.ViewModels.CashBoxPayment
 
         protected virtual void SetDocumentPaymentsPaymentTerminalStatus()
         {
+            if (DocumentPayments == null)
+            {
+                return;
+            }
+
             foreach (var payment in DocumentPayments)
             {
                 payment.PaymentTerminalStatus = PaymentTerminalHelper.GetPaymentTerminalStatusAndAccounting(payment, PaymentMethods, Settings, Company).Status;
