@@ -406,6 +406,7 @@ namespace ralsaLio.ViewModels.CashBoxPaymentPageViewModels
 					// Throws rather than defaulting to offline, so with no active series for the
 					// document date the save fails and its message reaches the error dialog
 					// through the callers' catch blocks.
+					syncDocumentWithMph = null;
 					throw new Exception(NumericalSeriesMphRepository.GetNoActiveNumSeriesError(Document.Date));
 				}
 
