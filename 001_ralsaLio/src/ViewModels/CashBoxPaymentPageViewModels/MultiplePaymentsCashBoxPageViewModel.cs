@@ -614,10 +614,11 @@ namespace ralsaLio.ViewModels.CashBoxPaymentPageViewModels
                         await ProcessPaymentOnTerminal(i);
                     }
 
-                    // Recounted after processing, because a confirmation the user declines or a
-                    // failed save leaves a payment in ConfirmRequest.
+                    // Recounted after processing, because a confirmation the user declines leaves
+                    // a payment in ConfirmRequest and a failed save leaves it in ReadyForRequest.
+                    var notCharged = waitingPayments.Any(i => i.PaymentTerminalStatus == PaymentTerminalStatusEnum.ReadyForRequest);
                     waitingPayments = GetWaitingTerminalPayments();
-                    if (!waitingPayments.Any())
+                    if (!notCharged && !waitingPayments.Any())
                     {
                         resolved = true;
                     }
@@ -740,8 +741,11 @@ namespace ralsaLio.ViewModels.CashBoxPaymentPageViewModels
                 if (DocumentPayments.Any())
                     return;
 
-                // There is always at least one row, pre-filled with the remaining amount.
-                DocumentPayments.Add(CreateGridDocumentPayment(Document, DocumentPayments, OfferedPaymentMethods));
+                // There is at least one row, pre-filled with the remaining amount, unless no
+                // payment method is offered.
+                var defaultPayment = CreateGridDocumentPayment(Document, DocumentPayments, OfferedPaymentMethods);
+                if (defaultPayment != null)
+                    DocumentPayments.Add(defaultPayment);
             }
             finally
             {
@@ -767,6 +771,9 @@ namespace ralsaLio.ViewModels.CashBoxPaymentPageViewModels
 
         protected virtual void SetDocumentPaymentsPaymentTerminalStatus()
         {
+            if (DocumentPayments == null)
+                return;
+
             foreach (var payment in DocumentPayments)
             {
                 payment.PaymentTerminalStatus = PaymentTerminalHelper.GetPaymentTerminalStatusAndAccounting(payment, PaymentMethods, Settings, Company).Status;
