@@ -540,6 +540,21 @@ namespace ralsaLio.ViewModels.DocumentDetails.SaleVoucherDetail
         private void ExecuteOpenPaymentDetailCommand(DocumentPayment documentPayment)
         {
             SelectedDocumentPayment = documentPayment;
+            SelectedPaymentMethod = GetSelectedPaymentMethod(documentPayment);
+            ChangeIsTerminalUsedWithoutResolve(documentPayment != null
+                                               && documentPayment.PaymentTerminalStatus != PaymentTerminalStatusEnum.DoNotSend
+                                               && documentPayment.PaymentTerminalStatus != PaymentTerminalStatusEnum.CardNotUsed);
+            RaisePaymentDetailPropertiesChanged();
+        }
+
+        private void RaisePaymentDetailPropertiesChanged()
+        {
+            RaisePropertyChanged(nameof(SelectedDocumentPayment));
+            RaisePropertyChanged(nameof(IsPaymentDetailVisible));
+            RaisePropertyChanged(nameof(IsSelectedPaymentCreditCardType));
+            RaisePropertyChanged(nameof(IsSelectedPaymentTicketType));
+            RaisePropertyChanged(nameof(IsSelectedPaymentForeignCurrencyType));
+            RaisePropertyChanged(nameof(IsSelectedPaymentTerminalStatusChangeEnabled));
         }
 
         private DelegateCommand closePaymentDetailCommand;
@@ -549,6 +564,7 @@ namespace ralsaLio.ViewModels.DocumentDetails.SaleVoucherDetail
         private void ExecuteClosePaymentDetailCommand()
         {
             SelectedDocumentPayment = null;
+            RaisePaymentDetailPropertiesChanged();
         }
 
 #endregion
@@ -734,7 +750,11 @@ namespace ralsaLio.ViewModels.DocumentDetails.SaleVoucherDetail
                         // Assigning Document re-runs the setter. That recalculates the per-rate
                         // totals and raises every dependent property for the merged copy.
                         if (mergedDocument != null)
+                        {
+                            int selectedPaymentIndex = Document.Payments.ToList().IndexOf(SelectedDocumentPayment);
                             Document = mergedDocument;
+                            SelectedDocumentPayment = mergedDocument.Payments.ElementAtOrDefault(selectedPaymentIndex) ?? SelectedDocumentPayment;
+                        }
                     }
 
                     // These fields are set only after the merge. Setting them earlier would apply
