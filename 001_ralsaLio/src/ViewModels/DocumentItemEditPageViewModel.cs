@@ -701,6 +701,7 @@ namespace ralsaLio.ViewModels
 					}
 				}
 
+				IsDocumentItemInDocument = !parameters.ContainsKey("LongPressUsed");
 				RaisePropertyChanged("AvailableQuantityText");
 				RaisePropertyChanged("IsAvailableQuantityVisible");
 				RaisePropertyChanged("IsItemQuantityValid");
