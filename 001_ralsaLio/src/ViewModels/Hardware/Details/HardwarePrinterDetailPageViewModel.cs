@@ -266,6 +266,7 @@ namespace ralsaLio.ViewModels.Hardware.Details
                 // it raised PropertyChanged, this handler would run again.
                 Printer.MacAddress = selectedPrinter.MacAddress;
                 Printer.Type = selectedPrinter.PrinterType;
+                PrintProtocol = Printer.Type;
                 Printer.Port = selectedPrinter.PrinterPort;
             }
 
@@ -397,6 +398,11 @@ namespace ralsaLio.ViewModels.Hardware.Details
 
         private void UpdateOrInsertPrinter()
         {
+            if (IsPrintProtocolVisible)
+            {
+                Printer.Type = PrintProtocol;
+            }
+
             // isBeingEdited is set only when an existing printer id came in the navigation
             // parameters; otherwise the printer is a new record.
             if (isBeingEdited)
@@ -482,8 +488,8 @@ namespace ralsaLio.ViewModels.Hardware.Details
             {
                 Printer = PrinterHelper.GetNewPrinter();
             }
-            // PrintProtocol is seeded from the loaded printer's Type. It has no setter back into
-            // Printer in this class.
+            // PrintProtocol is seeded from the printer's Type, here and on a device change. It is
+            // copied back into Printer on save while the protocol choice is visible.
             PrintProtocol = Printer.Type;
         }
 
