@@ -91,7 +91,7 @@ namespace ralsaLio.ViewModels.Hardware.TabPages
         /// </summary>
         public override bool IsFormDirty => base.IsFormDirty ||
             DeletedPrinterGuidList.Count > 0 ||
-            SelectedPrinter.Id != ParentViewModel.Settings.SelectedPrinterId;
+            (SelectedPrinter != null && SelectedPrinter.Id != ParentViewModel.Settings.SelectedPrinterId);
 
         public bool IsEditable => !ContainerProvider.Resolve<IReadOnlyUserService>().IsReadOnlyUser;
 
@@ -244,10 +244,10 @@ namespace ralsaLio.ViewModels.Hardware.TabPages
             }
 
             Guid previouslySelectedPrinterId = ParentViewModel.Settings.SelectedPrinterId;
-            ParentViewModel.Settings.SelectedPrinterId = SelectedPrinter.Id;
+            ParentViewModel.Settings.SelectedPrinterId = SelectedPrinter?.Id ?? previouslySelectedPrinterId;
 
             // SettingsChangedEvent is published only when the selected printer really changed.
-            if (previouslySelectedPrinterId != SelectedPrinter.Id)
+            if (previouslySelectedPrinterId != ParentViewModel.Settings.SelectedPrinterId)
                 EventSystem.Publish<SettingsChangedEvent>();
 
             return Task.CompletedTask;
