@@ -72,16 +72,23 @@ namespace ralsaLio.ViewModels.Hardware.TabPages
                     throw new ArgumentOutOfRangeException(nameof(type), type, null);
             }
 
-            await Task.Run(async () =>
+            try
             {
-                // Rechecked inside the task because a newer selection may have cancelled this one
-                // after the switch above.
-                if (scannerActionCancellationTokenSource.IsCancellationRequested) return;
+                await Task.Run(async () =>
+                {
+                    // Rechecked inside the task because a newer selection may have cancelled this one
+                    // after the switch above.
+                    if (scannerActionCancellationTokenSource.IsCancellationRequested) return;
 
-                // Navigation must run on the main thread, while the work was queued with Task.Run.
-                await MainThread.InvokeOnMainThreadAsync(async ()
-                    => await ParentViewModel.NavigationService.NavigateToAsync(detailPage));
-            }, scannerActionCancellationTokenSource.Token);
+                    // Navigation must run on the main thread, while the work was queued with Task.Run.
+                    await MainThread.InvokeOnMainThreadAsync(async ()
+                        => await ParentViewModel.NavigationService.NavigateToAsync(detailPage));
+                }, scannerActionCancellationTokenSource.Token);
+            }
+            catch (OperationCanceledException)
+            {
+                // A newer selection replaced this one before it started.
+            }
         }
 
         protected override Task ExecuteInitializeViewModel()
