@@ -379,6 +379,7 @@ namespace ralsaLio.ViewModels
                     {
                         case UnitIdentificationType.IdentificationNumber:
                             KeyCandidate = null;
+                            SynchronizationInfo.Key = default;
                             break;
                         case UnitIdentificationType.Key:
                             SynchronizationInfo.IdentificationNumber = null;
