@@ -316,6 +316,7 @@ namespace ralsaLio.ViewModels.InitPages
                 {
                     case UnitIdentificationType.IdentificationNumber:
                         KeyCandidate = null;
+                        SynchronizationInfo.Key = default;
                         break;
 
                     case UnitIdentificationType.Key:
@@ -380,9 +381,9 @@ namespace ralsaLio.ViewModels.InitPages
             }
 		
 		    // companyInitializationResult can be null when InitializeCompanyWithNewCompanyUnit
-		    // threw, for example with DuplicateCompanyUnitException. Reading Success would then
-		    // throw inside the callers' finally blocks.
-		    if (companyInitializationResult.Success)
+		    // threw, for example with DuplicateCompanyUnitException. Success is therefore read
+		    // null-safely inside the callers' finally blocks.
+		    if (companyInitializationResult?.Success == true)
 		    {
                 // When this page was reached through CompanyUnitSelectionPage, both pages are
                 // popped. Otherwise only this one is. For example,
@@ -1325,12 +1326,13 @@ namespace ralsaLio.ViewModels.InitPages
         private bool CanExecuteShowHelpPageCommand() => !IsBusy;
 
         public DelegateCommand RestoreCommand => _restoreCommand
-                                                 ?? (_restoreCommand = new DelegateCommand(ExecuteRestoreCommand, CanExecuteRestoreCommand));
+                                                 ?? (_restoreCommand = new DelegateCommand(ExecuteRestoreCommand, CanExecuteRestoreCommand)
+                                                                                    .ObservesProperty(() => IsBusy));
 
         /// <summary>
         /// Restore keeps its own dialog and opens the restored unit even after an error. The unit
-        /// is null when the restore failed before returning a result. This command does not observe
-        /// IsBusy, so it is not disabled while another init is running.
+        /// is null when the restore failed before returning a result. This command observes
+        /// IsBusy, so it is disabled while another init is running.
         /// </summary>
         private async void ExecuteRestoreCommand()
         {
