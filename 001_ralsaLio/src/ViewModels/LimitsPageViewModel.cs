@@ -33,9 +33,9 @@ namespace ralsaLio.ViewModels
         /// <summary>
         /// Max over the states, so the worst agenda decides the overall state; this relies on the
         /// enum ordering NotExceeded &lt; AlmostExceeded &lt; Exceeded. Null when no counts are
-        /// loaded, and Max throws on an empty list.
+        /// loaded or the list is empty.
         /// </summary>
-        public RecordCountAgendaStateEnum? OverallLimitsState => AgendaRecordCounts?.Select(c => c.RecordCountAgendaState).Max();
+        public RecordCountAgendaStateEnum? OverallLimitsState => AgendaRecordCounts?.Select(c => (RecordCountAgendaStateEnum?)c.RecordCountAgendaState).Max();
 
         public string OverallLimitsStateText
         {
