@@ -42,9 +42,9 @@ namespace ralsaLio.ViewModels
             {
                 await TryExecute(async () =>
                 {
-                    // Settings.Pin.Equals throws if Pin is null; the CanExecute condition does not
-                    // prevent that when only IsCheckPinAtStartup is set.
-                    if (Settings.Pin.Equals(Pin))
+                    // A missing stored PIN is compared as empty; the CanExecute condition allows
+                    // that when only IsCheckPinAtStartup is set.
+                    if ((Settings.Pin ?? string.Empty).Equals(Pin ?? string.Empty))
                     {
                         // The unlock is saved before navigating, so the app does not come back
                         // locked.
