@@ -287,9 +287,9 @@ namespace ralsaLio.ViewModels
         {
             base.OnNavigatedTo(parameters);
             ShowPasswordForm = true;
-            // Prefills the user name saved for the active unit; this throws if no credentials have
+            // Prefills the user name saved for the active unit; it stays empty if no credentials have
             // been stored yet.
-            MphUserName = (await ContainerProvider.Resolve<ISecureStorageService>().LoadMphServerCredentialsAsync(ContainerProvider.Resolve<IActiveCompanyUnitCache>().ActiveCompanyUnit.Id)).UserName;
+            MphUserName = (await ContainerProvider.Resolve<ISecureStorageService>().LoadMphServerCredentialsAsync(ContainerProvider.Resolve<IActiveCompanyUnitCache>().ActiveCompanyUnit.Id))?.UserName;
         }
     }
 }
