@@ -709,10 +709,12 @@ namespace ralsaLio.ViewModels
                 // target of CashBox, AddProduct is popped and then Products.
                 for (int i = (viewModelNavigationStack.Count - 1); i > 0; i--)
                 {
-                    if (!IsPageTypeEqualsToMenuItemType(menuItemType, pageNavigationStack[i]))
+                    if (IsPageTypeEqualsToMenuItemType(menuItemType, pageNavigationStack[i]))
                     {
-                        await viewModelNavigationStack[i].NavigationService.NavigateBackAsync(null, null, false);
+                        break;
                     }
+
+                    await viewModelNavigationStack[i].NavigationService.NavigateBackAsync(null, null, false);
                 }
             }
             else
