@@ -517,7 +517,7 @@ namespace ralsaLio.ViewModels.SettingsPage.Tabs
         {
             // The timeout bounds regex evaluation to 250 ms. Exceeding it throws
             // RegexMatchTimeoutException rather than returning false.
-            IsCashRegisterIdInvalid = !Regex.IsMatch(Settings.EetCashRegisterId,
+            IsCashRegisterIdInvalid = !Regex.IsMatch(Settings.EetCashRegisterId ?? string.Empty,
                 RegularExpression,
                 RegexOptions.IgnoreCase,
                 TimeSpan.FromMilliseconds(250));
