@@ -254,7 +254,7 @@ namespace ralsaLio.ViewModels.SettingsPage.Tabs.SettingsSynchronization
                     // The path is assigned on the main thread because setting PackageDirectory
                     // raises PropertyChanged for bound controls.
                     var directory = this.PackageDirectory =
-                        await DependencyService.Get<IPackageService>().GetPackagesPath(false).ConfigureAwait(false);
+                        await DependencyService.Get<IPackageService>().GetPackagesPath(false);
                     return directory;
                 });
             }
