@@ -1744,6 +1744,7 @@ namespace ralsaLio.ViewModels
                     RaisePropertyChanged(nameof(ChooseCertificateImageSource));
                     RaisePropertyChanged(nameof(CertificateLabelStyle));
                     RaisePropertyChanged(nameof(IsEetUsedFromEnabled));
+                    ChooseCertificateCommand?.RaiseCanExecuteChanged();
                     break;
                 case nameof(Settings.CreateBackupSecured):
                     RaisePropertyChanged(nameof(IsBackupDirectoryVisible));
