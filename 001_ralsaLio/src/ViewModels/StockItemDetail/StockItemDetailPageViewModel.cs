@@ -206,6 +206,8 @@ namespace ralsaLio.ViewModels.StockItemDetail
                     // the selected price list has no row.
                     ActualizeStockItemChildrenTotalPrice();
                     RaisePropertyChanged(nameof(SelectedSellingPriceId));
+                    RaisePropertyChanged(nameof(AvailableQuantity));
+                    RaisePropertyChanged(nameof(AvailableQuantityText));
                 }
             }
         }
