@@ -194,7 +194,7 @@ namespace ralsaLio.Views
                     // cleared only for plain adds.
                     if (ViewModel != null && ViewModel.DocumentItemState != DocumentItemState.SelectedForChange)
                     {
-                        DocumentItemsListView.SelectedItem = null;
+                        Device.BeginInvokeOnMainThread(() => DocumentItemsListView.SelectedItem = null);
                     }
                 }), scrollCancellationTokenSource.Token).ContinueWith(async task =>
                 {
