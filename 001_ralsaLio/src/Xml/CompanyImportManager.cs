@@ -40,6 +40,7 @@ namespace ralsaLio.Xml
         protected override bool IsPagedXml => false;
 
         private bool IsTestCompany { get; set; }
+        private bool IsZeroVatRate { get; set; }
         public int? PohodaPackNum { get; set; }
 
         protected override string ProgressMessage => Strings.SynchronizationOfCompany;
@@ -187,6 +188,11 @@ namespace ralsaLio.Xml
                     SettingsHelper.CopyPohodaRestrictions(settings, settingsInfo);
                 }
 
+                if (IsZeroVatRate)
+                {
+                    settings.DefaultVatRate = 0;
+                }
+
                 SettingsRepository.Insert(settings);
             }
             else
@@ -194,6 +200,11 @@ namespace ralsaLio.Xml
                 if (settingsInfo != null)
                 {
                     SettingsHelper.CopyPohodaRestrictions(settings, settingsInfo);
+                }
+
+                if (IsZeroVatRate)
+                {
+                    settings.DefaultVatRate = 0;
                 }
 
                 SettingsRepository.Update(settings);
@@ -210,6 +221,7 @@ namespace ralsaLio.Xml
         protected override void ParseEntityProperties(XElement element, ImportEntity<CompanyCreationInfo> importedEntity)
         {
             var companyCreationInfo = importedEntity.Entity;
+            IsZeroVatRate = false;
             var configurationElement = element.Element(CompanyXmlName.KasaConfiguration);
             var pohodaPackNumElement = configurationElement?.Element(CompanyXmlName.KasaPohodaPackNum);
             if (pohodaPackNumElement != null && int.TryParse((string)pohodaPackNumElement, out var pohodaPackNumber))
@@ -376,17 +388,11 @@ namespace ralsaLio.Xml
         }
 
         /// <summary>
-        /// Writes only when the cached settings exist and the default VAT rate is not already 0,
-        /// which avoids a redundant update.
+        /// Marks that SaveEntity sets the default VAT rate of the saved company's settings to 0.
         /// </summary>
         private void SetZeroVatRate()
         {
-            var settings = CompanyCacheProvider.Settings;
-            if (settings != null && settings.DefaultVatRate != 0)
-            {
-                settings.DefaultVatRate = 0;
-                SettingsRepository.Update(settings);
-            }
+            IsZeroVatRate = true;
         }
 
         /// <summary>
