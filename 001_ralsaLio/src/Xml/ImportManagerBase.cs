@@ -207,9 +207,9 @@ namespace ralsaLio.Xml
         {
             return Task.Run(() =>
             {
-                // The task returned by DoInTransactionAsync is not awaited. The returned Task can
-                // therefore complete before the entities are saved.
-                Repository.DoInTransactionAsync(async () =>
+                // The task returned by DoInTransactionAsync is returned, so the Task completes only
+                // after the entities are saved.
+                return Repository.DoInTransactionAsync(async () =>
                 {
                     // TryTake waits at most 100 ms, so IsCompleted is checked again even when no
                     // item arrives.
@@ -339,13 +339,18 @@ namespace ralsaLio.Xml
             IsUnitIdentificationSkipped = isUnitIdentificationSkipped;
             var importingEntities = ImportEntities(ParsedEntities, storedEntities);
             var parsingImportedEntities = new List<Task>();
+            var responseMissing = false;
             try
             {
                 while(lastPhId != null)
                 {
                     var pohodaResponseXml = await SendRequestToServer(CreatePhXmlRequest(lastPhId));
-                    // A null response leaves lastPhId unchanged, so the same page is requested
-                    // again.
+                    // A null response ends paging, and no stored records are then marked deleted.
+                    if(pohodaResponseXml == null)
+                    {
+                        responseMissing = true;
+                        break;
+                    }
                     if(pohodaResponseXml != null)
                     {
                         if (lastPhId == 0) // company key and unit are read only from the first response
@@ -377,6 +382,11 @@ namespace ralsaLio.Xml
             }
 
             await importingEntities;
+            if (responseMissing)
+            {
+                UpdateSynchronizationResult(ImportedEntities);
+                return SynchronizationResult;
+            }
             var entitiesToDelete = MarkMissingEntitiesAsDeleted(storedEntities);
             UpdateSynchronizationResult(ImportedEntities);
             AfterImportEntities(ImportedEntities, entitiesToDelete);
