@@ -79,10 +79,10 @@ namespace ralsaLio.Xml
             
             // The top number is parsed only when it has at least five characters. The prefix is
             // removed first, so "AB0042" with prefix "AB" gives 42. Convert throws on a
-            // non-numeric remainder or a null prefix, which marks the entity failed.
+            // non-numeric remainder, which marks the entity failed.
             if (!String.IsNullOrEmpty(stringTopNumber) && stringTopNumber.Length >= 5 )
             {
-                numberValue = Convert.ToInt32(stringTopNumber.Replace(entity.Prefix,""));
+                numberValue = Convert.ToInt32(String.IsNullOrEmpty(entity.Prefix) ? stringTopNumber : stringTopNumber.Replace(entity.Prefix,""));
             }
 
             entity.Id = Guid.NewGuid();
