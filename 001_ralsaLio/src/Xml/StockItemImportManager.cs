@@ -598,12 +598,12 @@ namespace ralsaLio.Xml
                 {
                     // When the price row in the XML has no name, the selling price is looked up in
                     // the full list so its code can fill the name. SingleOrDefault throws if two
-                    // selling prices share a PhId, and an unknown PhId returns null and fails on
-                    // the next line. The branch that keeps the name only falls back to a default
-                    // id.
+                    // selling prices share a PhId, and an unknown PhId returns null, which leaves
+                    // a default id and no name. The branch that keeps the name also falls back to
+                    // a default id.
                     var sellingPrice = SellingPrices.SingleOrDefault(s => s.PhId == tiedStockItemSellingPrice.SellingPricePhId);
-                    tiedStockItemSellingPrice.SellingPriceId = sellingPrice.Id;
-                    tiedStockItemSellingPrice.Name = sellingPrice.Code;
+                    tiedStockItemSellingPrice.SellingPriceId = sellingPrice?.Id ?? default(Guid);
+                    tiedStockItemSellingPrice.Name = sellingPrice?.Code;
                 }
                 else
                 {
@@ -626,8 +626,8 @@ namespace ralsaLio.Xml
                     // Same rule as for tied items: a nameless price row takes the selling price
                     // code as its name and expects exactly one selling price with that PhId.
                     var sellingPrice = SellingPrices.SingleOrDefault(s => s.PhId == stockItemChildSellingPrice.SellingPricePhId);
-                    stockItemChildSellingPrice.SellingPriceId = sellingPrice.Id;
-                    stockItemChildSellingPrice.Name = sellingPrice.Code;
+                    stockItemChildSellingPrice.SellingPriceId = sellingPrice?.Id ?? default(Guid);
+                    stockItemChildSellingPrice.Name = sellingPrice?.Code;
                 }
                 else
                 {
