@@ -17,10 +17,9 @@ namespace ralsaLio.Xml.XNameProviders.Documents
         public XName NsActivity => XName.Get("activity", Namespace.NamespaceName);
         public XName NsCalculateVat => XName.Get("calculateVAT", Namespace.NamespaceName);
         /// <summary>
-        /// The invoice kind has no own centre element here, so centre and text both resolve to the
-        /// "detail" name; code writing them may produce several "detail" elements.
+        /// Centre and text each have their own element in the invoice header.
         /// </summary>
-        public XName NsCentre => NsDetail;
+        public XName NsCentre => XName.Get("centre", Namespace.NamespaceName);
         public XName NsDate => XName.Get("date", Namespace.NamespaceName);
         public XName NsDetail => XName.Get("detail", Namespace.NamespaceName);
         public XName NsDocument => XName.Get("issuedInvoice", Namespace.NamespaceName);
@@ -38,7 +37,7 @@ namespace ralsaLio.Xml.XNameProviders.Documents
         public XName NsRoundingDocument => XName.Get("roundingDocument", Namespace.NamespaceName);
         public XName NsRoundingVat => XName.Get("roundingVAT", Namespace.NamespaceName);
         public XName NsSummary => XName.Get("summary", Namespace.NamespaceName);
-        public XName NsText => NsDetail;
+        public XName NsText => XName.Get("text", Namespace.NamespaceName);
         public XName NsTypeCalculateVatInclusivePrice => XName.Get("typeCalculateVATInclusivePrice", Namespace.NamespaceName);
         public XName NsValidate => XName.Get("validate", Namespace.NamespaceName);
     }
