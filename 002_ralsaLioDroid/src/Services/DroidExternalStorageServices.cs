@@ -49,6 +49,10 @@ namespace ralsaLio.Droid.Services
                 ShareHelper.Share(DroidFileService.GetContentUri(path), mimeType, emailContainer);
 
                 tcs.SetResult(null);
+            }).ContinueWith(t =>
+            {
+                if (t.IsFaulted)
+                    tcs.SetException(t.Exception.InnerExceptions);
             });
 
             return tcs.Task;
