@@ -231,6 +231,7 @@ namespace ralsaLio.Droid.Services
                 using (var fs = File.OpenRead(filePath))
                 using (var archive = new ZipFile(fs))
                 {
+                    var givenPassword = password;
                     if (!string.IsNullOrEmpty(password))
                     {
                         archive.Password = password;
@@ -242,7 +243,7 @@ namespace ralsaLio.Droid.Services
                         // is read.
                         if (zipEntry.IsCrypted)
                         {
-                            if (string.IsNullOrEmpty(password))
+                            if (string.IsNullOrEmpty(givenPassword))
                             {
                                 throw new InvalidZipPasswordException();
                             }
