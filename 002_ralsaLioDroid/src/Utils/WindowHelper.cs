@@ -29,7 +29,9 @@ namespace ralsaLio.Droid.Utils
                 if (_statusBarHeight != null) //Odebrání mezery Statu barem
                 {
                     // Must run before SetValue zeroes it, otherwise the original height is lost.
-                    BarHeight = _statusBarHeight.GetValue(activity) as int?;
+                    var currentHeight = _statusBarHeight.GetValue(activity) as int?;
+                    if (currentHeight != 0)
+                        BarHeight = currentHeight;
                     _statusBarHeight.SetValue(activity, 0);
                 }
 
