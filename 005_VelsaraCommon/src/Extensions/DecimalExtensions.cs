@@ -96,7 +96,7 @@ namespace Velsara.Common.Extensions
                 // the same amount to compensate.
                 if (floorDiff != 0) // moved 1, adjust last digit of m
                 {
-                    startM *= 10m / -floorDiff;
+                    startM *= (decimal)Math.Pow(10, -floorDiff);
                     m = startM + changeM * new decimal(1, 0, 0, false, 6);
                 }
                 e += floorDiff;
