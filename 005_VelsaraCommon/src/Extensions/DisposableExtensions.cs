@@ -23,9 +23,10 @@ namespace Velsara.Common.Extensions
                     if (pi.GetValue(disposable) is IDisposable d)
                     {
                         d.Dispose();
-                        // Setting the member to null throws for read-only properties; the
-                        // TargetInvocationException is swallowed so the loop continues.
-                        pi.SetValue(disposable, null);
+                        // Read-only properties are not set to null; a TargetInvocationException
+                        // from a setter is swallowed so the loop continues.
+                        if (pi.CanWrite)
+                            pi.SetValue(disposable, null);
                     }
                 }
                 catch (ObjectDisposedException)
