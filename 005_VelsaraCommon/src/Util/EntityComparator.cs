@@ -92,7 +92,7 @@ namespace Velsara.Common.Util
             return
                 typeof(T).GetRuntimeProperties()
                     .Where(p => !p.GetMethod.IsStatic && p.GetMethod.IsPublic)
-                    .Where(p => !properties.Contains(p));
+                    .Where(p => !properties.Any(e => e.Module == p.Module && e.MetadataToken == p.MetadataToken));
         }
     }
 }
