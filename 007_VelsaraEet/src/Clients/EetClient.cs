@@ -32,9 +32,10 @@ namespace Velsara.Eet.Clients {
 
 		public static async Task<EetClient> Create(EetConfiguration config) {
 			var client = new EetClient();
-			// The result of Init is discarded, so a certificate that fails to load still returns a
-			// client whose generators are null.
-			await client.Init(config);
+			// A certificate that fails to load stops creation, so no client is returned with null
+			// generators.
+			if (!await client.Init(config))
+				throw new Exception("Certificate provider initialisation failed");
 			return client;
 		}
 
@@ -223,7 +224,8 @@ namespace Velsara.Eet.Clients {
 
 			var settings = new XmlWriterSettings {
 				Indent = false,
-				OmitXmlDeclaration = false
+				OmitXmlDeclaration = false,
+				Encoding = new UTF8Encoding(false)
 			};
 
 			// The declaration is added so that the written text begins with an XML declaration.
