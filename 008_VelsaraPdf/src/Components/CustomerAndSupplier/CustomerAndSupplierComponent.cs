@@ -336,41 +336,41 @@ namespace Velsara.Pdf.Components.CustomerAndSupplier
             var cusCity = this.DataModel.CustomerModel?.City;
             var cusCountry = this.DataModel.CustomerModel?.Country;
 
-            // Delivery values replace the main ones only where the main field is non-empty. An
-            // empty main field stays empty even when a delivery value exists.
+            // Delivery values replace the main ones only where the delivery field is non-empty. An
+            // empty delivery field keeps the main value.
             if (this.DataModel.CustomerModel != null && !this.DataModel.CustomerModel.ShowOnlyCustomerMainAddress && this.DataModel.CustomerModel.IsSetableDeliveryAddress)
             {
-                if (!string.IsNullOrEmpty(companyName))
+                if (!string.IsNullOrEmpty(this.DataModel.CustomerModel.DeliveryCompanyName))
                 {
                     companyName = this.DataModel.CustomerModel.DeliveryCompanyName;
                 }
 
-                if (!string.IsNullOrEmpty(division))
+                if (!string.IsNullOrEmpty(this.DataModel.CustomerModel.DeliveryDivision))
                 {
                     division = this.DataModel.CustomerModel.DeliveryDivision;
                 }
 
-                if (!string.IsNullOrEmpty(cusName))
+                if (!string.IsNullOrEmpty(this.DataModel.CustomerModel.DeliveryName))
                 {
                     cusName = this.DataModel.CustomerModel.DeliveryName;
                 }
 
-                if (!string.IsNullOrEmpty(cusStreet))
+                if (!string.IsNullOrEmpty(this.DataModel.CustomerModel.DeliveryStreet))
                 {
                     cusStreet = this.DataModel.CustomerModel.DeliveryStreet;
                 }
 
-                if (!string.IsNullOrEmpty(cusZip))
+                if (!string.IsNullOrEmpty(this.DataModel.CustomerModel.DeliveryZIP))
                 {
                     cusZip = this.DataModel.CustomerModel.DeliveryZIP;
                 }
 
-                if (!string.IsNullOrEmpty(cusCity))
+                if (!string.IsNullOrEmpty(this.DataModel.CustomerModel.DeliveryCity))
                 {
                     cusCity = this.DataModel.CustomerModel.DeliveryCity;
                 }
 
-                if (!string.IsNullOrEmpty(cusCountry))
+                if (!string.IsNullOrEmpty(this.DataModel.CustomerModel.DeliveryCountry))
                 {
                     cusCountry = this.DataModel.CustomerModel.DeliveryCountry;
                 }
