@@ -80,16 +80,17 @@ namespace Velsara.Pdf.PDF
                         }
                         else if (token == "##SmallOn##")
                         {
-                            // This changes Size on the shared font object itself, not a copy, so
-                            // the regular and bold fonts are resized separately. Small type
-                            // switched on in bold stays 10 after ##BoldOff## if the regular font
-                            // was already 10, and the other way round.
-                            currentFont.Size = 10;
+                            // This changes Size on the shared font objects themselves, not copies,
+                            // so the regular and bold fonts are resized together and small type
+                            // carries across ##BoldOn## and ##BoldOff##.
+                            Courier.Size = 10;
+                            CourierBold.Size = 10;
                             StringApperance.Font = currentFont;
                         }
                         else if (token == "##SmallOff##")
                         {
-                            currentFont.Size = 12;
+                            Courier.Size = 12;
+                            CourierBold.Size = 12;
                             StringApperance.Font = currentFont;
                         }
                         else
