@@ -162,9 +162,8 @@ namespace Velsara.Pdf.PDF
                 StringApperance.Font = Arial;
                 StringLayout.HorizontalAlign = PdfStringHorizontalAlign.Right;
                 StringLayout.VerticalAlign = PdfStringVerticalAlign.Top;
-                // Moves X to the right edge of the previous label box, then width fills up to 93%
-                // of page width.
-                StringLayout.X += StringLayout.Width;
+                // Moves X to the left footer margin, then width fills up to 93% of page width.
+                StringLayout.X = 0.07f * PdfPage.Width;
                 StringLayout.Y += Arial.Size;
                 StringLayout.Height = Arial.Size;
                 StringLayout.Width = 0.93f * PdfPage.Width - StringLayout.X;
@@ -214,16 +213,22 @@ namespace Velsara.Pdf.PDF
         protected void DrawTextAndCheckPageOverflow(string text, PdfSize textDimension)
         {
             // On overflow, AddPage redraws header and footer through the shared StringLayout and
-            // StringApperance, so position, font and alignment are saved and restored around it.
+            // StringApperance, so position, size, font and alignment are saved and restored around it.
             if (!ExistsSpaceOnPage(StringLayout.Y, textDimension.Height))
             {
                 double oldPositionX = StringLayout.X;
+                double oldWidth = StringLayout.Width;
+                double oldHeight = StringLayout.Height;
+                PdfStringVerticalAlign verticalAlign = StringLayout.VerticalAlign;
                 // The font is copied because the footer code changes the shared Arial instance's
                 // size during AddPage.
                 PdfUnicodeTrueTypeFont oldFont = new PdfUnicodeTrueTypeFont((PdfUnicodeTrueTypeFont)StringApperance.Font, StringApperance.Font.Size);
                 PdfStringHorizontalAlign horizontalAlign = StringLayout.HorizontalAlign;
                 StringLayout.Y = AddPage();
                 StringLayout.X = oldPositionX;
+                StringLayout.Width = oldWidth;
+                StringLayout.Height = oldHeight;
+                StringLayout.VerticalAlign = verticalAlign;
                 StringApperance.Font = oldFont;
                 StringLayout.HorizontalAlign = horizontalAlign;
             }
