@@ -297,18 +297,27 @@ namespace Velsara.Pdf.PDF
             var oldHorizontalPosition = StringLayout.X;
             var oldWidth = StringLayout.Width;
             var horizontalAlign = StringLayout.HorizontalAlign;
+            var oldVerticalAlign = StringLayout.VerticalAlign;
+            var oldHeight = StringLayout.Height;
+            var oldFont = StringApperance.Font;
+            var oldFontSize = oldFont.Size;
 
-            // This check uses the bottom padding only, not the footer height used by
-            // ExistsSpaceOnPage, so text can reach into the footer band.
-            if (StringLayout.Y + textDimension.Height * LineHeight > AbsoluteBottomPadding)
+            // This check reserves the footer height above the bottom padding, so text stays
+            // out of the footer band.
+            if (StringLayout.Y + textDimension.Height * LineHeight > AbsoluteBottomPadding - GetFooterHeight())
             {
-                // AddPage redraws headers through the shared StringLayout, so X, width and
-                // alignment are saved before it and restored after.
+                // AddPage redraws headers through the shared StringLayout, so X, width, height,
+                // alignment and font are saved before it and restored after.
                 StringLayout.Y = AddPage();
                 StringLayout.X = oldHorizontalPosition;
                 StringLayout.Width = oldWidth;
                 StringLayout.HorizontalAlign = horizontalAlign;
+                StringLayout.VerticalAlign = oldVerticalAlign;
+                StringLayout.Height = oldHeight;
             }
+
+            StringApperance.Font = oldFont;
+            oldFont.Size = oldFontSize;
 
             PdfPage.Graphics.DrawStringIfNotNullOrWhiteSpace(text, StringApperance, StringLayout);
         }
