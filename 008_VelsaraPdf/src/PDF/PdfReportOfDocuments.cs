@@ -307,6 +307,7 @@ namespace Velsara.Pdf.PDF
                     textSizeDescription = BasicPdfRenderer.MeasureStringIfNotNullOrWhiteSpace(text1, StringApperance.Font);
                     StringLayout.Height = textSizeDescription.Height;
                     DrawTextAndCheckPageOverflow(text1, textSizeDescription);
+                    var rowHeight = textSizeDescription.Height;
 
                     SetDrawingSecondColumn();
                     string text2 = item.DocumentNumber;
@@ -321,6 +322,7 @@ namespace Velsara.Pdf.PDF
                     textSizeDescription = BasicPdfRenderer.MeasureStringIfNotNullOrWhiteSpace(text3, StringApperance.Font);
                     StringLayout.Height = textSizeDescription.Height;
                     DrawTextAndCheckPageOverflow(text3, textSizeDescription);
+                    rowHeight = Math.Max(rowHeight, textSizeDescription.Height);
 
                     SetDrawingFourthColumn();
                     // Each row shows the amounts in the document's own currency. Home-currency
@@ -362,8 +364,9 @@ namespace Velsara.Pdf.PDF
                     textSizeDescription = BasicPdfRenderer.MeasureStringIfNotNullOrWhiteSpace(text9, StringApperance.Font);
                     StringLayout.Height = textSizeDescription.Height;
                     DrawTextAndCheckPageOverflow(text9, textSizeDescription);
+                    rowHeight = Math.Max(rowHeight, textSizeDescription.Height);
 
-                    StringLayout.Y += textSizeDescription.Height * LineHeight;
+                    StringLayout.Y += rowHeight * LineHeight;
                 }
 
                 // The group's totals are kept together with the separator line. When they do not
