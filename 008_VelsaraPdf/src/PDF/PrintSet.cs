@@ -688,6 +688,7 @@ namespace Velsara.Pdf.PDF
                 // The +1 counts the "\n" removed by the split, so position2 stays an offset into
                 // Poznamka that is past the separator.
                 position2 += variable.Length + 1;
+                var heightBefore = height;
                 var stringSize = PdfTextEngine.MeasureString(variable, Arial);
                 // Estimated wrapped line count: the text width divided by the text column, which
                 // is the page width less 7% on each side. Ceiling counts a partly filled line as a
@@ -707,12 +708,15 @@ namespace Velsara.Pdf.PDF
                     {
                         length = position2 - position;
                         lastOk = position2;
+                        heightBefore = height;
                     }
 
                     var substring = Poznamka.Substring(position, length);
                     returnList.Add(new Tuple<string, double>(substring, pageHeight));
-                    // Counting restarts for the next chunk from the current position.
-                    height = 0;
+                    // Counting restarts for the next chunk from the current position, keeping the
+                    // height of a line that moved to it.
+                    height -= heightBefore;
+                    lastHeight = (float)(height * Arial.Size);
                     position = lastOk;
                 }
 
