@@ -14,13 +14,13 @@ namespace Velsara.Print.Managers
           where TPrintableDocumentBillOfDelivery : PrintableDocumentBillOfDelivery
     {
         /// <summary>
-        /// The widest unit abbreviation among printed items, so units can be right-aligned. Max
-        /// throws InvalidOperationException when every item is an advance-invoice liquidation or
+        /// The widest unit abbreviation among printed items, so units can be right-aligned. Zero
+        /// when every item is an advance-invoice liquidation or
         /// there are no items.
         /// </summary>
         private int GetMaxLengthOfUnitOfMeasurementShort(TPrintableDocumentBillOfDelivery document)
         {
-            return document.Items.Where(i => !i.IsLiquidationFromAdvanceInvoice).Select(j => (j.UnitOfMeasurementShort ?? string.Empty)).Max(m => m.Length);
+            return document.Items.Where(i => !i.IsLiquidationFromAdvanceInvoice).Select(j => (j.UnitOfMeasurementShort ?? string.Empty).Length).DefaultIfEmpty(0).Max();
         }
 
         protected override IEnumerable<byte> GetIssuedByUserData(TPrintableDocumentBillOfDelivery document)
