@@ -275,9 +275,9 @@ namespace Velsara.Print.Managers
                 retVal.AddRange(Printer.LineFeed);// Prázdný řádek
 
                 var baseBytes = this.GetLocalizedString("Base"); // Zaklad
-                // Max needs at least one entry, so a non-null but empty VAT list throws here. The
+                // A non-null but empty VAT list gives a width of 0 here. The
                 // widest VAT name sets where all names end.
-                int maxVatNameLength = salesReport.PrintableVats.Max(i => i.VatName.Length);
+                int maxVatNameLength = salesReport.PrintableVats.Select(i => i.VatName.Length).DefaultIfEmpty(0).Max();
 
                 foreach (var vat in salesReport.PrintableVats)
                 {
