@@ -123,7 +123,7 @@ namespace Velsara.Print.Printers
             int i = 0;
             while (i < length1)
             {
-                if (length1 - i > length)
+                if (length > 0 && length1 - i > length)
                 {
                     var substring = inputString.Substring(i, length);
                     var bytes = GetBytes(substring);
