@@ -75,7 +75,7 @@ namespace Velsara.Print.TextFormatting.Tables
 
             int totalColumnLengthsSum = columnLengthDictionary.Values.Sum();
             int remainingWidthToTableMax = Printer.NumberOfCharsPrintedOnRow - totalColumnLengthsSum;
-            remainingWidthToTableMax -= columnsToFillAvailableSpace.Count - 1; // to avoid last column char, because some printer then will break after last char
+            remainingWidthToTableMax -= table.Columns.Count - 1; // keep one char for each gap between columns
 
             // The row is already full or overflowing, so widths stay at content length.
             if (remainingWidthToTableMax < 1)
