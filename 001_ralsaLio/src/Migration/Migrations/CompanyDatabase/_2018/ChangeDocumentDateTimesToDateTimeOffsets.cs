@@ -165,33 +165,31 @@ namespace ralsaLio.Migration.Migrations.CompanyDatabase._2018
                 }
 
                 // Fiscal dates use the offset from the stored response, so they match the time the
-                // response reported rather than the device's current zone.
+                // response reported; without one, each takes the device's offset at its own date.
                 var eetTimeZoneOffset = this.GetEetTimeZoneOffset(oldDocument.EetResponseXml);
                 if (oldDocument.EetSaleDate.HasValue)
                 {
-                    this.EetSaleDate = new DateTimeOffset(oldDocument.EetSaleDate.Value, eetTimeZoneOffset);
+                    this.EetSaleDate = new DateTimeOffset(oldDocument.EetSaleDate.Value, eetTimeZoneOffset ?? TimeZoneInfo.Local.GetUtcOffset(oldDocument.EetSaleDate.Value));
                 }
 
                 if (oldDocument.EetSendingDate.HasValue)
                 {
-                    this.EetSendingDate = new DateTimeOffset(oldDocument.EetSendingDate.Value, eetTimeZoneOffset);
+                    this.EetSendingDate = new DateTimeOffset(oldDocument.EetSendingDate.Value, eetTimeZoneOffset ?? TimeZoneInfo.Local.GetUtcOffset(oldDocument.EetSendingDate.Value));
                 }
 
                 if (oldDocument.EetReceivedDate.HasValue)
                 {
-                    this.EetReceivedDate = new DateTimeOffset(oldDocument.EetReceivedDate.Value, eetTimeZoneOffset);
+                    this.EetReceivedDate = new DateTimeOffset(oldDocument.EetReceivedDate.Value, eetTimeZoneOffset ?? TimeZoneInfo.Local.GetUtcOffset(oldDocument.EetReceivedDate.Value));
                 }
             }
 
             /// <summary>
             /// Takes the offset from the first dat_prij or dat_odmit attribute in the response.
-            /// Falls back to the device's current offset when the response is null, empty, has no
-            /// such attribute or does not parse.
+            /// Gives null when the response is null, empty, has no such attribute or does not
+            /// parse.
             /// </summary>
-            private TimeSpan GetEetTimeZoneOffset(string eetResponse)
+            private TimeSpan? GetEetTimeZoneOffset(string eetResponse)
             {
-                TimeSpan defaultOffset = DateTimeOffset.Now.Offset;
-
                 if (!String.IsNullOrEmpty(eetResponse))
                 {
                     var regex = new System.Text.RegularExpressions.Regex("dat_(prij|odmit)=\"(.*?)\"");
@@ -207,7 +205,7 @@ namespace ralsaLio.Migration.Migrations.CompanyDatabase._2018
                     }
                 }
 
-                return defaultOffset;
+                return null;
             }
         }
 
