@@ -33,7 +33,7 @@ namespace ralsaLio.Models
         /// Cuts to 18 characters plus an ellipsis: a 25-character text shows its first 18
         /// characters and "…".
         /// </summary>
-        [Ignore] public string TextShort => Text.Length <= 18 ? Text : Text.Substring(0, 18) + "…";
+        [Ignore] public string TextShort => Text == null || Text.Length <= 18 ? Text : Text.Substring(0, 18) + "…";
         public int VatRate { get; set; }
         public bool IsVatIncluded { get; set; }
         public decimal Quantity { get; set; }
