@@ -1,8 +1,13 @@
+using System;
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using ralsaLio.Database;
 using ralsaLio.Database.Connections;
+using ralsaLio.Migration;
 using ralsaLio.Migration.Migrations;
+using ralsaLio.Migration.Migrations.CompanyDatabase._2017;
 using Velsara.Common.Migration;
 using Xunit;
 
@@ -21,6 +26,44 @@ namespace ralsaLio.Tests.Data
         public void EmptyGlobalDatabaseIsCreatedAtTheNewestVersionOnce()
         {
             MigrateTwice<IGlobalDatabase>("CompanyUnit", "Country", "MphUser");
+        }
+
+        /// <summary>
+        /// The 2017 settings step on a phone in English; the date it stores reads back the same
+        /// after the phone is switched to Czech.
+        /// </summary>
+        [Fact]
+        public void EetUsedFromIsReadBackAfterTheLanguageChanges()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "ralsaLio-eet-" + Guid.NewGuid().ToString("N") + ".db");
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            try
+            {
+                using (var connection = new DatabaseConnection(path, false))
+                {
+                    connection.Execute("CREATE TABLE Document (Id varchar(36), EetStatus integer)");
+                    connection.Execute("CREATE TABLE Settings (Id varchar(36))");
+                    connection.Execute("INSERT INTO Settings (Id) VALUES ('1')");
+                    var migration = new TableSettingsAndColumnIsEetUsedAndEetUsedFrom();
+                    migration.Init(new DbConnectionWrapper(connection), 2017010200);
+
+                    CultureInfo.CurrentCulture = new CultureInfo("en-US");
+                    migration.Up();
+                    CultureInfo.CurrentCulture = new CultureInfo("cs-CZ");
+
+                    Assert.Equal(new DateTime(2016, 12, 1), connection.Query<EetSettings>("SELECT EetUsedFrom FROM Settings").Single().EetUsedFrom);
+                }
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+                File.Delete(path);
+            }
+        }
+
+        private class EetSettings
+        {
+            public DateTime EetUsedFrom { get; set; }
         }
 
         /// <summary>
