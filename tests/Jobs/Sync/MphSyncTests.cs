@@ -49,6 +49,27 @@ namespace ralsaLio.Tests.Jobs.Sync
             }
         }
 
+        /// <summary>
+        /// The register was released in the online accounting while the unit numbers receipts on
+        /// the device; signing in on the next start assigns this device again.
+        /// </summary>
+        [Fact]
+        public void ReleasedDeviceWithAnOfflineSeriesIsAssignedAgainAtSignIn()
+        {
+            using (var data = new CompanyUnitFixture.DataFolder())
+            using (var api = new StandIn(data.Path))
+            {
+                api.Company.Live("numericalserie").First().Data["IsOnline"] = false;
+                HostRun.Run(data.Path, NewUnit("Heslo123").Append("tap " + Strings.Close).ToArray());
+                api.Company.Data["AssignedDevice"] = null;
+
+                var screens = HostRun.Run(data.Path, "type entryPasswordLoginPage Heslo123", "tap " + Strings.SignIn);
+
+                Assert.Contains("(CashBoxPage)", screens[2]);
+                Assert.NotNull(api.Company.Data["AssignedDevice"]);
+            }
+        }
+
         [Fact]
         public void WrongPasswordCreatesNoUnit()
         {
