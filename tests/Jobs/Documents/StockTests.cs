@@ -41,6 +41,36 @@ namespace ralsaLio.Tests.Jobs.Documents
         }
 
         /// <summary>
+        /// With the VIP price list picked, the tea priced only in another list stays listed at its
+        /// own price.
+        /// </summary>
+        [Fact]
+        public void ItemPricedOnlyInAnotherPriceListKeepsItsOwnPrice()
+        {
+            using (var data = CompanyUnitFixture.OpenedDemoCompany())
+            {
+                List<StockItem> items = All<StockItem>(data.Path);
+                using (var connection = new DatabaseConnection(CompanyUnitFixture.CompanyDatabase(data.Path), false))
+                {
+                    var vip = new SellingPrice { Id = Guid.NewGuid(), PhId = 1, Code = "VIP", Name = "Stálí zákazníci", IsVatIncluded = true, ValidTo = new DateTime(2099, 12, 31) };
+                    var sale = new SellingPrice { Id = Guid.NewGuid(), PhId = 2, Code = "AKCE", Name = "Akce", IsVatIncluded = true, ValidTo = new DateTime(2099, 12, 31) };
+                    connection.Insert(vip);
+                    connection.Insert(sale);
+                    connection.Insert(new StockItemSellingPrice { Id = Guid.NewGuid(), StockItemId = items.Single(i => i.Code == "KAVA").Id, SellingPriceId = vip.Id, Amount = 40m });
+                    connection.Insert(new StockItemSellingPrice { Id = Guid.NewGuid(), StockItemId = items.Single(i => i.Code == "CAJ").Id, SellingPriceId = sale.Id, Amount = 30m });
+                }
+
+                string[] commands = Commands(OpenPage(Strings.Stocks), new[] { "pick #1 VIP" });
+                string screen = Final(commands, HostRun.Run(data.Path, commands));
+
+                Shows("picker #1: VIP", screen);
+                Assert.Equal(new[] { "Čaj", "Káva", "Rohlík" }, Rows(screen));
+                Shows("CAJ | HLAVNI | " + Money(35m), screen);
+                Shows("KAVA | HLAVNI | " + Money(40m), screen);
+            }
+        }
+
+        /// <summary>
         /// The coffee with a price in a price list, a tied roll and a child tea (as a synchronisation
         /// stores them) shows each on its tab.
         /// </summary>
