@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using ralsaLio.Database.Connections;
 using ralsaLio.Resources;
 using ralsaLio.Tests.App;
 using ralsaLio.Tests.Pdf;
@@ -48,6 +49,30 @@ namespace ralsaLio.Tests.Jobs.Documents
                 Shows(" | " + Money(15.62m), vat);
                 Shows("Snížená | " + Money(26.10m), vat);
                 Shows(" | " + Money(3.90m), vat);
+            }
+        }
+
+        /// <summary>
+        /// Two coffees paid in two equal cash parts: the payment methods tab counts both parts.
+        /// </summary>
+        [Fact]
+        public void EqualPaymentsOfOneVoucherAreAllSummed()
+        {
+            using (var data = CompanyUnitFixture.OpenedDemoCompany())
+            {
+                HostRun.Run(data.Path, Sale(null, "Káva", "Káva"));
+                using (var connection = new DatabaseConnection(CompanyDatabase(data.Path)))
+                {
+                    connection.Execute("update DocumentPayment set AcceptedAmount = 45, AcceptedAmountInCzk = 45");
+                    connection.Execute("create temp table Part as select * from DocumentPayment");
+                    connection.Execute("update Part set Id = ?", Guid.NewGuid().ToString());
+                    connection.Execute("insert into DocumentPayment select * from Part");
+                }
+
+                string[] commands = Commands(OpenPage(Strings.Reports), new[] { "tap " + Strings.PaymentMethods });
+                List<string> screens = HostRun.Run(data.Path, commands);
+
+                Shows("Hotově | " + Money(90m), Final(commands, screens));
             }
         }
 
