@@ -69,6 +69,40 @@ namespace ralsaLio.Tests.Jobs.Sync
             }
         }
 
+        /// <summary>
+        /// With synchronised documents to be deleted after 30 days, the later package deletes the
+        /// old voucher it confirms and keeps the one it does not confirm.
+        /// </summary>
+        [Fact]
+        public void LaterPackageDeletesOnlyTheVouchersItConfirms()
+        {
+            using (var data = new CompanyUnitFixture.DataFolder())
+            {
+                HostRun.Run(data.Path, NewUnitFromPackage(Package(data.Path, "K1.ralsaLio", 50m, 45m), Password));
+                CompanyUnitFixture.StoreLicenceCheck(data.Path, DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1));
+                int coffee = SyncFixture.Single<StockItem>(data.Path, i => i.Code == "KAVA").PhId;
+                var confirmedId = SyncFixture.InsertSaleVoucher(data.Path, "PR0001", coffee, 1m);
+                var unconfirmedId = SyncFixture.InsertSaleVoucher(data.Path, "PR0002", coffee, 2m);
+                using (var connection = new DatabaseConnection(CompanyUnitFixture.CompanyDatabase(data.Path)))
+                {
+                    connection.Execute("update Settings set DeleteSynchronizedDocuments = 1, DeleteDocumentsDayLimit = 30");
+                    connection.Execute("update Document set Date = ?", DateTimeOffset.Now.AddDays(-40).UtcTicks);
+                }
+
+                HostRun.Run(data.Path, "tap menu", "tap " + Strings.Synchronization, "tap " + string.Format(Strings.ExportNewDocuments, 2).ToUpper(), "tap " + Strings.Ok);
+                var exported = SyncFixture.ReadPackage(Path.Combine(data.Path, "Documents", "balicky", "K12PH_001.ralsaLio"), Password);
+                string deviceGuid = exported["Kasa.xml"].Descendants(CashBoxXmlName.RalsaLioDeviceGuid).Single().Value;
+                string answer = Package(data.Path, "K1-2.ralsaLio", 44m, 49m, deviceGuid, confirmedId.ToString());
+                HostRun.Run(data.Path, "tap menu", "tap " + Strings.Synchronization, "tap " + Strings.ImportPackage.ToUpper(), "type " + answer, "tap " + Strings.Ok, "tap " + Strings.Close);
+
+                using (var connection = new DatabaseConnection(CompanyUnitFixture.CompanyDatabase(data.Path)))
+                {
+                    Assert.Equal(unconfirmedId.ToString(), connection.ExecuteScalar<string>("select group_concat(Id) from Document"));
+                }
+                Assert.Equal(SyncStatusEnum.Synchronized, SyncFixture.DocumentStatus(data.Path, unconfirmedId));
+            }
+        }
+
         [Fact]
         public void PackageWithAWrongPasswordIsRefused()
         {
