@@ -6,6 +6,7 @@ using ralsaLio.Converters;
 using ralsaLio.Resources;
 using ralsaLio.Tests.App;
 using TerminalServer;
+using Velsara.Print.Constants;
 using Velsara.Terminals.Enums;
 using Xunit;
 using PrintStrings = Velsara.Print.Resources.Strings;
@@ -35,6 +36,18 @@ namespace ralsaLio.Tests.Jobs.Units
                 Assert.Contains("1. [" + PrinterAlias + " |", screens[8]);
                 Assert.Equal(printer.Port, Scalar<int>(data.Path, "select TcpPort from Printer where Alias = ? and Ip = '127.0.0.1'", PrinterAlias));
                 Assert.Contains("Ukázková firma s.r.o.", printer.Jobs(1)[0]);
+            }
+        }
+
+        [Fact]
+        public void NetworkPrinterKeepsTheChosenPrintProtocol()
+        {
+            using (var data = CompanyUnitFixture.OpenedDemoCompany())
+            {
+                HostRun.Run(data.Path, "tap menu", "tap " + Strings.Hardware, "tap +", "pick " + Strings.Printer + " TCP",
+                    "pick " + Strings.PrintProtocol + " " + PrintStrings.StarMicronicsProtocol, "type PrinterIpEntry 127.0.0.1", "tap " + Strings.Save);
+
+                Assert.Equal((int)PrinterType.StarMicronics, Scalar<int>(data.Path, "select Type from Printer where MacAddress = 'TcpMacAddress'"));
             }
         }
 
