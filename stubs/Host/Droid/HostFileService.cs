@@ -180,6 +180,7 @@ namespace Host.Droid
                 using (FileStream stream = File.OpenRead(filePath))
                 using (SharpZipFile archive = new SharpZipFile(stream))
                 {
+                    string givenPassword = password;
                     if (!string.IsNullOrEmpty(password))
                     {
                         archive.Password = password;
@@ -189,7 +190,7 @@ namespace Host.Droid
                     {
                         if (zipEntry.IsCrypted)
                         {
-                            if (string.IsNullOrEmpty(password))
+                            if (string.IsNullOrEmpty(givenPassword))
                             {
                                 throw new InvalidZipPasswordException();
                             }
