@@ -56,6 +56,28 @@ namespace ralsaLio.Tests.Print
             Assert.Contains("DPH    21 %" + new string(' ', 26) + "26,03", lines);
         }
 
+        [Fact]
+        public void SalesReportWithAnEmptyVatListPrintsWithoutRates()
+        {
+            PrintTestSetup.Register();
+            var settings = new PrinterSettings { SelectedPrinterType = (int)PrinterType.Common, NumberOfCharsPrintedOnRow = 42 };
+            var manager = PrintHelper.GetPrintManager<SalesReportPrintManager, SalesReportBase>(settings);
+            manager.Init(CultureInfo.GetCultureInfo("cs-CZ"), AlredorApplicationLocaleEnum.Czech);
+            var day = new DateTime(2024, 5, 2);
+            var report = new DailySalesReport(new HeaderData(), CultureInfo.GetCultureInfo("cs-CZ"))
+            {
+                StartOfPeriod = day,
+                EndOfPeriod = day,
+                PartialReports = new List<SalesByPaymentMethodsPartialReport>(),
+                PrintableVats = new List<PrintableVat>()
+            };
+
+            var lines = PrintTestSetup.ReceiptLines(manager.GetPrintableData(report).ToArray(), manager.Printer);
+
+            Assert.Contains("Sazba daně", lines.Select(l => l.Trim()));
+            Assert.DoesNotContain(lines, l => l.StartsWith("Základ "));
+        }
+
         private class DailySalesReport : SalesReportBase
         {
             public DailySalesReport(IReportHeaderData headerData, CultureInfo cultureInfo) : base(headerData, cultureInfo)
