@@ -119,5 +119,20 @@ namespace ralsaLio.Tests.Jobs.CashBox
                 Assert.Equal($"PR1|3 45.0 {(int)PaymentTerminalStatusEnum.SuccessByUser} 1 KB", Scalar<string>(data.Path, "select DocumentNumber || '|' || PaymentType || ' ' || AcceptedAmount || ' ' || PaymentTerminalStatus || ' ' || VariableSymbol || ' ' || BankAccountPhIds from Document join DocumentPayment on DocumentPayment.DocumentId = Document.Id"));
             }
         }
+
+        [Fact]
+        public void LineDeletedFromTheReceiptStaysDeletedAfterARestart()
+        {
+            using (var data = CompanyUnitFixture.OpenedDemoCompany())
+            {
+                HostRun.Run(data.Path, Commands(ReceiptItems("Káva", "Rohlík"), new[]
+                {
+                    "tap CashBoxShowDocumentItemsButton", "pick CashBoxDocumentItems 1", "tap " + Strings.Delete, "tap " + Strings.Ok
+                }));
+                HostRun.Run(data.Path, Pay, "tap " + Strings.Pay);
+
+                Assert.Equal("Rohlík", Scalar<string>(data.Path, "select group_concat(Text, ';') from DocumentItem"));
+            }
+        }
     }
 }
