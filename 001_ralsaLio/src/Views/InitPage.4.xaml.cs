@@ -1,9 +1,0 @@
-using ralsaLio.Utils;
-using Xamarin.Forms;
-
-namespace ralsaLio.Views
-{
-    public partial class InitPage : ContentPage, IClearInstance
-    {
-    }
-}

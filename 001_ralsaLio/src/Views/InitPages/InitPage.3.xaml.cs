@@ -1,8 +1,0 @@
-using ralsaLio.Utils;
-
-namespace ralsaLio.Views.InitPages
-{
-    public partial class InitPage : InitPageBase, IClearInstance
-    {
-    }
-}
