@@ -14,7 +14,7 @@ namespace ralsaLio.Xml.SerializationServices
     /// Builds the register's own import request package and reads embedded XML templates, using the
     /// shared data pack header from the base class.
     /// </summary>
-    public class ImKasaXmlSerializationService : XmlSerializationServiceBase, IMKasaXmlSerializationService
+    public class MKasaXmlSerializationService : XmlSerializationServiceBase, IMKasaXmlSerializationService
     {
         public XDocument GetRequestXml(SynchronizationInfo synchronizationInfo)
         {
