@@ -119,7 +119,7 @@ namespace ralsaLio.Views.DocumentDetails.SaleVoucherDetail.TabPages
             itemsListView.SetBinding(ralsaLio.Controls.ListView.ItemClickCommandProperty, new Binding("ShowItemDetailCommand"));
             itemsListView.HasUnevenRows = true;
 
-            var templateLoader = new fc { root = this };
+            var templateLoader = new ItemTemplateLoader { root = this };
             var itemsTemplate = new DataTemplate(templateLoader.LoadDataTemplate);
             templateLoader.parentValues = new object[] { itemsTemplate, itemsListView, listGrid, content, this };
             itemsListView.ItemTemplate = itemsTemplate;

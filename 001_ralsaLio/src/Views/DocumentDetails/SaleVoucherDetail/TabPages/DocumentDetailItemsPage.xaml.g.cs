@@ -14,7 +14,7 @@ namespace ralsaLio.Views.DocumentDetails.SaleVoucherDetail.TabPages {
             DocumentDatailItemsPage = this.FindByName<DocumentDetailItemsPage>("DocumentDatailItemsPage");
         }
 
-        private sealed partial class fc {
+        private sealed partial class ItemTemplateLoader {
 
             /// <summary>
             /// The page that owns the template, and the elements around the list from the innermost

@@ -68,7 +68,7 @@ namespace ralsaLio.Views.DocumentDetails.SaleVoucherDetail.TabPages
 			listView.SetBinding(ralsaLio.Controls.ListView.ItemClickCommandProperty, "OpenPaymentDetailCommand");
 			listView.SetValue(Xamarin.Forms.ListView.HasUnevenRowsProperty, true);
 			var dataTemplate = new DataTemplate();
-			var templateLoader = new fd();
+			var templateLoader = new PaymentTemplateLoader();
 			templateLoader.parentValues = new object[] { dataTemplate, listView, listGrid, stackLayout, this };
 			templateLoader.root = this;
 			((IDataTemplate)dataTemplate).LoadTemplate = templateLoader.LoadDataTemplate;

@@ -11,7 +11,7 @@ namespace ralsaLio.Views.DocumentDetails.SaleVoucherDetail.TabPages
         /// <summary>
         /// Loads the row template of the payment list: one cell per payment.
         /// </summary>
-        private sealed class fd
+        private sealed class PaymentTemplateLoader
         {
             internal object[] parentValues;
             internal DocumentDetailPaymentsPage root;
