@@ -72,9 +72,9 @@ namespace ralsaLio.Xml
             // Only the exact yyyy-MM-dd form is accepted; any other form leaves CancelledDate
             // unchanged instead of failing the import.
             if (cancelledElement != null && DateTime.TryParseExact((string)cancelledElement, "yyyy-MM-dd",
-                    CultureInfo.InvariantCulture, DateTimeStyles.None, out var bccd))
+                    CultureInfo.InvariantCulture, DateTimeStyles.None, out var cancelledDate))
             {
-                entity.CancelledDate = bccd;
+                entity.CancelledDate = cancelledDate;
             }
         }
 
