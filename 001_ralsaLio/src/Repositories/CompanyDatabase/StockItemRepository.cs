@@ -85,6 +85,10 @@ namespace ralsaLio.Repositories.CompanyDatabase
             return " LEFT JOIN StockItemSellingPrice ON StockItem.Id = StockItemSellingPrice.StockItemId";
         }
 
+        /// <summary>
+        /// Only the row of this price list is joined, so items without one keep a null row and
+        /// fall back to StockItem.UnitPrice in the select.
+        /// </summary>
         private static string GetStockItemSellingPriceJoinExpression(Guid sellingPriceGuid)
         {
             return GetStockItemSellingPriceJoinExpression() + string.Format(@" AND {0}.{1} LIKE '{2}'", nameof(StockItemSellingPrice), nameof(StockItemSellingPrice.SellingPriceId),
@@ -96,16 +100,6 @@ namespace ralsaLio.Repositories.CompanyDatabase
             // Every tile, grid and search list shows only items that are not deleted and have
             // HasSales set.
             return " WHERE StockItem.IsDeleted = 0 AND StockItem.HasSales = 1";
-        }
-
-        /// <summary>
-        /// Rows with no selling-price record pass through via IS NULL, so items without a price in
-        /// this price list still appear and fall back to StockItem.UnitPrice in the select.
-        /// </summary>
-        private static string GetStockItemSellingPriceWhereExpression(Guid sellingPriceGuid)
-        {
-            return string.Format(@" AND ({0}.{1} LIKE '{2}'", nameof(StockItemSellingPrice), nameof(StockItemSellingPrice.SellingPriceId),
-                                 sellingPriceGuid) + " OR StockItemSellingPrice.SellingPriceId IS NULL)";
         }
 
         private static string GetStockItemOrderByExpression()
@@ -151,7 +145,7 @@ namespace ralsaLio.Repositories.CompanyDatabase
                 if (queryParams.SellingPriceGuid.HasValue)
                 {
                     selectExpression += GetStockItemSellingPriceSelectExpression();
-                    whereExpression += GetStockItemSellingPriceWhereExpression(queryParams.SellingPriceGuid.Value) + $" {first} IFNULL(StockItemSellingPrice.Amount, StockItem.UnitPrice) LIKE @unitPriceLike";
+                    whereExpression += $" {first} IFNULL(StockItemSellingPrice.Amount, StockItem.UnitPrice) LIKE @unitPriceLike";
                     // After the first filter is written, later filters only need the joining word,
                     // so first is switched to other.
                     first = other;
@@ -170,8 +164,6 @@ namespace ralsaLio.Repositories.CompanyDatabase
                 if (queryParams.SellingPriceGuid.HasValue)
                 {
                     selectExpression += GetStockItemSellingPriceSelectExpression();
-                    whereExpression += GetStockItemSellingPriceWhereExpression(queryParams.SellingPriceGuid.Value);
-
                     joinExpression += GetStockItemSellingPriceJoinExpression(queryParams.SellingPriceGuid.Value);
                 }
             }
@@ -249,8 +241,6 @@ namespace ralsaLio.Repositories.CompanyDatabase
             if (queryParams.SellingPriceGuid.HasValue)
             {
                 selectExpression += GetStockItemSellingPriceSelectExpression();
-                whereExpression += GetStockItemSellingPriceWhereExpression(queryParams.SellingPriceGuid.Value);
-
                 joinExpression += GetStockItemSellingPriceJoinExpression(queryParams.SellingPriceGuid.Value);
             }
             else 
@@ -300,8 +290,6 @@ namespace ralsaLio.Repositories.CompanyDatabase
             if (queryParams.SellingPriceGuid.HasValue)
             {
                 selectExpression += GetStockItemSellingPriceSelectExpression();
-                whereExpression += GetStockItemSellingPriceWhereExpression(queryParams.SellingPriceGuid.Value);
-
                 joinExpression += GetStockItemSellingPriceJoinExpression(queryParams.SellingPriceGuid.Value);
             }
             else
@@ -394,7 +382,7 @@ namespace ralsaLio.Repositories.CompanyDatabase
 
             // With a price list, children take the price and VAT-included flag from the
             // child-specific price when one exists, otherwise from the child item itself.
-            // Relations with no price row are kept by the IS NULL test.
+            // Relations with no row for this price list keep a null row through the join.
             if (sellingPriceId != null)
             {
                 selectExpression += $", ifnull({stockItemSellingPriceTableName}.Amount, {stockItemTableName}.UnitPrice) as UnitPrice, ifnull({sellingPriceTableName}.IsVatIncluded, {stockItemTableName}.IsVatIncluded) as IsVatIncluded";
@@ -404,7 +392,6 @@ namespace ralsaLio.Repositories.CompanyDatabase
                 var stockItemRelationIdColumnName = stockItemSellingPriceTableMapping.FindColumnWithPropertyName(nameof(StockItemChildSellingPrice.StockItemRelationId)).Name;
                 joinExpression += $" LEFT JOIN {stockItemSellingPriceTableName} ON {stockItemToChildTableName}.Id={stockItemSellingPriceTableName}.{stockItemRelationIdColumnName} AND {stockItemSellingPriceTableName}.{nameof(StockItemChildSellingPrice.SellingPriceId)}='{sellingPriceId}'" +
                                  $" LEFT JOIN {sellingPriceTableName} ON {stockItemSellingPriceTableName}.SellingPriceId={sellingPriceTableName}.Id";
-                whereExpression += $" AND ({stockItemSellingPriceTableName}.{nameof(StockItemChildSellingPrice.SellingPriceId)}='{sellingPriceId}' OR {stockItemSellingPriceTableName}.{nameof(StockItemChildSellingPrice.SellingPriceId)} IS NULL)";
             }
 
             token.ThrowIfCancellationRequested();
@@ -449,7 +436,6 @@ namespace ralsaLio.Repositories.CompanyDatabase
                 var stockItemRelationIdColumnName = tiedStockItemSellingPriceTableMapping.FindColumnWithPropertyName(nameof(TiedStockItemSellingPrice.StockItemRelationId)).Name;
                 joinExpression += $" LEFT JOIN {tiedStockItemSellingPriceTableName} ON {tiedStockItemTableName}.Id={tiedStockItemSellingPriceTableName}.{stockItemRelationIdColumnName} AND {tiedStockItemSellingPriceTableName}.{nameof(TiedStockItemSellingPrice.SellingPriceId)}='{sellingPriceId}'" +
                                   $" LEFT JOIN {sellingPriceTableName} ON {tiedStockItemSellingPriceTableName}.SellingPriceId={sellingPriceTableName}.Id";
-                whereExpression += $" AND ({tiedStockItemSellingPriceTableName}.{nameof(TiedStockItemSellingPrice.SellingPriceId)}='{sellingPriceId}' OR {tiedStockItemSellingPriceTableName}.{nameof(TiedStockItemSellingPrice.SellingPriceId)} IS NULL)";
             }
 
             token.ThrowIfCancellationRequested();
