@@ -370,7 +370,24 @@ namespace ralsaLio.ViewModels.DocumentDetails.SaleVoucherDetail
 
         
         
-        public DocumentPayment SelectedDocumentPayment { get; private set; }
+        private DocumentPayment selectedDocumentPayment;
+        /// <summary>
+        /// Every assignment notifies the payment detail panel's properties that read it.
+        /// </summary>
+        public DocumentPayment SelectedDocumentPayment
+        {
+            get => selectedDocumentPayment;
+            private set
+            {
+                selectedDocumentPayment = value;
+                RaisePropertyChanged();
+                RaisePropertyChanged(nameof(IsPaymentDetailVisible));
+                RaisePropertyChanged(nameof(IsSelectedPaymentCreditCardType));
+                RaisePropertyChanged(nameof(IsSelectedPaymentTicketType));
+                RaisePropertyChanged(nameof(IsSelectedPaymentForeignCurrencyType));
+                RaisePropertyChanged(nameof(IsSelectedPaymentTerminalStatusChangeEnabled));
+            }
+        }
 
         private PaymentMethod selectedPaymentMethod;
         public PaymentMethod SelectedPaymentMethod
@@ -544,17 +561,6 @@ namespace ralsaLio.ViewModels.DocumentDetails.SaleVoucherDetail
             ChangeIsTerminalUsedWithoutResolve(documentPayment != null
                                                && documentPayment.PaymentTerminalStatus != PaymentTerminalStatusEnum.DoNotSend
                                                && documentPayment.PaymentTerminalStatus != PaymentTerminalStatusEnum.CardNotUsed);
-            RaisePaymentDetailPropertiesChanged();
-        }
-
-        private void RaisePaymentDetailPropertiesChanged()
-        {
-            RaisePropertyChanged(nameof(SelectedDocumentPayment));
-            RaisePropertyChanged(nameof(IsPaymentDetailVisible));
-            RaisePropertyChanged(nameof(IsSelectedPaymentCreditCardType));
-            RaisePropertyChanged(nameof(IsSelectedPaymentTicketType));
-            RaisePropertyChanged(nameof(IsSelectedPaymentForeignCurrencyType));
-            RaisePropertyChanged(nameof(IsSelectedPaymentTerminalStatusChangeEnabled));
         }
 
         private DelegateCommand closePaymentDetailCommand;
@@ -564,7 +570,6 @@ namespace ralsaLio.ViewModels.DocumentDetails.SaleVoucherDetail
         private void ExecuteClosePaymentDetailCommand()
         {
             SelectedDocumentPayment = null;
-            RaisePaymentDetailPropertiesChanged();
         }
 
 #endregion
