@@ -32,12 +32,8 @@ namespace ralsaLio.Ares
         {
             AresError error = null;
 
-            // The same AresData object is reused between lookups; fields left unset by the new
-            // response keep their old values.
-            if (this.AresData == null)
-            {
-                this.AresData = new AresData();
-            }
+            // Each lookup fills a new AresData, so no field of an earlier company is kept.
+            this.AresData = new AresData();
 
             // Cleared first so that a lookup ending early never leaves the data marked valid.
             this.AresData.IsValid = false;
@@ -148,7 +144,7 @@ namespace ralsaLio.Ares
                     this.AresData.City = city ?? cityPart;
 
                     var houseNumber = (int?)addressElement.Element(AresServiceXmlNames.AresHouseNumberElementName);
-                    // A missing house number leaves the old value in place.
+                    // A missing house number leaves 0.
                     if (houseNumber.HasValue)
                     {
                         this.AresData.HouseNumber = houseNumber.Value;

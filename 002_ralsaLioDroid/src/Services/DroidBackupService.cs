@@ -194,10 +194,11 @@ namespace ralsaLio.Droid.Services
         }
 
         /// <summary>
-        /// Prefix and extension match is case sensitive, so "Kasa1" also matches "Kasa10..." files.
+        /// Prefix and extension match is case sensitive. The prefix ends with the underscore of
+        /// BackupFileName, so "Kasa1" does not match "Kasa10..." files.
         /// </summary>
         readonly Func<string,string,bool> backupFileNameFilter = (fileName,cashboxName) =>
-            fileName.StartsWith(cashboxName) &&
+            fileName.StartsWith(cashboxName + "_") &&
             fileName.EndsWith(BackupFileExtension);
     }
 

@@ -109,7 +109,8 @@ namespace Host.Droid
         }
 
         /// <summary>
-        /// Files named by the cash box's prefix with the backup extension (case sensitive).
+        /// Files named by the cash box's prefix, up to BackupFileName's underscore, with the backup
+        /// extension (case sensitive).
         /// </summary>
         private string[] Backups(string cashboxName, string directory)
         {
@@ -119,7 +120,7 @@ namespace Host.Droid
             }
 
             return Directory.GetFiles(directory)
-                .Where(file => Path.GetFileName(file).StartsWith(cashboxName) && file.EndsWith(BackupFileExtension))
+                .Where(file => Path.GetFileName(file).StartsWith(cashboxName + "_") && file.EndsWith(BackupFileExtension))
                 .ToArray();
         }
     }

@@ -44,6 +44,24 @@ namespace ralsaLio.Tests.Jobs.Units
         }
 
         [Fact]
+        public void OldBackupsAreDeletedOnlyForThisCashBox()
+        {
+            using (var data = UnitsFixture.OpenedPackageUnit())
+            {
+                string folder = Directory.CreateDirectory(Path.Combine(data.Path, "Documents", "Zalohy")).FullName;
+                // Another cash box whose name starts with this one's, backed up to the same folder.
+                string otherCashBoxBackup = Path.Combine(folder, UnitsFixture.CashBoxName + "1_240305_140709.mkbackup");
+                File.WriteAllText(otherCashBoxBackup, string.Empty);
+                SettingsValue(data.Path, "update Settings set DeleteBackups = 1, BackupsToKeep = 1");
+
+                HostRun.Run(data.Path, "tap menu", "tap " + Strings.Backup, "tap btnBackupBackupPage", "tap " + Strings.Ok);
+
+                Assert.True(File.Exists(otherCashBoxBackup));
+                Assert.Equal(2, Directory.GetFiles(folder).Length);
+            }
+        }
+
+        [Fact]
         public void PasswordBackupIsAesEncryptedAndRestoredOnlyWithThePassword()
         {
             using (var data = UnitsFixture.OpenedPackageUnit())

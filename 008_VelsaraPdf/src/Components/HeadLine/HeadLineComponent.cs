@@ -11,10 +11,11 @@ namespace Velsara.Pdf.Components.HeadLine
             // Must match the width and wrap limit used when printing, or the measured height will
             // differ from what is drawn.
             PdfSet.StringLayout.Width = PdfSet.PdfPage.Width * 0.37f;
+            // The size is set before wrapping, as when printing, whatever size an earlier
+            // component left on the shared font.
+            PdfSet.Arial.Size = 11;
             var companyname = BasicRenderer.WrapString(DataModel.CompanyName, PdfSet.Arial,
              PdfSet.StringLayout.Width * 3 - 40);
-            // The size is set after wrapping, so wrapping uses whatever size the font had before.
-            PdfSet.Arial.Size = 11;
             var size = PdfSet.BasicPdfRenderer.MeasureStringIfNotNullOrWhiteSpace(companyname, PdfSet.Arial);
 
             var height = size.Height * 1.3;

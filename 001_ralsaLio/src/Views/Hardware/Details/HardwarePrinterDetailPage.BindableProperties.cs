@@ -14,7 +14,7 @@ namespace ralsaLio.Views.Hardware.Details
         /// OnHardwareSettingsInvalidValuePropertyChanged to update which settings are flagged.
         /// </summary>
         public static readonly BindableProperty HardwareSettingsInvalidValueProperty = BindableProperty.Create(
-                nameof(HardwareSettingsInvalidValue), typeof(HardwareSettingsInvalidValue), typeof(HardwarePage), HardwareSettingsInvalidValue.None,
+                nameof(HardwareSettingsInvalidValue), typeof(HardwareSettingsInvalidValue), typeof(HardwarePrinterDetailPage), HardwareSettingsInvalidValue.None,
                 BindingMode.OneWay, propertyChanged: OnHardwareSettingsInvalidValuePropertyChanged);
     }
 }

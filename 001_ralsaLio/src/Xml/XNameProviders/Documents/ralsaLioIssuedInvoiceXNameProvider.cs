@@ -27,9 +27,9 @@ namespace ralsaLio.Xml.XNameProviders.Documents
         public XName NsHeader => XName.Get("invoiceHeader", Namespace.NamespaceName);
         public XName NsHomeCurrency => XName.Get("homeCurrency", Namespace.NamespaceName);
         /// <summary>
-        /// Internal notes share the "note" name with ordinary notes on invoices.
+        /// Internal notes have their own "intNote" element, as in the other documents.
         /// </summary>
-        public XName NsInternalNote => NsNote;
+        public XName NsInternalNote => XName.Get("intNote", Namespace.NamespaceName);
         public XName NsNote => XName.Get("note", Namespace.NamespaceName);
         public XName NsNumber => XName.Get("number", Namespace.NamespaceName);
         public XName NsPartnerIdentity => XName.Get("partnerIdentity", Namespace.NamespaceName);

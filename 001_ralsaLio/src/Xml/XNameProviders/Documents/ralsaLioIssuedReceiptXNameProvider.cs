@@ -13,8 +13,8 @@ namespace ralsaLio.Xml.XNameProviders.Documents
         public XName NsActivity => XName.Get("activity", Namespace.NamespaceName);
         public XName NsCalculateVat => XName.Get("calculateVAT", Namespace.NamespaceName);
         /// <summary>
-        /// Unlike the invoice provider, centre, internal note and text each have their own element
-        /// name here, so a change to one does not affect the others.
+        /// Centre, internal note and text each have their own element name, so a change to one
+        /// does not affect the others.
         /// </summary>
         public XName NsCentre => XName.Get("centre", Namespace.NamespaceName);
         public XName NsDate => XName.Get("date", Namespace.NamespaceName);
